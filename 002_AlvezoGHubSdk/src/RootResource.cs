@@ -1,0 +1,12 @@
+namespace Alvezo.GHub.Sdk
+{
+    /// <summary>
+    /// Names root resource kinds.
+    /// </summary>
+    internal enum RootResource
+    {
+        Users,
+        Permissions,
+        MediaChannels
+    }
+}

@@ -1,0 +1,21 @@
+using System.Net.Http;
+using System.Text.Json;
+using System.Threading.Tasks;
+using Alvezo.Modules.Feature.Authentication.Config;
+using Alvezo.Modules.Feature.Https;
+using Alvezo.Modules.Feature.Https.Ports;
+using Alvezo.Shared.Modules.Ports;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Options;
+using Microsoft.IdentityModel.Protocols;
+using Microsoft.IdentityModel.Protocols.OpenIdConnect;
+
+public class ServerDiscovery : IServerDiscovery
+{
+    public Task<string> GetServerUri() => Task.FromResult<string>("");
+}
+
+public interface IServerDiscovery
+{
+    Task<string> GetServerUri();
+}

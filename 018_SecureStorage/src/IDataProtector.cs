@@ -1,0 +1,5 @@
+public interface IDataProtector
+{
+    byte[] Protect(byte[] data);
+    byte[] Unprotect(byte[] data);
+}

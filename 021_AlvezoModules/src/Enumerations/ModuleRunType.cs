@@ -1,0 +1,12 @@
+namespace Alvezo.Modules.Enumerations;
+
+/// <summary>
+/// How the application is run; Unspecified is the default of Run.
+/// </summary>
+public enum ModuleRunType
+{
+    Unspecified,
+    NormalConsole,
+    WithWebHost,
+    TestServer
+}

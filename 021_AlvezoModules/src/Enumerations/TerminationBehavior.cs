@@ -1,0 +1,13 @@
+namespace Alvezo.Modules.Enumerations;
+
+/// <summary>
+///     Which termination behavior shall be active for  modules <see cref="IModuleBuilder.Run" />
+/// </summary>
+public enum TerminationBehavior : int
+{
+    /// <summary>
+    /// The default of Run.
+    /// </summary>
+    SimplyWaitForRunningModules,
+    WaitForExternalModuleBuilderStop
+}

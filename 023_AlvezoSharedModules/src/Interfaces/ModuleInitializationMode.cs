@@ -1,0 +1,18 @@
+namespace Alvezo.Shared.Modules.Interfaces
+{
+    /// <summary>
+    /// Stage in which the module initialization terminates prematurely.
+    /// </summary>
+    public enum ModuleInitializationMode
+    {
+        /// <summary>
+        /// No abort; normal start.
+        /// </summary>
+        NormalInitializationAndRun,
+
+        /// <summary>
+        /// Initialization is canceled after the "Initialization" step; program must be terminated.
+        /// </summary>
+        PartialInitializationAndLeaveWithoutRun,
+    }
+}

@@ -1,0 +1,11 @@
+namespace RemotePluginGateway.API.Service.Database.Models;
+
+/// <summary>
+/// Frame rate mode stored for a channel.
+/// </summary>
+public enum DbFps
+{
+    Ccir,
+    Eia,
+    Free
+}

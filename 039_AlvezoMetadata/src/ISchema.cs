@@ -1,0 +1,6 @@
+namespace Alvezo.Metadata;
+
+public interface ISchema
+{
+    string Description { get; }
+}

@@ -1,0 +1,10 @@
+namespace Alvezo.Metadata;
+
+public enum ValueType
+{
+    Bool,
+    Int,
+    Float,
+    String,
+    Uuid
+}

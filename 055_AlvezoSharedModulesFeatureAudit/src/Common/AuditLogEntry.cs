@@ -1,0 +1,32 @@
+using System;
+using System.Text.Json;
+using System.Text.Json.Serialization;
+
+namespace Alvezo.Shared.Modules.Feature.Audit.Common
+{
+    public class AuditLogEntry
+    {
+        static readonly JsonSerializerOptions defaultOptions = new JsonSerializerOptions
+        {
+            Converters = { new JsonStringEnumConverter() }
+        };
+
+        public Guid ClientInstanceId { get; set; }
+        public string AuditJsonMessage { get; set; } = string.Empty;
+        public DateTimeOffset ClientTimestamp { get; set; }
+        /// <summary>
+        /// Throws when the JSON is the literal null; malformed JSON throws JsonException from the
+        /// deserializer instead.
+        /// </summary>
+        public InnerAuditMessage GetInnerAuditMessage()
+        {
+            
+            InnerAuditMessage? str = JsonSerializer.Deserialize<InnerAuditMessage>(AuditJsonMessage, defaultOptions);
+            if (str == null)
+            {
+                throw new NullReferenceException("AuditLogEntry- failed to deserialize " + AuditJsonMessage);
+            }
+            return str;
+        }
+    }
+}

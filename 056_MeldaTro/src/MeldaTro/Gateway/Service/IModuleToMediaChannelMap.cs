@@ -1,0 +1,17 @@
+using MeldaTro.Gateway.Service;
+
+namespace MeldaTro.Gateway.Service;
+
+/// <summary>
+/// Module to media channel lookup used when enriching plugin metadata.
+/// </summary>
+public interface IModuleToMediaChannelMap
+{
+  bool TryGet(Guid moduleId, out MediaChannelMapping mapping);
+  /// <summary>
+  /// Replaces any existing mapping for the same module.
+  /// </summary>
+  void Add(Guid moduleId, Guid mediaChannelId, int globalId, int localId);
+  void Clear();
+  bool IsEmpty { get; }
+}

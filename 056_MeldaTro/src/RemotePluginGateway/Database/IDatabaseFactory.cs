@@ -1,0 +1,11 @@
+using LiteDB;
+
+namespace RemotePluginGateway.Database;
+
+/// <summary>
+/// Supplies the LiteDB database the repositories use.
+/// </summary>
+internal interface IDatabaseFactory
+{
+  ILiteDatabase GetDatabase();
+}
