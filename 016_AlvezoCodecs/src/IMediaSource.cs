@@ -8,9 +8,9 @@ namespace Alvezo.Codecs
     {
         public bool NextFrame();
         /// <summary>
-        /// The flag says whether more data follows for the current frame.
+        /// The flag says whether the current frame is a key frame.
         /// </summary>
-        public (ReadOnlyMemory<byte> frame, bool more) Frame { get; }
+        public (ReadOnlyMemory<byte> frame, bool isKeyFrame) Frame { get; }
 
         public ReadOnlyMemory<byte> FrameData { get; }
 
