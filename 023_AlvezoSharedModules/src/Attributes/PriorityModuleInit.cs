@@ -25,6 +25,10 @@ namespace Alvezo.Shared.Modules.Attributes
         EndHighest = 150,
         EndMid = 175,
         EndLowest = 200,
+        First = SystemServiceHighest,
+        StartBefore = -100,
+        Higher = FrameworkCommands,
+        ResourceSessionIntlModule = FrameworkMid,
     }
 
     public enum PriorityModuleRegisterConfig
@@ -42,5 +46,13 @@ namespace Alvezo.Shared.Modules.Attributes
         EndHighest = 150,
         EndMid = 175,
         EndLowest = 200,
+        First = -200,
+        StartBefore = -100,
+        Normal = UserMid,
+        Application = UserLowest,
+        AspNetFrontend = EndHighest,
+        Background = EndMid,
+        LastEntries = EndLowest,
+        Last = 1000,
     }
 }

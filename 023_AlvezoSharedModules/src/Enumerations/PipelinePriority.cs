@@ -48,6 +48,16 @@ public enum PipelinePriority
     Areas = -300_000_000,
 
     /// <summary>
+    /// Slot for middlewares that follow static file serving.
+    /// </summary>
+    AfterServeStaticFile = -200_000_000,
+
+    /// <summary>
+    /// Slot for static UI content served ahead of the web API.
+    /// </summary>
+    BEFORE_WEB_API = -150_000_000,
+
+    /// <summary>
     /// Middlewares are always placed somewhere between the "Default" value and "Endpoints".
     /// </summary>
     Default = 0,
@@ -56,6 +66,16 @@ public enum PipelinePriority
     /// Middlewares are always placed somewhere between the "Endpoints" value and "Late". This position should not be used normally.
     /// </summary>
     Endpoints = 800_000_000,
+
+    /// <summary>
+    /// Area of the module API controllers; reached by requests the endpoints did not answer.
+    /// </summary>
+    ControllerApi = 850_000_000,
+
+    /// <summary>
+    /// Conventional MVC routing, for requests no endpoint answered.
+    /// </summary>
+    Mvc = 900_000_000,
 
     /// <summary>
     /// Inserts the middlewares before "Last".

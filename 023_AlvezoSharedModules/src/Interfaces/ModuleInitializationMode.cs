@@ -14,5 +14,10 @@ namespace Alvezo.Shared.Modules.Interfaces
         /// Initialization is canceled after the "Initialization" step; program must be terminated.
         /// </summary>
         PartialInitializationAndLeaveWithoutRun,
+
+        /// <summary>
+        /// Normal start in which the modules' entry methods run.
+        /// </summary>
+        RunEntryMain = NormalInitializationAndRun,
     }
 }

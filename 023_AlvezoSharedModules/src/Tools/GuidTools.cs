@@ -12,7 +12,7 @@ public static partial class GuidTools
     private const int MAX_SEQUENCE_VALUE = (1 << MAX_SEQUENCE_BITS) - 1; // 4,194,303
 
     public static Guid CreateVersionUUIDv7() => CreateVersionUUIDv7(DateTimeOffset.UtcNow);
-    public static Guid CreateVersionUUIDv7(DateTimeOffset timestamp)
+    public static Guid CreateVersionUUIDv7(this DateTimeOffset timestamp)
     {
         // 48 bits for the timestamp
         ulong unixTs = (ulong)(timestamp.ToUnixTimeMilliseconds());

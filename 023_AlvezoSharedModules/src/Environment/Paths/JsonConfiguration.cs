@@ -18,7 +18,7 @@ namespace Alvezo.Shared.Modules.Environment.Paths
     /// Builds layered settings from up to three folders. Sources added later override earlier ones,
     /// so each folder loaded after another can override it.
     /// </summary>
-    public class JsonConfiguration
+    public static class JsonConfiguration
     {
         private const string LocalMachineArg = "--update-cert-location-to=localmachine";
         private const string CurrentUserArg = "--update-cert-location-to=currentuser";
@@ -255,7 +255,7 @@ namespace Alvezo.Shared.Modules.Environment.Paths
         /// differs from the assembly folder and the working directory also differs from the
         /// assembly folder.
         /// </summary>
-        public static void AddDefaultJsonConfigurations(IConfigurationBuilder config, ILogger? logger = null)
+        public static void AddDefaultJsonConfigurations(this IConfigurationBuilder config, ILogger? logger = null)
         {
             var currentWorkingDirectory = Directory.GetCurrentDirectory();
             // Under single-file publishing, Location is empty. GetDirectoryName then returns null
