@@ -6,5 +6,12 @@ public enum ValueType
     Int,
     Float,
     String,
-    Uuid
+    Uuid,
+    Variant,
+    DateTimeOffset,
+    // Other names callers use for the same types
+    Boolean = Bool,
+    Int64 = Int,
+    Double = Float,
+    UUId = Uuid,
 }
