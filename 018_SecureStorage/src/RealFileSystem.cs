@@ -11,7 +11,7 @@ public class RealFileSystem : IFileSystem
     private readonly IDataProtector _dataProtector;
     private readonly ILogger _logger;
 
-    public RealFileSystem(ILogger logger, SecureStorageScope scope)
+    public RealFileSystem(ILogger logger, SecureStorageScope scope = SecureStorageScope.LocalMachine)
     {
         var isWindows = RuntimeInformation.IsOSPlatform(OSPlatform.Windows);
         _logger = logger;
