@@ -2,7 +2,6 @@ using Alvezo.Modules.Attributes;
 using Alvezo.Modules.DefaultServices.Ports;
 using Alvezo.Modules.Enumerations;
 using Alvezo.Modules.Exceptions;
-using Alvezo.Modules.Executer;
 using Alvezo.Modules.Interfaces;
 using Alvezo.Modules.Logger;
 using Alvezo.Modules.Logger.Helper;
@@ -12,7 +11,6 @@ using Alvezo.Modules.ModuleBuilderInternal.Enum;
 using Alvezo.Modules.ModuleBuilderInternal.Exceptions;
 using Alvezo.Modules.ModuleBuilderInternal.Interfaces;
 using Alvezo.Modules.Registration;
-using Alvezo.Modules.Registration.ApplicationInterfaces;
 using Alvezo.Modules.Registration.DefaultConfigurations;
 using Alvezo.Shared.Modules.Attributes;
 using Alvezo.Shared.Modules.Enumerations;
@@ -666,16 +664,16 @@ namespace Alvezo.Modules.ModuleBuilderInternal
 					var result = await GetResult(returnValue);
 					logger.LogTrace("Command line function module {type} returned {result}", info.Type, result);
 					// Abort and Quit stop the loop at once and skip the remaining modules.
-					// Continue lets later modules still parse, but it turns the overall result
-					// into Quit. For example, results NotDefined, Continue, NotDefined end as Quit
-					// after all three modules have run.
+					// QuitAfterOtherCalls lets later modules still parse, but it turns the overall
+					// result into Quit. For example, results NotDefined, QuitAfterOtherCalls,
+					// NotDefined end as Quit after all three modules have run.
 					switch (result)
 					{
 						case CommandLineParseResult.Abort:
 						case CommandLineParseResult.Quit:
 							logger.LogTrace("Command line function module {type} leaves immediately with code {result}", info.Type, result);
 							return result;
-						case CommandLineParseResult.Continue:
+						case CommandLineParseResult.QuitAfterOtherCalls:
 							logger.LogTrace("Command line function module {type} leave after other calls", info.Type);
 							returnResult = CommandLineParseResult.Quit;
 							break;

@@ -122,9 +122,9 @@ public abstract class ApplicationRunnerBase : IApplicationRunner
     private async ValueTask<RunStepResult> DoRunCommandLine()
     {
         CommandLineParseResult result = await _moduleBuilder.CallCommandLine();
-        // Only an Exit parse result ends the sequence; every other result continues to
-        // NotifyInitialized.
-        return new RunStepResult(result == CommandLineParseResult.Exit);
+        // Only an Exit (quit) or Abort parse result ends the sequence; every other result
+        // continues to NotifyInitialized.
+        return new RunStepResult(result is CommandLineParseResult.Exit or CommandLineParseResult.Abort);
     }
 
     private ValueTask<RunStepResult> DoNotifyInitialized()

@@ -3,14 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Alvezo.Modules.ApplicationUtils.Lifetime;
 using Alvezo.Modules.Enumerations;
 using Alvezo.Modules.Exceptions;
 using Alvezo.Modules.Interfaces;
 using Alvezo.Modules.ModuleBuilderInternal;
 using Alvezo.Modules.Registration;
 using Alvezo.Shared.Modules.Environment.Paths;
-using Alvezo.Shared.Modules.Exceptions;
 using Alvezo.Shared.Modules.Interfaces;
 using Alvezo.Shared.Modules.Ports;
 using Alvezo.Shared.Modules.ValueObjects;
@@ -22,7 +20,6 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Options;
-using Alvezo.Modules.Options;
 using ApplicationRunOptions = Alvezo.Shared.Modules.Options.ApplicationRunOptions;
 
 namespace Alvezo.Modules.Runners

@@ -38,6 +38,30 @@ public class DefaultConfiguration : IModuleService, IModuleServiceConfiguration,
         services.AddConfiguredCors();
     }
 
+    /// <summary>
+    /// Default services and logger, API and HTTP server settings, MVC with the framework's own
+    /// controllers (the pipeline's UseMvc needs the non-endpoint router enabled), API versioning
+    /// with its explorer, and Swagger documents per API version.
+    /// </summary>
+    public void RegisterServices(IServiceRegistration serviceRegistration) {
+        var services = serviceRegistration.Services;
+        BaseServicesRegistration.RegisterDefaultServices(services, ProductVersionInfo);
+        BaseServicesRegistration.RegisterLogger(serviceRegistration, services);
+        RegisterApiConfig(serviceRegistration, services);
+        ConfigureHttpServer(serviceRegistration);
+
+        services.AddMvc(o => o.EnableEndpointRouting = false)
+            .AddApplicationPart(typeof(DefaultConfiguration).Assembly)
+            .AddJsonOptions(o => o.JsonSerializerOptions.Converters.Add(new JsonStringEnumConverter()));
+        services.AddApiVersioning(ConfigureOptions);
+        services.AddVersionedApiExplorer(o => {
+            o.GroupNameFormat = "'v'VVV";
+            o.SubstituteApiVersionInUrl = true;
+        });
+        services.AddTransient<IConfigureOptions<SwaggerGenOptions>, ConfigureSwaggerOptions>();
+        services.AddSwaggerGen(o => o.DocumentFilter<FilterInfoControllerVersionInfoDocumentFilter>());
+    }
+
     public void ConfigureServices(IServiceConfiguration serviceConfiguration) {
         var requestPipeline = serviceConfiguration.RequestPipeline;
 
