@@ -80,5 +80,92 @@ namespace Alvezo.Apis.RemotePluginManagement
 
         [System.Runtime.Serialization.EnumMember(Value = @"NotAllMediaChannelsFound")]
         NotAllMediaChannelsFound = 15,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"BadRequest")]
+        BadRequest = 16,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"CannotCreatePluginLoader")]
+        CannotCreatePluginLoader = 17,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"DomainNotFound")]
+        DomainNotFound = 18,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"DomainOffline")]
+        DomainOffline = 19,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"InvalidRequest")]
+        InvalidRequest = 20,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"ModuleLimitExceededError")]
+        ModuleLimitExceededError = 21,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"ModuleTypeNotSupported")]
+        ModuleTypeNotSupported = 22,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"NodeNotFound")]
+        NodeNotFound = 23,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"None")]
+        None = 24,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"NotFoundError")]
+        NotFoundError = 25,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"PluginLoaderNotConnected")]
+        PluginLoaderNotConnected = 26,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"PluginLoaderNotFoundError")]
+        PluginLoaderNotFoundError = 27,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"PluginNotFoundError")]
+        PluginNotFoundError = 28,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"RepositoryUnavailable")]
+        RepositoryUnavailable = 29,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"RootNodeNotExisting")]
+        RootNodeNotExisting = 30,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"SetupIsInUse")]
+        SetupIsInUse = 31,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"StartupCommandFailed")]
+        StartupCommandFailed = 32,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"SystemError")]
+        SystemError = 33,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"TheSpecifiedValidOrRequiredResourceWasNotFound")]
+        TheSpecifiedValidOrRequiredResourceWasNotFound = 34,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"NOTFOUND")]
+        NOTFOUND = 35,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"OVERFLOW")]
+        OVERFLOW = 36,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"UNAVAILABLE")]
+        UNAVAILABLE = 37,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"UNKNOWN")]
+        UNKNOWN = 38,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"instances_for_plugin_exceeded")]
+        instances_for_plugin_exceeded = 39,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"pluginLoadGuid_not_found")]
+        pluginLoadGuid_not_found = 40,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"plugin_info_req_timeout")]
+        plugin_info_req_timeout = 41,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"plugin_loader_not_connected")]
+        plugin_loader_not_connected = 42,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"plugin_with_id_not_found")]
+        plugin_with_id_not_found = 43,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"validation_failed")]
+        validation_failed = 44,
     }
 }
