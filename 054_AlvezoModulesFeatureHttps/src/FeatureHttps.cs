@@ -471,7 +471,7 @@ namespace Alvezo.Modules.Feature.Https
                     // singleton as IDynamicCertificateLoader, so certificates set through one are
                     // served through the other.
                     s.AddSingleton<IDynamicCertificateLoader, DynamicCertificateHandler>();
-                    s.AddSingleton<IDynamicCertificateSetter>(b => b.GetRequiredService<IDynamicCertificateLoader>());
+                    s.AddSingleton<IDynamicCertificateSetter>(b => (IDynamicCertificateSetter)b.GetRequiredService<IDynamicCertificateLoader>());
                 });
 
                 builder.ConfigureKestrel((c, kestrelOptions) =>

@@ -1,4 +1,3 @@
-using Alvezo.Shared.Modules.Exceptions;
 using System.Security.Cryptography.X509Certificates;
 
 namespace Alvezo.Modules.Feature.Https.Configs;

@@ -1,7 +1,7 @@
 using Alvezo.Modules.Feature.Https.Helper;
 using Microsoft.Extensions.Logging;
 using System.Security.Cryptography.X509Certificates;
-using static Alvezo.Modules.Feature.Https.HttpsCommand.Helper;
+using Alvezo.Modules.Feature.Https.HttpsCommand.Helper;
 
 namespace Alvezo.Modules.Feature.Https.HttpsCommand;
 

@@ -9,5 +9,6 @@ namespace Alvezo.Modules.Feature.Https.HttpsCommand;
 public enum ChildCertCreationFlags
 {
     None = 0,
-    AutoInstallChildLocally = 1
+    AutoInstallChildLocally = 1,
+    Default = None
 }

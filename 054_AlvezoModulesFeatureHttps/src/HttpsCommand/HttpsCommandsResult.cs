@@ -8,5 +8,6 @@ public enum HttpsCommandsResult
     NoCommands,
     CommandsHandled,
     ErrorOccurred,
-    DisableConfiguredCertificates
+    DisableConfiguredCertificates,
+    Successful
 }

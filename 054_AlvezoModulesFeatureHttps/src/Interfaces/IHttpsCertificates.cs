@@ -6,7 +6,7 @@ namespace Alvezo.Modules.Feature.Https.Interfaces;
 /// <summary>
 /// Exposes the certificates that have been collected.
 /// </summary>
-public interface IHttpsCertificates
+public interface IHttpsCertificates : IHttpsBuildCertificateCollection
 {
     IEnumerable<CertificateDescription> Certificates { get; }
 }

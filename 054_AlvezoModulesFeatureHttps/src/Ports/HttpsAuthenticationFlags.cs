@@ -9,7 +9,7 @@ public interface IHttpsAuthenticationFlags
     bool CertificateAuthenticationRequired { get; }
 }
 
-public interface IHttpsAuthenticationFlagsWrite
+public interface IHttpsAuthenticationFlagsWrite : IHttpsAuthenticationFlags
 {
     void SetCertificationAuthenticationEnabled(bool enabled);
     void SetCertificationAuthenticationRequired(bool required);

@@ -7,7 +7,7 @@ namespace Alvezo.Modules.Feature.Https.Ports;
 /// <summary>
 /// Client login certificates against which incoming certificates are checked.
 /// </summary>
-public interface IClientAuthenticationCertificates
+public interface IClientAuthenticationCertificates : IHttpClientToServerAuthenticationCertificates, ICertificateList
 {
     void AddCertificate(X509Certificate2 cert);
     IEnumerable<X509Certificate2> ClientCertificates { get; }

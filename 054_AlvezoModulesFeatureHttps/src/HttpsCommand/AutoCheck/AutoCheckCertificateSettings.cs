@@ -265,10 +265,10 @@ public class AutoCheckCertificateSettings
 
         var configName = cmd.ExtractCertificateNameFromSubject(config.Subject);
 
-        // This is true whenever the store location needs more than standard-user access,
-        // regardless of whether the current user has those rights.
+        // True when the calling user may open the store location (always for CurrentUser,
+        // LocalMachine only as administrator); it becomes AccessibleByCallingUser.
         var hasAdminRights =
-            CertStore.CheckCertificateAccessNeedsAdmin(config.Location) != CertStore.LocationAccessLevel.StandardUser;
+            CertStore.CheckCertificateAccessNeedsAdmin(config.Location) != CertStore.NeedsAdmin.ErrorNeedAdmin;
 
         var isLocal = config.Location == StoreLocation.LocalMachine;
 

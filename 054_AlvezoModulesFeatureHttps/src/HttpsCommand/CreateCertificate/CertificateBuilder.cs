@@ -2,7 +2,7 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text.Json;
 using Alvezo.Modules.Feature.Https.HttpsCommand.CreateCertificate.CertificateHelper;
-using Alvezo.Modules.Feature.Https.HttpsCommand.CreateCertificate.CertificateHelper.CertificateRequestBuilder;
+using static Alvezo.Modules.Feature.Https.HttpsCommand.CreateCertificate.CertificateHelper.CertificateRequestBuilder;
 using Alvezo.Modules.Feature.Https.Helper;
 using Microsoft.Extensions.Logging;
 using System.Text;
@@ -117,7 +117,8 @@ public class CertificateBuilder
 
     private static X509Certificate2 AssignNameAndConvertToPfx(string certificateName, string passwordOutputFile, X509Certificate2 childCert)
     {
-        childCert.FriendlyName = certificateName;
+        // Only Windows keeps a friendly name; setting it elsewhere throws PlatformNotSupportedException.
+        if (OperatingSystem.IsWindows()) childCert.FriendlyName = certificateName;
 
         var childCertConverted = CertificateConverter.ConvertCertificateToPfx(childCert, passwordOutputFile);
         return childCertConverted;

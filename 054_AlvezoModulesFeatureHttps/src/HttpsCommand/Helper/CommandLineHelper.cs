@@ -1,5 +1,5 @@
 using Alvezo.Modules.Feature.Https.HttpsCommand.CreateCertificate.CertificateHelper;
-using Alvezo.Modules.Feature.Https.HttpsCommand.CreateCertificate.CertificateHelper.CertificateRequestBuilder;
+using static Alvezo.Modules.Feature.Https.HttpsCommand.CreateCertificate.CertificateHelper.CertificateRequestBuilder;
 
 namespace Alvezo.Modules.Feature.Https.HttpsCommand.Helper;
 

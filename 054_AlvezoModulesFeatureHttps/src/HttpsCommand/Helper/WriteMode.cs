@@ -8,5 +8,6 @@ public enum WriteMode
     Invalid,
     IfNotExist,
     Overwrite,
-    WriteAlways
+    WriteAlways,
+    None = Invalid
 }

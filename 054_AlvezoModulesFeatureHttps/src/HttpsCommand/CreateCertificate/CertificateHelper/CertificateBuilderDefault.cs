@@ -6,5 +6,6 @@ namespace Alvezo.Modules.Feature.Https.HttpsCommand.CreateCertificate.Certificat
 public enum CertificateBuilderDefault
 {
     NoDefaultDnsAndIp,
-    UseDefaultDnsAndIp
+    UseDefaultDnsAndIp,
+    UseNoDefaultDnsAndIp = NoDefaultDnsAndIp
 }

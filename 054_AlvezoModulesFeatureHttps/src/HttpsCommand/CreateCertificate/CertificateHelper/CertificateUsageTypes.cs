@@ -8,5 +8,6 @@ public enum CertificateUsageTypes
     Ssl,
     ClientAuth,
     ClientAuthAndSsl,
-    RootSigningCertificate
+    RootSigningCertificate,
+    NotSet
 }
