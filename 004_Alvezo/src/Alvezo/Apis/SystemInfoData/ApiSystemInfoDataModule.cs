@@ -85,9 +85,9 @@ public class ApiSystemInfoDataModule : MicroUiModuleBase
         private readonly OpenApiDocumentAccessor[] _openApiDocumentAccessors =
             [
             new OpenApiDocumentAccessor(
-                documentName: "system-info-data.yml",
-                contentType: "system-info-data.yml",
-                contentProvider: () =>
+                "system-info-data.yml",
+                "system-info-data.yml",
+                () =>
                 {
                     var assembly = typeof(MicroUi).Assembly;
                     // Manifest resource names follow the embedded file's folder path joined with
