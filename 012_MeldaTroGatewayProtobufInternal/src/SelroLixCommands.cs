@@ -60,9 +60,9 @@ namespace MeldaTro.Gateway.Protobuf.Internal {
 
     /// <summary>Field number for the "stream_id" field.</summary>
     public const int StreamIdFieldNumber = 1;
-    private global::MeldaTro.Gateway.Protobuf.Internal.Guid streamId_;
+    private global::MeldaTro.Gateway.Protobuf.Guid streamId_;
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute, global::System.Runtime.CompilerServices.CompilerGenerated, global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
-    public global::MeldaTro.Gateway.Protobuf.Internal.Guid StreamId {
+    public global::MeldaTro.Gateway.Protobuf.Guid StreamId {
       get { return streamId_; }
       set {
         streamId_ = value;
@@ -71,9 +71,9 @@ namespace MeldaTro.Gateway.Protobuf.Internal {
 
     /// <summary>Field number for the "plugin_id" field.</summary>
     public const int PluginIdFieldNumber = 2;
-    private global::MeldaTro.Gateway.Protobuf.Internal.Guid pluginId_;
+    private global::MeldaTro.Gateway.Protobuf.Guid pluginId_;
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute, global::System.Runtime.CompilerServices.CompilerGenerated, global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
-    public global::MeldaTro.Gateway.Protobuf.Internal.Guid PluginId {
+    public global::MeldaTro.Gateway.Protobuf.Guid PluginId {
       get { return pluginId_; }
       set {
         pluginId_ = value;
@@ -96,9 +96,9 @@ namespace MeldaTro.Gateway.Protobuf.Internal {
     /// <summary>
     /// Unknown is the starting value and the value kept when codec is absent on the wire.
     /// </summary>
-    private global::MeldaTro.Gateway.Protobuf.Internal.CodecType codec_ = global::MeldaTro.Gateway.Protobuf.Internal.CodecType.Unknown;
+    private global::MeldaTro.Gateway.Protobuf.CodecType codec_ = global::MeldaTro.Gateway.Protobuf.CodecType.Unknown;
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute, global::System.Runtime.CompilerServices.CompilerGenerated, global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
-    public global::MeldaTro.Gateway.Protobuf.Internal.CodecType Codec {
+    public global::MeldaTro.Gateway.Protobuf.CodecType Codec {
       get { return codec_; }
       set {
         codec_ = value;
@@ -123,9 +123,9 @@ namespace MeldaTro.Gateway.Protobuf.Internal {
     /// <summary>
     /// Error is the starting value and the value a reader keeps when the sender omitted frame_type.
     /// </summary>
-    private global::MeldaTro.Gateway.Protobuf.Internal.FrameType frameType_ = global::MeldaTro.Gateway.Protobuf.Internal.FrameType.Error;
+    private global::MeldaTro.Gateway.Protobuf.FrameType frameType_ = global::MeldaTro.Gateway.Protobuf.FrameType.Error;
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute, global::System.Runtime.CompilerServices.CompilerGenerated, global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
-    public global::MeldaTro.Gateway.Protobuf.Internal.FrameType FrameType {
+    public global::MeldaTro.Gateway.Protobuf.FrameType FrameType {
       get { return frameType_; }
       set {
         frameType_ = value;
@@ -164,9 +164,9 @@ namespace MeldaTro.Gateway.Protobuf.Internal {
       if (streamId_ != null) hash ^= StreamId.GetHashCode();
       if (pluginId_ != null) hash ^= PluginId.GetHashCode();
       if (UtcTime != 0UL) hash ^= UtcTime.GetHashCode();
-      if (Codec != global::MeldaTro.Gateway.Protobuf.Internal.CodecType.Unknown) hash ^= Codec.GetHashCode();
+      if (Codec != global::MeldaTro.Gateway.Protobuf.CodecType.Unknown) hash ^= Codec.GetHashCode();
       if (Image.Length != 0) hash ^= Image.GetHashCode();
-      if (FrameType != global::MeldaTro.Gateway.Protobuf.Internal.FrameType.Error) hash ^= FrameType.GetHashCode();
+      if (FrameType != global::MeldaTro.Gateway.Protobuf.FrameType.Error) hash ^= FrameType.GetHashCode();
       if (_unknownFields != null) {
         hash ^= _unknownFields.GetHashCode();
       }
@@ -201,7 +201,7 @@ namespace MeldaTro.Gateway.Protobuf.Internal {
         output.WriteRawTag(24);
         output.WriteUInt64(UtcTime);
       }
-      if (Codec != global::MeldaTro.Gateway.Protobuf.Internal.CodecType.Unknown) {
+      if (Codec != global::MeldaTro.Gateway.Protobuf.CodecType.Unknown) {
         output.WriteRawTag(32);
         output.WriteEnum((int) Codec);
       }
@@ -211,7 +211,7 @@ namespace MeldaTro.Gateway.Protobuf.Internal {
       }
       // Error is the field's default, so a frame marked Error is never written. The reader cannot
       // tell it from an absent field and keeps its own initial value, which is also Error.
-      if (FrameType != global::MeldaTro.Gateway.Protobuf.Internal.FrameType.Error) {
+      if (FrameType != global::MeldaTro.Gateway.Protobuf.FrameType.Error) {
         output.WriteRawTag(48);
         output.WriteEnum((int) FrameType);
       }
@@ -236,7 +236,7 @@ namespace MeldaTro.Gateway.Protobuf.Internal {
         // For example, UtcTime = 300 needs a 2-byte varint, so this adds 1 + 2 = 3 bytes.
         size += 1 + pb::CodedOutputStream.ComputeUInt64Size(UtcTime);
       }
-      if (Codec != global::MeldaTro.Gateway.Protobuf.Internal.CodecType.Unknown) {
+      if (Codec != global::MeldaTro.Gateway.Protobuf.CodecType.Unknown) {
         size += 1 + pb::CodedOutputStream.ComputeEnumSize((int) Codec);
       }
       if (Image.Length != 0) {
@@ -244,7 +244,7 @@ namespace MeldaTro.Gateway.Protobuf.Internal {
         // bytes.
         size += 1 + pb::CodedOutputStream.ComputeBytesSize(Image);
       }
-      if (FrameType != global::MeldaTro.Gateway.Protobuf.Internal.FrameType.Error) {
+      if (FrameType != global::MeldaTro.Gateway.Protobuf.FrameType.Error) {
         size += 1 + pb::CodedOutputStream.ComputeEnumSize((int) FrameType);
       }
       if (_unknownFields != null) {
@@ -260,7 +260,7 @@ namespace MeldaTro.Gateway.Protobuf.Internal {
       }
       if (other.streamId_ != null) {
         if (streamId_ == null) {
-          StreamId = new global::MeldaTro.Gateway.Protobuf.Internal.Guid();
+          StreamId = new global::MeldaTro.Gateway.Protobuf.Guid();
         }
         // A present sub-message is merged field by field into the existing one instead of
         // replacing it, and it is created first when this side has none.
@@ -268,7 +268,7 @@ namespace MeldaTro.Gateway.Protobuf.Internal {
       }
       if (other.pluginId_ != null) {
         if (pluginId_ == null) {
-          PluginId = new global::MeldaTro.Gateway.Protobuf.Internal.Guid();
+          PluginId = new global::MeldaTro.Gateway.Protobuf.Guid();
         }
         PluginId.MergeFrom(other.PluginId);
       }
@@ -278,13 +278,13 @@ namespace MeldaTro.Gateway.Protobuf.Internal {
       if (other.UtcTime != 0UL) {
         UtcTime = other.UtcTime;
       }
-      if (other.Codec != global::MeldaTro.Gateway.Protobuf.Internal.CodecType.Unknown) {
+      if (other.Codec != global::MeldaTro.Gateway.Protobuf.CodecType.Unknown) {
         Codec = other.Codec;
       }
       if (other.Image.Length != 0) {
         Image = other.Image;
       }
-      if (other.FrameType != global::MeldaTro.Gateway.Protobuf.Internal.FrameType.Error) {
+      if (other.FrameType != global::MeldaTro.Gateway.Protobuf.FrameType.Error) {
         FrameType = other.FrameType;
       }
       // Unknown fields from both sides are combined rather than one set replacing the other.
@@ -319,14 +319,14 @@ namespace MeldaTro.Gateway.Protobuf.Internal {
             // If stream_id appears more than once, the later occurrence is read into the existing
             // Guid, so the two are merged rather than the first being replaced.
             if (streamId_ == null) {
-              StreamId = new global::MeldaTro.Gateway.Protobuf.Internal.Guid();
+              StreamId = new global::MeldaTro.Gateway.Protobuf.Guid();
             }
             input.ReadMessage(StreamId);
             break;
           }
           case 18: {
             if (pluginId_ == null) {
-              PluginId = new global::MeldaTro.Gateway.Protobuf.Internal.Guid();
+              PluginId = new global::MeldaTro.Gateway.Protobuf.Guid();
             }
             input.ReadMessage(PluginId);
             break;
@@ -339,7 +339,7 @@ namespace MeldaTro.Gateway.Protobuf.Internal {
           case 32: {
             // The cast accepts any integer, so a codec number the CodecType enum does not declare
             // is kept as an undeclared enum value rather than rejected.
-            Codec = (global::MeldaTro.Gateway.Protobuf.Internal.CodecType) input.ReadEnum();
+            Codec = (global::MeldaTro.Gateway.Protobuf.CodecType) input.ReadEnum();
             break;
           }
           case 42: {
@@ -349,7 +349,7 @@ namespace MeldaTro.Gateway.Protobuf.Internal {
           case 48: {
             // Like Codec, a frame kind number outside FrameType survives as an undeclared value
             // and is written back unchanged.
-            FrameType = (global::MeldaTro.Gateway.Protobuf.Internal.FrameType) input.ReadEnum();
+            FrameType = (global::MeldaTro.Gateway.Protobuf.FrameType) input.ReadEnum();
             break;
           }
         }
@@ -523,9 +523,9 @@ namespace MeldaTro.Gateway.Protobuf.Internal {
 
     /// <summary>Field number for the "plugin_id" field.</summary>
     public const int PluginIdFieldNumber = 1;
-    private global::MeldaTro.Gateway.Protobuf.Internal.Guid pluginId_;
+    private global::MeldaTro.Gateway.Protobuf.Guid pluginId_;
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute, global::System.Runtime.CompilerServices.CompilerGenerated, global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
-    public global::MeldaTro.Gateway.Protobuf.Internal.Guid PluginId {
+    public global::MeldaTro.Gateway.Protobuf.Guid PluginId {
       get { return pluginId_; }
       set {
         pluginId_ = value;
@@ -534,9 +534,9 @@ namespace MeldaTro.Gateway.Protobuf.Internal {
 
     /// <summary>Field number for the "module" field.</summary>
     public const int ModuleFieldNumber = 2;
-    private global::MeldaTro.Gateway.Protobuf.Internal.PluginModuleInfo module_;
+    private global::MeldaTro.Gateway.Protobuf.PluginModuleInfo module_;
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute, global::System.Runtime.CompilerServices.CompilerGenerated, global::System.CodeDom.Compiler.GeneratedCode("protoc", null)]
-    public global::MeldaTro.Gateway.Protobuf.Internal.PluginModuleInfo Module {
+    public global::MeldaTro.Gateway.Protobuf.PluginModuleInfo Module {
       get { return module_; }
       set {
         module_ = value;
@@ -620,13 +620,13 @@ namespace MeldaTro.Gateway.Protobuf.Internal {
       }
       if (other.pluginId_ != null) {
         if (pluginId_ == null) {
-          PluginId = new global::MeldaTro.Gateway.Protobuf.Internal.Guid();
+          PluginId = new global::MeldaTro.Gateway.Protobuf.Guid();
         }
         PluginId.MergeFrom(other.PluginId);
       }
       if (other.module_ != null) {
         if (module_ == null) {
-          Module = new global::MeldaTro.Gateway.Protobuf.Internal.PluginModuleInfo();
+          Module = new global::MeldaTro.Gateway.Protobuf.PluginModuleInfo();
         }
         // The module info is merged into any existing one, so fields the source leaves unset keep
         // this side's values.
@@ -653,7 +653,7 @@ namespace MeldaTro.Gateway.Protobuf.Internal {
             break;
           case 10: {
             if (pluginId_ == null) {
-              PluginId = new global::MeldaTro.Gateway.Protobuf.Internal.Guid();
+              PluginId = new global::MeldaTro.Gateway.Protobuf.Guid();
             }
             input.ReadMessage(PluginId);
             break;
@@ -662,7 +662,7 @@ namespace MeldaTro.Gateway.Protobuf.Internal {
           // PluginModuleInfo already read.
           case 18: {
             if (module_ == null) {
-              Module = new global::MeldaTro.Gateway.Protobuf.Internal.PluginModuleInfo();
+              Module = new global::MeldaTro.Gateway.Protobuf.PluginModuleInfo();
             }
             input.ReadMessage(Module);
             break;
