@@ -10,9 +10,13 @@ using Microsoft.Extensions.Options;
 using Microsoft.IdentityModel.Protocols;
 using Microsoft.IdentityModel.Protocols.OpenIdConnect;
 
-public class ServerDiscovery : IServerDiscovery
+/// <summary>
+/// The OpenID server whose published keys sign the bearer tokens: configuration "OpenId:Authority"
+/// (empty: no discovery).
+/// </summary>
+public class ServerDiscovery(IOptions<SiginingKeyProviderOptions> options) : IServerDiscovery
 {
-    public Task<string> GetServerUri() => Task.FromResult<string>("");
+    public Task<string> GetServerUri() => Task.FromResult<string>(options.Value.Authority.TrimEnd('/'));
 }
 
 public interface IServerDiscovery

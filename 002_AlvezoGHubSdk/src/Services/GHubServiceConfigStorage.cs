@@ -48,7 +48,7 @@ public class GHubServiceConfigStorage:IGHubServiceConfigStorage
          return CreateConfig(serviceId,gHubUrl, serviceToken);
     }
     
-    private static string GetServiceIdProgramDataPath(string serviceName)
+    internal static string GetServiceIdProgramDataPath(string serviceName)
     {
 
         var srv_config_dir = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData),

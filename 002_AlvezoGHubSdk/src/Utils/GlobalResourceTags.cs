@@ -22,6 +22,7 @@ namespace Alvezo.GHub.Sdk.Utils
         /// A virtual resource can have child resources.
         /// This is the main tag to select a particular channel of a device.
         /// </summary>
-        virtualresource
+        virtualresource,
+        MediaSource
     }
 }

@@ -16,5 +16,6 @@ namespace Alvezo.GHub.Sdk.Utils
         /// Tag for camera resources, usable in filters like mediachannel.
         /// </summary>
         camera,
+        Video,
     }
 }

@@ -12,6 +12,8 @@ namespace Alvezo.GHub.Sdk.Utils
         GInsights,
         PluginLoader,
         SelroLix,
+        Backend,
+        Gateway,
 
     }
 }

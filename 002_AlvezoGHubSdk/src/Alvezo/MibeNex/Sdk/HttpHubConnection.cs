@@ -1,15 +1,15 @@
 using System.Net;
 using System.Text.Json;
-using Alvezo.MibeNex.Sdk.Clients;
-using Alvezo.MibeNex.Sdk.Http;
-using Alvezo.MibeNex.Sdk.Interfaces;
-using Alvezo.MibeNex.Sdk.Models;
-using Alvezo.MibeNex.Sdk.Services;
+using Alvezo.GHub.Sdk.Clients;
+using Alvezo.GHub.Sdk.Http;
+using Alvezo.GHub.Sdk.Interfaces;
+using Alvezo.GHub.Sdk.Models;
+using Alvezo.GHub.Sdk.Services;
 using Alvezo.Modules.Feature.Authentication;
 using Alvezo.Modules.Feature.Https.Helper;
 using Microsoft.Extensions.Logging;
 
-namespace Alvezo.MibeNex.Sdk;
+namespace Alvezo.GHub.Sdk;
 
 /// <summary>
 /// Hub client for one service: registers with the hub, pings it while connected, forwards resource,
@@ -31,8 +31,8 @@ public class HttpHubConnection : IHubConnection
     private readonly IConfigStoreClient _configStoreClient = default!;
     private readonly IServiceClient _serviceClient = default!;
     private readonly ISystemSettingsClient _systemSettingsClient = default!;
-    private readonly MibeNexServiceRegistrationOptions _registrationOptions;
-    private readonly MibeNexServiceConfig _serviceConfig;
+    private readonly GHubServiceRegistrationOptions _registrationOptions;
+    private readonly GHubServiceConfig _serviceConfig;
     private readonly ILogger<HttpHubConnection> _logger;
     private readonly IConfigCacheService _configCacheService;
     private readonly Microsoft.FeatureManagement.IFeatureManager _featureManager;
@@ -47,8 +47,8 @@ public class HttpHubConnection : IHubConnection
     private readonly SemaphoreSlim _pingLoopLock = new(1, 1);
 
     public HttpHubConnection(
-        MibeNexServiceRegistrationOptions registrationOptions, 
-        MibeNexServiceConfig serviceConfig, 
+        GHubServiceRegistrationOptions registrationOptions, 
+        GHubServiceConfig serviceConfig, 
         ILogger<HttpHubConnection> logger, 
         IConfigCacheService configCacheService,
         Microsoft.FeatureManagement.IFeatureManager featureManager,
@@ -78,16 +78,16 @@ public class HttpHubConnection : IHubConnection
 
         // Only absolute http or https URIs are accepted, so a relative path or another scheme
         // fails construction instead of failing on the first request.
-        if (Uri.TryCreate(registrationOptions.MibeNexHost, UriKind.Absolute, out var hostUri)
+        if (Uri.TryCreate(registrationOptions.GHubHost, UriKind.Absolute, out var hostUri)
             && (hostUri.Scheme == Uri.UriSchemeHttp || hostUri.Scheme == Uri.UriSchemeHttps))
             Host = hostUri;
         else
         {
-            _logger.LogError("MibeNexHost is invalid {MibeNexHost}", registrationOptions.MibeNexHost);
-            throw new ArgumentException("MibeNexHost is invalid " + registrationOptions.MibeNexHost);
+            _logger.LogError("GHubHost is invalid {GHubHost}", registrationOptions.GHubHost);
+            throw new ArgumentException("GHubHost is invalid " + registrationOptions.GHubHost);
         }
 
-        _logger.LogInformation("MibeNexHost is {Host}", hostUri);
+        _logger.LogInformation("GHubHost is {Host}", hostUri);
 
         var isSslValidationEnabled = featureFlagService.IsSslValidationEnabled();
         var httpClientHandler = HttpsClientDefaultHandler.Create(_logger, isSslValidationEnabled, [], null);

@@ -47,7 +47,7 @@ public class SigningKeyProvider : ISigningKeyProvider
     {
         try
         {
-            var authCertificate = certificateList.GetCertificates().FirstOrDefault();
+            var authCertificate = certificateList.GetCertificates(Https.Enumerations.CertType.Authentication).FirstOrDefault();
             if (authCertificate != null)
             {
                 var publicKey = Https.HttpsCommand.CreateCertificate.CertificateHelper.JwkCertificateManager.GetPublicJwkFromCertificate(authCertificate.Certificate);

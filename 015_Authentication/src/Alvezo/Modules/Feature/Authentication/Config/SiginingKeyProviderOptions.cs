@@ -7,4 +7,5 @@ public class SiginingKeyProviderOptions
 {
     public const string SectionName = "OpenId";
     public JsonWebKey[] SigningKeys { get; set; } = Array.Empty<JsonWebKey>();
+    public string Authority { get; set; } = string.Empty;
 }
