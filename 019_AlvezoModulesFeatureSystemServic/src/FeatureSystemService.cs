@@ -46,7 +46,7 @@ public class FeatureSystemService : IMainEntry
         var logger = init.GetRequiredDefaultInterface<IDefaultLogger>().GetUninitializedFrameworkLogger<FeatureSystemService>();
         var systemService = CreateModuleSystemService();
 
-        init.ConfigureService(s =>
+        init.RegisterServices(s =>
         {
             logger.LogTrace("Adding ModuleSystemService: {service}",  systemService.GetType().FullName);
             s.Services.AddSingleton(systemService);
@@ -170,9 +170,7 @@ public class FeatureSystemService : IMainEntry
 
             Console.WriteLine($"Starting service binary = {outputName}");
 
-            // Unlike the other steps, start passes the resolved outputName rather than the raw
-            // binaryName.
-            if (await systemService.StartServiceAsync(noWaitTillStateReached, outputName))
+            if (await systemService.StartServiceAsync(noWaitTillStateReached, binaryName))
             {
                 Console.WriteLine($"Starting service binary = {outputName} succeeded");
             }

@@ -8,8 +8,14 @@ namespace Alvezo.Modules.Feature.SystemService.SystemD;
 
 public class SystemDModuleSystemService : IModuleSystemService, IDisposable
 {
+    /// <summary>
+    /// Without a given name the unit is named after the application's entry assembly.
+    /// </summary>
+    private static string UnitName(string? name) => string.IsNullOrEmpty(name) ? Assembly.GetEntryAssembly()!.GetName().Name! : name;
+
     public bool InstallService(ServiceDescription serviceDescription, string? serviceBinaryName = null)
     {
+        serviceBinaryName = UnitName(serviceBinaryName);
         // An existing unit file is left untouched, so reinstalling never rewrites its contents;
         // enable still runs.
         if (!File.Exists("/etc/systemd/system/" + serviceBinaryName + ".service"))
@@ -33,16 +39,17 @@ public class SystemDModuleSystemService : IModuleSystemService, IDisposable
 
     public Task<bool> StartServiceAsync(bool noWaitTillStateReached, string? serviceBinaryName = null)
     {
-        return Task.FromResult(systemctl(noWaitTillStateReached, "start", serviceBinaryName));
+        return Task.FromResult(systemctl(noWaitTillStateReached, "start", UnitName(serviceBinaryName)));
     }
 
     public Task<bool> StopServiceAsync(bool noWaitTillStateReached, string? serviceBinaryName = null)
     {
-        return Task.FromResult(systemctl(noWaitTillStateReached, "stop", serviceBinaryName));
+        return Task.FromResult(systemctl(noWaitTillStateReached, "stop", UnitName(serviceBinaryName)));
     }
 
     public bool UninstallService(string? serviceBinaryName = null)
     {
+        serviceBinaryName = UnitName(serviceBinaryName);
         // Stop runs before disable so the unit is no longer running when its file is deleted.
         systemctl(false, "stop", serviceBinaryName);
         systemctl(false, "disable", serviceBinaryName);
@@ -96,7 +103,7 @@ public class SystemDModuleSystemService : IModuleSystemService, IDisposable
     }
 
     /// <summary>
-    /// Built once per instance, so ExecStart points at whichever assembly contains this class,
+    /// Built once per instance, so ExecStart points at the application's entry assembly,
     /// launched through dotnet. The unit file is not regenerated if that path later changes.
     /// </summary>
     readonly string serviceDefinition =
@@ -107,7 +114,7 @@ public class SystemDModuleSystemService : IModuleSystemService, IDisposable
 
          [Service]
          Type=simple
-         ExecStart=dotnet {Assembly.GetExecutingAssembly().Location}
+         ExecStart=dotnet {Assembly.GetEntryAssembly()?.Location}
 
          [Install]
          WantedBy=multi-user.target

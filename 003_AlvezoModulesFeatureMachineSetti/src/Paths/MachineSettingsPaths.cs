@@ -49,7 +49,7 @@ public class MachineSettingsPaths
     /// <summary>
     /// Gets the full path to the machine settings directory in ProgramData.
     /// </summary>
-    public string ProgramDataApplicationPath => Path.Combine(_programDataBasePath, "Alvezo", _applicationName);
+    public string ProgramDataApplicationPath => Path.Combine(_programDataBasePath, _applicationName);
 
     /// <summary>
     /// Gets the full path to the machine settings file (appsettings.machine.json).
@@ -151,12 +151,12 @@ public class MachineSettingsPaths
         }
         else if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
         {
-            // Linux: /etc/Alvezo/{appname}/
+            // Linux: /etc/{appname}/
             return "/etc";
         }
         else if (RuntimeInformation.IsOSPlatform(OSPlatform.OSX))
         {
-            // macOS: /Library/Application Support/Alvezo/{appname}/
+            // macOS: /Library/Application Support/{appname}/
             return "/Library/Application Support";
         }
         
