@@ -172,6 +172,11 @@ public class NodeNames
     public static NodeDescriptor fog = new("fog", "");
     public static NodeDescriptor temperature = new("temperature", "");
     public static NodeDescriptor maskDetection = new("maskDetection", "");
+    public static NodeDescriptor lprecognition = new("lprRecognition", "");
+    public static NodeDescriptor group = new("group", "");
+    public static NodeDescriptor action = new("action", "");
+    public static NodeDescriptor description = new("description", "");
+    public static NodeDescriptor appeardisappear = new("appearDisappear", "");
 
     public static NodeDescriptor onvifrectformat = new("onvifrectformat", "");
 

@@ -1,5 +1,5 @@
 using Alvezo.Metadata;
-using Alvezo.Metadata.DataNode;
+using static Alvezo.Metadata.DataNode;
 using Alvezo.Shared.Modules.Interfaces;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;

@@ -94,7 +94,7 @@ public class BestShotEvaluator
 
         // Motion status
         // make sure no movement is detected 
-        if (props.MotionStatus == TMotionStatus.MOTIONSTATUS_NO)
+        if (props.MotionStatus == ObjectStatus.MotionStatus.Stationary)
         {
             rating += _config.WeightMotion;
         }

@@ -12,7 +12,7 @@ namespace Alvezo.Metadata.Utilities;
 /// Represents a tracked object, containing its current state, motion evaluation, and best shot determination.
 /// </summary>
 public class ObjectTrack : IObjectTrack, IDisposable {
-    private TrackPushState _pushState = TrackPushState.None;
+    private TrackPushState _pushState = TrackPushState.New;
     private readonly ObjectTrackerConfig _config;
     private readonly ObjectStatus _objectStatus;
     private bool _finalized = false;
@@ -113,7 +113,7 @@ public class ObjectTrack : IObjectTrack, IDisposable {
     /// Initializes object status after track creation.
     /// </summary>
     private void Initialize() {
-        _objectStatus.CurrentPushState = _pushState = TrackPushState.None;
+        _objectStatus.CurrentPushState = _pushState = TrackPushState.New;
         // Seeds the motion history with the first box so later updates have a reference point for
         // direction and speed.
         _objectStatus.Update(_internalObjectProperties.BoundingBox, _internalObjectProperties.LastUpdated);
@@ -388,7 +388,7 @@ public class ObjectTrack : IObjectTrack, IDisposable {
                 return false;
         }
 
-        if (_pushState == TrackPushState.None) {
+        if (_pushState == TrackPushState.New) {
                 _pushState = TrackPushState.FirstSeen;
                 _objectStatus.CurrentPushState = _pushState;
                 UpdateLastPushed();

@@ -274,7 +274,7 @@ namespace Alvezo.Metadata.Utilities
         {
           // ForceInitialBestShot
           if ((DateTimeOffset.UtcNow - track.LastUpdatedLocal).TotalMilliseconds > _config.ForcePushIfNotUpdated_ms &&
-              track.CurrentPushState == TrackPushState.Initial)
+              track.CurrentPushState == TrackPushState.New)
           {
             string initialBestShotLog = track.ForceInitialBestShot();
             if (!string.IsNullOrEmpty(initialBestShotLog) && _debugLogWriter != null)

@@ -54,7 +54,7 @@ public class TObjectList
 
                 // This always uses ObjectTrackerConfig.DefaultEmpty, not the _config given to this
                 // list.
-                TObjectProperties props = new TObjectProperties(config: ObjectTrackerConfig.DefaultEmpty, mediaChannel: MediaChannel, objnode: objnode, logger:_logger,FrameTime);
+                TObjectProperties props = new TObjectProperties(config: ObjectTrackerConfig.DefaultEmpty, mediaChannel: MediaChannel, objectNode: objnode, logger:_logger,FrameTime);
                 props.Image64 = ObjectDataNode.ReadImageString(objnode);
                 _objects.Add(props);
 

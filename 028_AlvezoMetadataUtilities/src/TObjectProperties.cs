@@ -2,7 +2,7 @@ using Alvezo.Metadata.Constants;
 using Alvezo.Metadata.Utilities.Interfaces;
 using Microsoft.Extensions.Logging;
 using static Alvezo.Metadata.Utilities.MetaDataUtilFunctions;
-using static Alvezo.Metadata.Operators.ObjectStatus;
+using static Alvezo.Metadata.Utilities.ObjectStatus;
 using System.Diagnostics;
 
 namespace Alvezo.Metadata.Utilities;

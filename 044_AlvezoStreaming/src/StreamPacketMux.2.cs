@@ -8,7 +8,7 @@ namespace Alvezo.Streaming;
 /// Multiplexes logical channels over one PacketChannelStream; a packet with an empty payload means
 /// "close this channel", so ordinary writes must never be empty.
 /// </summary>
-public abstract class StreamPacketMux : IChannelMux
+public abstract partial class StreamPacketMux : IChannelMux
 {
     private PacketChannelStream _stream;
 

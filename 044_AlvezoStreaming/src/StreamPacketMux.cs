@@ -6,14 +6,7 @@ namespace Alvezo.Streaming;
 
 public partial class StreamPacketMux 
 {
-  public StreamPacketMux(PacketChannelStream stream, ILogger logger)
-  {
-    _stream = stream;
-    Channels = new Dictionary<uint, IPacketChannelHandler>();
-    _logger = logger;
-  }
-
-  private ILogger _logger;
+  // The constructor and _logger are in StreamPacketMux.2.cs.
 
   /// <summary>
   /// Any read error is logged and disposes the mux, and the caller then sees false just as at end

@@ -64,7 +64,7 @@ public class MetadataPacketWriter : IMetadataPacketWriter
                 _memoryPackSerializer.WriteNode(packet.Data, _buffer);
                 break;
             case MetadataSerializationFormat.MemoryPackGZip:
-                _memoryPackSerializer.WriteNode(packet.Data, _buffer, CompressionMode.Gzip);
+                _memoryPackSerializer.WriteNode(packet.Data, _buffer, CompressionMode.GZip);
                 break;
         }
         
@@ -149,7 +149,7 @@ public class MetadataPacketWriterWithFormat : IMetadataPacketWriter
                 _memoryPackSerializer.WriteNode(packet.Data, _dataBuffer);
                 break;
             case MetadataSerializationFormat.MemoryPackGZip:
-                _memoryPackSerializer.WriteNode(packet.Data, _dataBuffer, CompressionMode.Gzip);
+                _memoryPackSerializer.WriteNode(packet.Data, _dataBuffer, CompressionMode.GZip);
                 break;
         }
         
