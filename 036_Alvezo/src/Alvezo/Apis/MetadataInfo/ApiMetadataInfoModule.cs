@@ -28,7 +28,7 @@ namespace Alvezo.Apis.MetadataInfo
         logger.LogInformation("MicroUi module {name} added", microUi.Name);
       });
 
-      InitializeModuleBase(init, microUi);
+      InitializeModuleBase<ApiMetadataInfoModule>(init, microUi);
     }
 
     /// <summary>
