@@ -58,6 +58,45 @@ namespace Alvezo.Apis.SelrolixActionMapping
         [System.Runtime.Serialization.EnumMember(Value = @"VIDEORESULTDATASET")]
         VIDEORESULTDATASET = 12,
 
+        [System.Runtime.Serialization.EnumMember(Value = @"TypeNull")]
+        TypeNull = 13,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"TypeBoolean")]
+        TypeBoolean = 14,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"TypeInt8")]
+        TypeInt8 = 15,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"TypeInt16")]
+        TypeInt16 = 16,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"TypeInt32")]
+        TypeInt32 = 17,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"TypeInt64")]
+        TypeInt64 = 18,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"TypeFloat")]
+        TypeFloat = 19,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"TypeString")]
+        TypeString = 20,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"TypeDate")]
+        TypeDate = 21,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"TypeDatetime")]
+        TypeDatetime = 22,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"TypeEnum")]
+        TypeEnum = 23,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"TypeEnumset")]
+        TypeEnumset = 24,
+
+        [System.Runtime.Serialization.EnumMember(Value = @"TypeFlag")]
+        TypeFlag = 25,
+
     }
 
 }
