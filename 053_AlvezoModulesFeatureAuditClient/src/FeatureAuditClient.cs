@@ -28,9 +28,9 @@ public class FeatureAuditClient : IMainEntry
             services.AddOptions<AuditClientConfig>().BindConfiguration(AuditClientConfig.RootKey);
             services.AddOptions<AuditDestinationServersConfig>().BindConfiguration(AuditDestinationServersConfig.RootKey);
             services.AddSingleton<IAuditClientFactory, AuditClientFactory>();
-            services.AddSingleton<IAuditClientFactoryDestinations>(d=>d.GetRequiredService<IAuditClientFactory>());
+            services.AddSingleton<IAuditClientFactoryDestinations>(d=>(IAuditClientFactoryDestinations)d.GetRequiredService<IAuditClientFactory>());
             services.AddSingleton<IAuditLogger,AuditLogInstanceManager>();
-            services.AddSingleton<IAuditLoggerDestinations>(e=>e.GetRequiredService<IAuditLogger>());
+            services.AddSingleton<IAuditLoggerDestinations>(e=>(IAuditLoggerDestinations)e.GetRequiredService<IAuditLogger>());
             // Registers the named client prefix with the HTTPS feature; the audit factory itself
             // builds its own clients with handlers from IGetDefaultHttpMessageHandler.
             FeatureHttps.RegisterHttpClient(services, FeatureAuditClientConstants.AuditHttpClientBaseName);
