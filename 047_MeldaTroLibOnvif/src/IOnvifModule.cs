@@ -1,10 +1,9 @@
-using OnvifDeviceManagement;
 using MeldaTro.Api.Interfaces;
 using MeldaTro.Sdk;
 
 namespace MeldaTro.Lib.Onvif
 {
-    public interface IOnvifModule
+    public partial interface IOnvifModule
     {
         OnvifRuntimeData RuntimeData { get; set; }
 

@@ -7,7 +7,6 @@ using System.Xml;
 using System.Xml.Linq;
 using System.Xml.XPath;
 using DateTime = System.DateTime;
-using TermsOfUse = Alvezo.Metadata.TermsOfUse;
 
 namespace MeldaTro.Lib.Onvif
 {

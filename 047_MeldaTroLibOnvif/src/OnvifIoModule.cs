@@ -1,6 +1,5 @@
 using Microsoft.Extensions.Logging;
 using PluginLoader.Enums;
-using MeldaTro.Lib.Onvif.Utils;
 using MeldaTro.Sdk.Modules;
 using ServiceReference1;
 using System.Collections.Concurrent;
@@ -277,7 +276,7 @@ namespace MeldaTro.Lib.Onvif
     /// <summary>
     /// <para>Updated logger is protected with only a getter so this will get the logger.</para>
     /// </summary>
-    public interface IOnvifModule
+    public partial interface IOnvifModule
     {
         internal ILogger GetLogger();
     }

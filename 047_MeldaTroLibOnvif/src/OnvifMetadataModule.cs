@@ -3,19 +3,12 @@ using System.Xml;
 using System.Xml.Linq;
 using PluginLoader;
 using PluginLoader.Modules;
-using Alvezo.Codecs.Writers;
 using Alvezo.Metadata;
-using Alvezo.Metadata.DataNode;
 using Microsoft.Extensions.Logging;
 using MeldaTro.Api.Interfaces;
-using MeldaTro.Lib.Onvif.Diagnostics;
-using MeldaTro.Lib.Onvif.Interfaces;
-using MeldaTro.Lib.Onvif.Runtime;
 using MeldaTro.Sdk;
 using MeldaTro.Sdk.Metadata;
 using MeldaTro.Sdk.Modules;
-using ServiceReference1 = MeldaTro.Lib.Onvif.ServiceReference1;
-using Alvezo.Metadata.Huffman;
 
 namespace MeldaTro.Lib.Onvif
 {

@@ -71,6 +71,8 @@ namespace MeldaTro.Lib.Onvif
         private string ProfileToken =>
             Profile2?.token ?? Profile?.token ?? string.Empty;
 
+        public ILogger GetLogger() => Logger;
+
         /// <summary>
         ///     Gets the video source token from Profile or Profile2.
         /// </summary>

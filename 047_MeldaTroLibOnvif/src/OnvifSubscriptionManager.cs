@@ -1,5 +1,4 @@
 using Microsoft.Extensions.Logging;
-using MeldaTro.Metadata.DataNode;
 using MeldaTro.Sdk;
 using System.Threading.Tasks;
 using System.Xml;
