@@ -13,6 +13,7 @@ using Models;
 using MeldaTro.Api.Interfaces;
 using MeldaTro.Api.Structures;
 using MeldaTro.Sdk.Utils;
+using PluginLoader;
 using PluginCommandReturnValue = PluginLoader.PluginCommandReturnValue;
 using PluginCommandWrapper = PluginLoader.PluginCommandWrapper;
 
@@ -21,7 +22,7 @@ namespace MeldaTro.Sdk;
 /// <summary>
 /// Base class for your Plugin.
 /// </summary>
-public abstract class PluginBase : IRemotePlugin, IRemotePluginPreInit, IDisposable
+public abstract partial class PluginBase : IRemotePlugin, IRemotePluginPreInit, IDisposable
 {
     /// <summary>
     /// Dictionary containing all available module to instance capabilities of this plugin.

@@ -13,7 +13,7 @@ namespace MeldaTro.Sdk;
 /// Base implementation for plugin modules.
 /// Plugins can either inherit from this class or implement IBaseModule directly.
 /// </summary>
-public abstract class PluginModuleBase : IBaseModule
+public abstract class PluginModuleBase : IBaseModule, IBaseModulePreInit
 {
     private bool _disposed;
 
@@ -243,9 +243,9 @@ public abstract class PluginModuleBase : IBaseModule
     /// Builds the descriptor that reports this module and its submodules by interface name rather
     /// than concrete type.
     /// </summary>
-    public Plugins.ModuleDescriptor GetModuleDescriptor()
+    public PluginLoader.Plugins.ModuleDescriptor GetModuleDescriptor()
     {
-        Plugins.ModuleDescriptor moduleDescriptor = new()
+        PluginLoader.Plugins.ModuleDescriptor moduleDescriptor = new()
         {
             ModuleType = GetModuleInterfaceType().Name,
             Submodules = SubModules.ToDictionary(k => k.ModuleId, v => v.GetModuleInterfaceType().Name).Wrap(),

@@ -113,7 +113,7 @@ public class PluginSettings : IBasePluginSettings
     /// <summary>
     /// Create the instance
     /// </summary>
-    public static PluginSettings Create(int maxImageModules)
+    public static PluginSettings Create(int maxImageModules = 0)
     {
         return new PluginSettings(maxImageModules);
     }

@@ -1,6 +1,6 @@
 using System;
 using Alvezo.Codecs;
-using Alvezo.Metadata.DataNode;
+using Group = Alvezo.Metadata.DataNode.Group;
 
 namespace MeldaTro.Sdk.Metadata;
 

@@ -1,5 +1,5 @@
 using Alvezo.Codecs;
-using Alvezo.Metadata.DataNode;
+using Group = Alvezo.Metadata.DataNode.Group;
 using Alvezo.Metadata.Utilities;
 using Microsoft.Extensions.Logging;
 

@@ -1,4 +1,5 @@
 using System;
+using PluginLoader;
 using PluginLoader.Enums;
 using PluginLoader.Modules;
 using MeldaTro.Api.Interfaces;

@@ -3,7 +3,7 @@ using System.Buffers;
 using System.Collections.Generic;
 using Alvezo.Codecs;
 using Alvezo.Metadata;
-using Alvezo.Metadata.DataNode;
+using Group = Alvezo.Metadata.DataNode.Group;
 using Alvezo.Metadata.MultiFormat;
 using Alvezo.Metadata.Utilities;
 using Microsoft.Extensions.DependencyInjection;

@@ -2,7 +2,7 @@ using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Text.Json.Serialization;
 using LiteDB;
-using MeldaTro.Api.Models;
+using JsonSerializer = System.Text.Json.JsonSerializer;
 
 namespace MeldaTro.Sdk.Utils;
 

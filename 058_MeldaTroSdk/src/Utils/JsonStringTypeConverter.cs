@@ -1,6 +1,6 @@
 using System.Text.Json;
 using System.Text.Json.Serialization;
-using MeldaTro.Sdk.Models;
+using Models;
 
 namespace MeldaTro.Sdk.Utils;
 

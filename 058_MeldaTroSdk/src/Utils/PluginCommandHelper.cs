@@ -5,10 +5,7 @@ using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Google.Protobuf.Collections;
 using PluginLoader;
-using MeldaTro.Api.ConnectionManager;
-using MeldaTro.Api.Models;
-using MeldaTro.Sdk.Core;
-using MeldaTro.Sdk.Models;
+using Models;
 using MeldaTro.SharedUtils;
 
 namespace MeldaTro.Sdk.Utils;

@@ -273,7 +273,10 @@ public enum StreamSelectionBehaviour
 
     /// <summary>Selects streams in this order of priority: default resolution (if defined); default tag (if defined); resolution nearest to the requested one; first definition in metadata.</summary>
     [Google.Protobuf.Reflection.OriginalNameAttribute("NEAREST_RESOLUTION")]
-    NearestResolution = 4
+    NearestResolution = 4,
+
+    // Names the SDK's stream selection (058 ImageModuleBase) uses.
+    Default = 5, MatchingOrSmaller = 6, MatchingOrSmallerOrDefault = 7, SmallerOrMatching = 8, SmallerOrMatchingOrDefault = 9
 }
 
 /// <summary>Holder for enum SyncState.</summary>

@@ -13,5 +13,8 @@ public enum PluginMergeBehaviour
     LiveWins,
     StorageWins,
     QualityOfStorageWinsButHighestFramerate,
-    Undefined
+    Undefined,
+
+    // Names the SDK's image module (058 ImageModuleBase) uses.
+    IgnoreStorage, IgnoreAndDowngrade, MergeBothStreams, MergeBothStreamsWithDistance, MergeBothStreamIgnoreStorageSettings
 }

@@ -21,5 +21,8 @@ public enum PluginStreamingBehaviour
     /// segments e.g. [max, 1920x1080, 1280x720,720x576(treshold) min 320x240] because higher resolutions would exceed 
     /// the allowed bandwith.
     /// </summary>
-    DSS
+    DSS,
+
+    // Names the SDK (058) and the ONVIF library (047) use.
+    Individually, MergedStreams, DynamicStreamSelection, PluginSteeringRequestedStreams, LowLatency, HighQuality, DualStream
 }
