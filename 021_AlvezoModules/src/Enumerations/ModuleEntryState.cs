@@ -13,5 +13,9 @@ public enum ModuleEntryState
     Completed,
     Failed,
     InitFailed,
-    ConfigureFailed
+    ConfigureFailed,
+    /// <summary>Names used by callers: init failed, configure (validation) failed, and a state GetModuleState never reports.</summary>
+    InitializeFailed = InitFailed,
+    InitializeFailedUnstable = ConfigureFailed,
+    InitializeNotRequired
 }

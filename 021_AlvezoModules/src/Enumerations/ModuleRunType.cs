@@ -8,5 +8,7 @@ public enum ModuleRunType
     Unspecified,
     NormalConsole,
     WithWebHost,
-    TestServer
+    TestServer,
+    /// <summary>Run is started and not awaited by the caller; no separate behaviour.</summary>
+    FireAndForget = Unspecified
 }

@@ -6,5 +6,7 @@ namespace Alvezo.Modules.Enumerations;
 public enum RunModuleExitMode
 {
     ExitImmediately,
-    ContinueExecution
+    ContinueExecution,
+    /// <summary>Waits for all running tasks before Run returns, as ContinueExecution.</summary>
+    WaitAllCompleted = ContinueExecution
 }

@@ -9,5 +9,7 @@ public enum TerminationBehavior : int
     /// The default of Run.
     /// </summary>
     SimplyWaitForRunningModules,
-    WaitForExternalModuleBuilderStop
+    WaitForExternalModuleBuilderStop,
+    /// <summary>Runs until the modules end or Stop is called; no separate behaviour.</summary>
+    StopAfterCurrentIteration = SimplyWaitForRunningModules
 }
