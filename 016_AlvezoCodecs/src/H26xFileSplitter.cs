@@ -21,7 +21,7 @@ namespace Alvezo.Codecs
         public delegate Task<bool> OnNewFrameFromFileAsyncCB(int fileOfs, int picNo, ReadOnlyMemory<byte> frame);
         /// <summary>
         /// Every slice points into the one array read from the file, so readers of the channel keep
-        /// the whole file alive. The returned count stays 0 because pic is never incremented.
+        /// the whole file alive. Returns the number of frames written.
         /// </summary>
         public static async Task<int> SplitFile(string filename, Channel<(int, ReadOnlyMemory<byte>)> queue)
         {
@@ -46,7 +46,7 @@ namespace Alvezo.Codecs
             // later boundary closes it.
             if (cont)
                 await writer.WriteAsync((lastOfs, new ReadOnlyMemory<byte>(fileData, lastOfs, fileData.Length - lastOfs)));
-            return pic;
+            return frameStartOfs.Count;
         }
         /// <summary>
         /// Returns the number of callback invocations, including the final tail frame when the

@@ -45,8 +45,8 @@ public class H26xSEI (H26xCodec codec)
             return false;
         byte nutAud = codec == H26xCodec.H264 ? H264.AsByte(H264.NUT.AUD) : H265.AsByte(H265.NUT.AUD);
         int nalOfs = nals[0];
-        // Masks with 0x1f, the H.264 type field, even for H.265 input.
-        byte nut = (byte)(frame[nalOfs + 3] & 0x1f);
+        // The type field: the low 5 bits for H.264, bits 1-6 for H.265 (as AsByte places it).
+        byte nut = (byte)(frame[nalOfs + 3] & (codec == H26xCodec.H264 ? 0x1f : 0x7e));
         bool prefix = nut != nutAud;
         // If the frame does not begin with an AUD, the SEI goes in front with its own AUD.
         // Otherwise it goes after the AUD NAL.

@@ -176,16 +176,16 @@ public class NalUtils
             offsets.Add(offset + x);
             if (stopOnFrameStart == H26xCodec.H264)
             {
-                // x is the start code position, not the header. This reads the first 00 of the
-                // start code rather than the NAL type byte.
-                var nut = H264.AsNUT(data[x]);
+                // x is the start code position; the NAL header follows its three bytes.
+                var nut = H264.AsNUT(data[x + 3]);
                 if (H264.IsFrameStart(nut))
                     break;
             }
             if (stopOnFrameStart == H26xCodec.H265)
             {
-                var nut = H265.AsNUT(data[x]);
-                if (H265.IsFrameStart(nut, data[x + 2]))
+                // Two header bytes, then the first slice byte.
+                var nut = H265.AsNUT(data[x + 3]);
+                if (x + 5 < data.Length && H265.IsFrameStart(nut, data[x + 5]))
                     break;
             }
             // Skips the three start code bytes so the same code is not found again. offset keeps
