@@ -14,6 +14,7 @@ using MeldaTro.Api.Interfaces;
 using MeldaTro.Diagnostics;
 using MeldaTro.Grpc.Interfaces;
 using PluginLoader;
+using Version = System.Version;
 
 namespace MeldaTro.Grpc;
 

@@ -670,10 +670,10 @@ public class GRPCClient
 				return;
 			}
 
-			// InfoText goes to the larger metadata channel and everything else to the image
+			// Plugin messages (metadata frames) go to the larger metadata channel and everything else to the image
 			// channel; both are written through the session token, so pushing after the session
 			// ends throws.
-			if (command.GenericParameterCase == PluginCommandWrapper.GenericParameterOneofCase.InfoText)
+			if (command.GenericParameterCase == PluginCommandWrapper.GenericParameterOneofCase.PluginMessage)
 			{
 				await _metadataChannel.Writer.WriteAsync(command, _sessionLifetime.Token);
 			}

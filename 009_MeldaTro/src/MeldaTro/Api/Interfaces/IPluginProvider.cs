@@ -5,7 +5,7 @@ using Grpc.Core;
 using Microsoft.Extensions.DependencyInjection;
 using PluginLoader;
 using PluginLoader.MeldaTro;
-using MeldaTro.Api.Models;
+using Models;
 
 namespace MeldaTro.Api.Interfaces;
 

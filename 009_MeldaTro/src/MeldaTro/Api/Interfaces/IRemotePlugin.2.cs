@@ -1,5 +1,5 @@
 using Microsoft.Extensions.DependencyInjection;
-using MeldaTro.Api.Models.PluginLoader;
+using Models.PluginLoader;
 using PluginLoader;
 using PluginLoader.Plugins;
 
@@ -9,7 +9,7 @@ namespace MeldaTro.Api.Interfaces;
 /// A plugin as the host sees it: commands come in, modules and settings are managed, and metadata
 /// goes out.
 /// </summary>
-public interface IRemotePlugin
+public partial interface IRemotePlugin
 {
     IServiceProvider Services { get; }
     Guid InstanceId { get; }

@@ -11,7 +11,7 @@ namespace MeldaTro.Api.Interfaces;
 /// IPluginRuntime contains all available methods a plugin can implement and register as callbacks
 /// to the remote server. Currently there is a RemotePlugin and a MockLogPlugin implementation.
 /// </summary>
-public interface IRemotePlugin : IBaseModule
+public partial interface IRemotePlugin : IBaseModule
 {
     /// <summary>
     ///  This method is used for each module (child and parent modules) to send a command to a station.

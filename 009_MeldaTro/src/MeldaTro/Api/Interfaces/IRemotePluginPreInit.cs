@@ -1,6 +1,6 @@
 using Microsoft.Extensions.Logging;
 using PluginLoader.Plugins;
-using MeldaTro.Api.Models.PluginLoader;
+using Models.PluginLoader;
 
 namespace MeldaTro.Api.Interfaces;
 
