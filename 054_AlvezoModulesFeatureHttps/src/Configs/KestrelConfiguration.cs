@@ -5,6 +5,7 @@ using Alvezo.Modules.Feature.Https.Helper;
 using Alvezo.Modules.Feature.Https.Ports;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Server.Kestrel.Core;
+using Microsoft.AspNetCore.Server.Kestrel.Https;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Options;
 
@@ -19,14 +20,27 @@ public static class KestrelConfiguration
     public record HttpsListenParams(KestrelServerOptions KestrelServerOptions, IPAddress Address, int Port, X509Certificate2? Certificate);
 
     /// <summary>
+    /// With certificate authentication on, every https endpoint asks for (or, when required, demands)
+    /// a client certificate that IValidateAuthenticationCertificate accepts.
     /// With dontUseConfiguredCertificates Kestrel keeps its own endpoints and development certificate.
     /// Without a certificate given, the first SSL certificate FeatureHttps loaded is served.
     /// </summary>
     public static void ConfigureKestrelOptions(this KestrelServerOptions options, X509Certificate2? certificate, bool dontUseConfiguredCertificates)
     {
+        var services = options.ApplicationServices;
+        var flags = services.GetRequiredService<IHttpsAuthenticationFlags>();
+        if (flags.CertificateAuthenticationEnabled)
+        {
+            var validator = services.GetRequiredService<IValidateAuthenticationCertificate>();
+            options.ConfigureHttpsDefaults(o =>
+            {
+                o.ClientCertificateMode = flags.CertificateAuthenticationRequired ? ClientCertificateMode.RequireCertificate : ClientCertificateMode.AllowCertificate;
+                o.ClientCertificateValidation = (clientCertificate, chain, errors) => validator.IsValidForLogin(clientCertificate);
+            });
+        }
+
         if (dontUseConfiguredCertificates) return;
 
-        var services = options.ApplicationServices;
         var sslConfig = services.GetRequiredService<IOptions<HttpsStoreCertConfigBase>>().Value;
         if (string.IsNullOrWhiteSpace(sslConfig.Url)) return;
 
