@@ -205,9 +205,9 @@ namespace Alvezo.GHub.Sdk
             {
                 Console.WriteLine($"Generated Service ID: {Guids.CreateServiceId(commandLineOptions.Service4cc)}");
             }
-            // Returns Exit even when no show switch was given, so a successful parse always ends
-            // the normal startup path here.
-            return CommandLineParseResult.Exit;
+            // Only the show switches end the run; otherwise the application starts normally.
+            return commandLineOptions.ShowServiceToken || commandLineOptions.ShowServiceID || !string.IsNullOrEmpty(commandLineOptions.Service4cc)
+                ? CommandLineParseResult.Exit : CommandLineParseResult.Normal;
         }
 
         /// <summary>

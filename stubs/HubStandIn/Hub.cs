@@ -3,6 +3,7 @@
 using System.Collections.Concurrent;
 using System.Security.Claims;
 using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Text.Json;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.IdentityModel.JsonWebTokens;
@@ -33,9 +34,13 @@ public static class Hub
 {
     public static readonly RsaSecurityKey SigningKey = new(RSA.Create(2048)) { KeyId = Guid.NewGuid().ToString("N") };
 
+    // Self-signed server certificate for https:// URLs (made at start, like the signing key).
+    public static readonly X509Certificate2 Certificate = CreateCertificate();
+
     public static WebApplication Build(string[] args)
     {
-        var builder = WebApplication.CreateSlimBuilder(args);
+        var builder = WebApplication.CreateBuilder(args);
+        builder.WebHost.ConfigureKestrel(k => k.ConfigureHttpsDefaults(h => h.ServerCertificate = Certificate));
         builder.Services.AddSingleton<HubState>();
         var app = builder.Build();
         var state = app.Services.GetRequiredService<HubState>();
@@ -192,6 +197,17 @@ public static class Hub
     }
 
     private static string Caller(HttpRequest r) => Validate(r)?.FindFirst("sub")?.Value ?? "";
+
+    private static X509Certificate2 CreateCertificate()
+    {
+        var request = new CertificateRequest("CN=hub-stand-in", RSA.Create(2048), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+        var san = new SubjectAlternativeNameBuilder();
+        san.AddIpAddress(System.Net.IPAddress.Loopback);
+        san.AddDnsName("localhost");
+        request.CertificateExtensions.Add(san.Build());
+        using var cert = request.CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddYears(1));
+        return X509CertificateLoader.LoadPkcs12(cert.Export(X509ContentType.Pfx), null);
+    }
 
     public static string CreateToken(string issuer, string subject, string audience, IEnumerable<Claim> claims, TimeSpan lifetime, DateTime? notBefore = null)
     {

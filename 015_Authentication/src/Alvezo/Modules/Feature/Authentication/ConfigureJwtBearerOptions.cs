@@ -52,6 +52,9 @@ public class ConfigureJwtBearerOptions : IConfigureNamedOptions<JwtBearerOptions
             },
             OnChallenge = context =>
             {
+                // OnAuthenticationFailed has already answered 401.
+                if (context.Response.HasStarted)
+                    context.HandleResponse();
                 return Task.CompletedTask;
             },
 
