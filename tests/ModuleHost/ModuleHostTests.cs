@@ -46,14 +46,15 @@ public class ModuleHostTests
     {
         var (output, _) = RunApp();
         var lines = output.Split('\n').Select(l => l.Trim()).Where(l => l.StartsWith("lifecycle:") || l.StartsWith("started:") || l.StartsWith("ended:")).ToArray();
-        Assert.Equal(new[] { "lifecycle: init", "lifecycle: parse", "lifecycle: main Demo:Value=base", "started: Running", "lifecycle: stopped", "ended: Completed" }, lines);
+        Assert.Equal(new[] { "lifecycle: init", "lifecycle: parse", "lifecycle: main Demo:Value=base", "started: Running", "lifecycle: stopped", "ended: Completed, modules-started wait RanToCompletion" }, lines);
     }
 
     [Fact]
     public void CommandLineResults_EndTheRunOrLetItContinue()
     {
-        // Exit and Error end the run before any module's main; HandledContinue starts normally.
-        Assert.DoesNotContain("lifecycle: main", RunApp("--app-exit").Output);
+        // Exit and Error end the run before any module's main and wake whoever waits for the
+        // modules to start; HandledContinue starts normally.
+        Assert.Contains("ended: Added, modules-started wait Faulted", RunApp("--app-exit").Output);
         Assert.DoesNotContain("lifecycle: main", RunApp("--app-error").Output);
         Assert.Contains("started: Running", RunApp("--app-handled-continue").Output);
 

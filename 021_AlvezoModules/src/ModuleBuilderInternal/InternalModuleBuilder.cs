@@ -672,6 +672,7 @@ namespace Alvezo.Modules.ModuleBuilderInternal
 						case CommandLineParseResult.Abort:
 						case CommandLineParseResult.Quit:
 							logger.LogTrace("Command line function module {type} leaves immediately with code {result}", info.Type, result);
+							TerminateEarlyIntentional(new CommandLineQuitImmediatelyException(result));
 							return result;
 						case CommandLineParseResult.QuitAfterOtherCalls:
 							logger.LogTrace("Command line function module {type} leave after other calls", info.Type);

@@ -24,7 +24,7 @@ if (await Task.WhenAny(run, started) == started && started.IsCompletedSuccessful
     await builder.Stop();
 }
 await run;
-Console.WriteLine($"ended: {builder.GetModuleState<LifecycleModule>().ModuleState}");
+Console.WriteLine($"ended: {builder.GetModuleState<LifecycleModule>().ModuleState}, modules-started wait {started.Status}");
 
 public class Marker { }
 

@@ -100,7 +100,7 @@ public class DefaultConfiguration : IModuleService, IModuleServiceConfiguration,
 
         // Controllers use the "Controllers" CORS policy if configured, otherwise "Default",
         // otherwise no CORS requirement.
-        requestPipeline.Insert(PipelinePriority.Routing, (app) => app.UseEndpoints(endpoints => {
+        requestPipeline.Insert(PipelinePriority.Endpoints, (app) => app.UseEndpoints(endpoints => {
             // Map API Controllers
             var controllersBuilder = endpoints.MapControllers();
 
