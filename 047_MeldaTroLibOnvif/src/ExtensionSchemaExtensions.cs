@@ -71,7 +71,7 @@ public static class ExtensionSchemaExtensions
 	/// Maps the top-level extension schema. Each property value goes through the recursive node
 	/// mapper.
 	/// </summary>
-	public static PluginLoader.ExtensionSchemaDto MapToDto(ExtensionSchema model)
+	public static PluginLoader.ExtensionSchemaDto MapToDto(this ExtensionSchema model)
 	{
 		var result = new PluginLoader.ExtensionSchemaDto()
 		{

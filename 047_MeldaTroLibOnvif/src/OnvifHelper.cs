@@ -1494,23 +1494,23 @@ public class OnvifHelper : IDisposable
         TransportProtocolTranslation { get; } = new()
                                                {
                                                    {
-                                                       MeldaTro.Api.Enums.PluginProtocolFormat.HTTP,
+                                                       MeldaTro.Api.Enums.PluginProtocolFormat.TCP,
                                                        ServiceReference1.TransportProtocol.RTSP
                                                    },
                                                    {
-                                                       MeldaTro.Api.Enums.PluginProtocolFormat.RtspOverHttpOrHttps,
+                                                       MeldaTro.Api.Enums.PluginProtocolFormat.Multicast,
                                                        ServiceReference1.TransportProtocol.UDP
                                                    },
                                                    {
-                                                       MeldaTro.Api.Enums.PluginProtocolFormat.RtspOverTls,
+                                                       MeldaTro.Api.Enums.PluginProtocolFormat.HTTPS,
                                                        ServiceReference1.TransportProtocol.HTTP
                                                    },
                                                    {
-                                                       MeldaTro.Api.Enums.PluginProtocolFormat.RtspOverTcp,
+                                                       MeldaTro.Api.Enums.PluginProtocolFormat.HTTP,
                                                        ServiceReference1.TransportProtocol.HTTP
                                                    },
                                                    {
-                                                       MeldaTro.Api.Enums.PluginProtocolFormat.RtspOverUdp,
+                                                       MeldaTro.Api.Enums.PluginProtocolFormat.UDP,
                                                        ServiceReference1.TransportProtocol.UDP
                                                    },
                                                };

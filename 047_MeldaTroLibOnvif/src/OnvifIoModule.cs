@@ -158,18 +158,18 @@ namespace MeldaTro.Lib.Onvif
 
         private async Task HandleDigitalInputEvent(OnvifEventListener.OnvifDigitalInputEvent evt)
         {
-            if (evt.EventType != OnvifEventListener.DigitalInputEventType.LogicalState)
+            if (evt.EventType != OnvifEventListener.OnvifDigitalEventType.DigitalInput)
             {
                 return;
             }
 
-            // Level 0 maps to Low, 1 to High, and any other value to NotConnected.
+            // Level 0 maps to Low, 1 to High, and any other value to UnknownInputState.
             await SetDigitalInput(evt.LocalIndex,
                 (int)evt.Level switch
             {
                 0 => DigitalInputState.Low,
                 1 => DigitalInputState.High,
-                _ => DigitalInputState.NotConnected
+                _ => DigitalInputState.UnknownInputState
             });
         }
 
@@ -180,7 +180,7 @@ namespace MeldaTro.Lib.Onvif
             PublishInputChanged(
                 new PluginLoader.Modules.OnInputStateChangedParams
                 {
-                    InputId    = inputId,
+                    InputId    = (uint)inputId,
                     InputState = inputState
                 });
             return ValueTask.CompletedTask;
@@ -202,11 +202,11 @@ namespace MeldaTro.Lib.Onvif
             var output = _relayOutputs[outputId];
 
             // Determine the new idle state based on the desired output state
-            if (outputState == DigitalOutputState.Inactive)
+            if (outputState == DigitalOutputState.Close)
             {
                 output.Properties.IdleState = RelayIdleState.closed; // Closed when inactive
             }
-            else if (outputState == DigitalOutputState.Active)
+            else if (outputState == DigitalOutputState.Open)
             {
                 output.Properties.IdleState = RelayIdleState.open; // Open when active
             }
@@ -249,7 +249,7 @@ namespace MeldaTro.Lib.Onvif
                 return inputState;
             }
             // Inputs with no event received yet are reported as not connected.
-            return DigitalInputState.NotConnected;
+            return DigitalInputState.UnknownInputState;
         }
 
         protected override DigitalOutputState GetOutputState(long outputId)
@@ -258,11 +258,11 @@ namespace MeldaTro.Lib.Onvif
             // There is no bounds check here, so an unknown output ID throws.
             if (_relayOutputs.ElementAt((int)outputId).Properties.IdleState == RelayIdleState.open)
             {
-                return DigitalOutputState.Active;
+                return DigitalOutputState.Open;
             }
             if (_relayOutputs.ElementAt((int)outputId).Properties.IdleState == RelayIdleState.closed)
             {
-                return DigitalOutputState.Inactive;
+                return DigitalOutputState.Close;
             }
             return DigitalOutputState.Toggle;
         }

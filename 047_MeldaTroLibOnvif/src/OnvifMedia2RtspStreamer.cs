@@ -25,9 +25,9 @@ namespace MeldaTro.Lib.Onvif
         {
             var onvifHelper = GetOnvifHelper();
             var connectionSettings = (_imageModule.PluginSettings as PluginSettings)?.DeviceSettings.ConnectionSettings;
-            // The EventStream format always forces the HTTPS path, even when UseHTTPS is off in
+            // The HTTPS format always forces the HTTPS path, even when UseHTTPS is off in
             // the connection settings.
-            var useHttps = connectionSettings?.UseHTTPS == true || StreamSettings.ProtocolFormat == PluginProtocolFormat.EventStream;
+            var useHttps = connectionSettings?.UseHTTPS == true || StreamSettings.ProtocolFormat == PluginProtocolFormat.HTTPS;
             // Under HTTPS the device is asked for an HTTP URI, which is then rewritten to https
             // below; other formats fall back to RTSP when not in the translation table.
             var protocol = useHttps
@@ -47,7 +47,7 @@ namespace MeldaTro.Lib.Onvif
                     Port = (int)(connectionSettings?.HTTPSPort ?? 443)
                 }.Uri;
             }
-            else if (StreamSettings.ProtocolFormat == PluginProtocolFormat.RTSP)
+            else if (StreamSettings.ProtocolFormat == PluginProtocolFormat.TCP)
             {
                 // Only the RTSP format is rewritten here; other formats keep the URI exactly as
                 // the device returned it.

@@ -132,12 +132,12 @@ public abstract class OnvifMediaBaseRtspStreamer : IOnvifImageStreamer
                 if (e is RawH264IFrame)
                 {
                     // Use concat to avoid memory allocation
-                    frameType = FrameType.KeyVideo;
+                    frameType = FrameType.I;
                     payload = ConcatFrameSegments(_h264ParameterSegment, f264RawFrame.FrameSegment);
                 }
                 else
                 {
-                    frameType = FrameType.Video;
+                    frameType = FrameType.P;
                     payload = ByteString.CopyFrom(f264RawFrame.FrameSegment);
                 }
             }
@@ -160,12 +160,12 @@ public abstract class OnvifMediaBaseRtspStreamer : IOnvifImageStreamer
                 if (e is RawH265IFrame)
                 {
                     // Use concat to avoid memory allocation
-                    frameType = FrameType.KeyVideo;
+                    frameType = FrameType.I;
                     payload = ConcatFrameSegments(_h265ParameterSegment, f265RawFrame.FrameSegment);
                 }
                 else
                 {
-                    frameType = FrameType.Video;
+                    frameType = FrameType.P;
                     payload = ByteString.CopyFrom(f265RawFrame.FrameSegment);
                 }
             }
@@ -173,8 +173,8 @@ public abstract class OnvifMediaBaseRtspStreamer : IOnvifImageStreamer
         else if (e is RawJpegFrame fJpegRawFrame)
         {
             // JPEG
-            frameType = FrameType.KeyVideo;
-            _imageCodecType = ImageCodecType.Jpeg;
+            frameType = FrameType.I;
+            _imageCodecType = ImageCodecType.Jpg;
             payload = ByteString.CopyFrom(fJpegRawFrame.FrameSegment);
         }
         else
@@ -189,7 +189,7 @@ public abstract class OnvifMediaBaseRtspStreamer : IOnvifImageStreamer
         // Only the storage stream feeds metadata snapshots. The payload is copied into a new array
         // for that purpose.
         if (UseForMetadataSnapshot)
-            _metadataModule.SendVideoFrame(e.Timestamp, payload.ToByteArray(), frameType == FrameType.KeyVideo);
+            _metadataModule.SendVideoFrame(e.Timestamp, payload.ToByteArray(), frameType == FrameType.I);
 
         // Video is flowing again after a period of sync failure — report OK.
         if (_syncFailedReported)
@@ -328,10 +328,10 @@ public abstract class OnvifMediaBaseRtspStreamer : IOnvifImageStreamer
                     RtpTransport = RtpTransportProtocol.AutoDetect,
                     AllowInvalidCertificates = settings.AllowNoCertificate
                 };
-                // Only RtspUdp overrides the transport. Every other format keeps AutoDetect.
+                // Only UDP overrides the transport. Every other format keeps AutoDetect.
                 switch (StreamSettings.ProtocolFormat)
                 {
-                    case PluginProtocolFormat.RtspUdp:
+                    case PluginProtocolFormat.UDP:
                         connectionParameters.RtpTransport = RtpTransportProtocol.UDP;
                         break;
                     default:
@@ -427,7 +427,7 @@ public abstract class OnvifMediaBaseRtspStreamer : IOnvifImageStreamer
     private void ReportSyncOk()
     {
         _syncFailedReported = false;
-        _imageModule.ReportSyncState(SyncState.Ok);
+        _imageModule.ReportSyncState(SyncState.Detected);
     }
 
     private async Task RtspReceiveAsync(RtspClient client, CancellationToken cancellationToken)

@@ -23,7 +23,7 @@ namespace MeldaTro.Lib.Onvif
 
             // HTTPS on the connection forces HTTP transport and an https stream address, whatever
             // format the stream asks for.
-            bool forceHttps = (connectionSettings?.UseHTTPS ?? false) || (StreamSettings.ProtocolFormat == PluginProtocolFormat.RTSPoverHTTPS);
+            bool forceHttps = (connectionSettings?.UseHTTPS ?? false) || (StreamSettings.ProtocolFormat == PluginProtocolFormat.HTTPS);
             ServiceReference1.TransportProtocol protocol = forceHttps ? ServiceReference1.TransportProtocol.HTTP
                 : OnvifHelper.TransportProtocolTranslation.GetValueOrDefault(
                 StreamSettings.ProtocolFormat, ServiceReference1.TransportProtocol.RTSP);
@@ -41,7 +41,7 @@ namespace MeldaTro.Lib.Onvif
                     Port = (int)(connectionSettings?.HTTPSPort ?? 443u),
                 }.Uri;
             }
-            else if (StreamSettings.ProtocolFormat == PluginProtocolFormat.RTSP)
+            else if (StreamSettings.ProtocolFormat == PluginProtocolFormat.TCP)
             {
                 // Remap the device-supplied URI (which may contain an internal/private address)
                 // onto the connection host.

@@ -1,8 +1,7 @@
 using Microsoft.Extensions.Logging;
 using PluginLoader;
-using PluginLoader.ConnectionSettingsFeedback.Types;
+using static PluginLoader.ConnectionSettingsFeedback.Types;
 using MeldaTro.Api.Enums;
-using MeldaTro.Api.Systems;
 using MeldaTro.Sdk;
 using RtspClientSharp;
 using RtspClientSharp.Rtsp;

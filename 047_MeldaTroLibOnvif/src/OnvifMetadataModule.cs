@@ -4,6 +4,7 @@ using System.Xml.Linq;
 using PluginLoader;
 using PluginLoader.Modules;
 using Alvezo.Metadata;
+using static Alvezo.Metadata.DataNode;
 using Microsoft.Extensions.Logging;
 using MeldaTro.Api.Interfaces;
 using MeldaTro.Sdk;

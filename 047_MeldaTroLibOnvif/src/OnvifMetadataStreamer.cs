@@ -298,7 +298,7 @@ public class OnvifMetadataStreamer : IDisposable
 
                 rtspClientConnectionParameters.RtpTransport = RtpTransportProtocol.TCP;
                 // TCP is the default. UDP is used only when the settings ask for it explicitly.
-                if (StreamSettings.ProtocolFormat == PluginProtocolFormat.Udp)
+                if (StreamSettings.ProtocolFormat == PluginProtocolFormat.UDP)
                     rtspClientConnectionParameters.RtpTransport = RtpTransportProtocol.UDP;
 
                 rtspClientConnectionParameters.RequiredTracks = RequiredTracks.Metadata;

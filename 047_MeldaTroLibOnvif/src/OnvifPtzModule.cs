@@ -2,7 +2,6 @@ using System.Net.Http.Headers;
 using System.Text.Json;
 using Microsoft.Extensions.Logging;
 using PluginLoader.Enums;
-using MeldaTro.Api.Utils;
 using MeldaTro.Sdk;
 using MeldaTro.Sdk.Modules;
 using System.Collections.Concurrent;
@@ -287,16 +286,16 @@ namespace MeldaTro.Lib.Onvif
                 using var client = new HttpClient(handler);
                 switch (method)
                 {
-                    case RequestMethod.GET:
+                    case RequestMethod.Get:
                         await client.GetAsync(uri);
                         break;
-                    case RequestMethod.POST:
+                    case RequestMethod.Post:
                         await client.PostAsync(uri, content);
                         break;
-                    case RequestMethod.PUT:
+                    case RequestMethod.Put:
                         await client.PutAsync(uri, content);
                         break;
-                    case RequestMethod.DELETE:
+                    case RequestMethod.Delete:
                         await client.DeleteAsync(uri);
                         break;
                     default:
@@ -363,9 +362,9 @@ namespace MeldaTro.Lib.Onvif
 
             var filterMode = mode switch
             {
-                DayNightMode.DAY => ServiceReference1.IrCutFilterMode.ON,
-                DayNightMode.NIGHT => ServiceReference1.IrCutFilterMode.OFF,
-                DayNightMode.AUTO => ServiceReference1.IrCutFilterMode.AUTO,
+                DayNightMode.Day => ServiceReference1.IrCutFilterMode.ON,
+                DayNightMode.Night => ServiceReference1.IrCutFilterMode.OFF,
+                DayNightMode.Auto => ServiceReference1.IrCutFilterMode.AUTO,
                 _ => ServiceReference1.IrCutFilterMode.AUTO
             };
 
@@ -396,13 +395,13 @@ namespace MeldaTro.Lib.Onvif
 
                 if (_fovZoomSupported)
                 {
-                    zoom = direction != ZoomDirection.RESET
+                    zoom = direction != ZoomDirection.ZoomNone
                     ? 1f / ((float)rectangleWidth / (float)width)
                     : 0.0f;
                 }
                 else
                 {
-                    zoom = direction != ZoomDirection.RESET
+                    zoom = direction != ZoomDirection.ZoomNone
                     ? (int)direction - ((float)rectangleWidth / (float)width)
                     : 0.0f;
                 }
@@ -462,15 +461,15 @@ namespace MeldaTro.Lib.Onvif
 
                 switch (keyType)
                 {
-                    case FunctionKeyType.FOCUS:
+                    case FunctionKeyType.LightOnOff:
                         var ptz = await RuntimeData.Helper.GetRequiredCachedClientAsync<ServiceReference1.PTZClient>();
                         await ptz.SendAuxiliaryCommandAsync(ProfileToken, "tt:IRLamp|" + (state ? "On" : "Off"));
                         break;
-                    case FunctionKeyType.WIPER:
+                    case FunctionKeyType.WashOnOff:
                         var ptz2 = await RuntimeData.Helper.GetRequiredCachedClientAsync<ServiceReference1.PTZClient>();
                         await ptz2.SendAuxiliaryCommandAsync(ProfileToken, "tt:Washer|" + (state ? "On" : "Off"));
                         break;
-                    case FunctionKeyType.AUTO_FOCUS:
+                    case FunctionKeyType.AutoFocusOnOff:
                         await UpdateSettingsAsync(s =>
                         {
                             s.Focus.AutoFocusMode = state
@@ -478,7 +477,7 @@ namespace MeldaTro.Lib.Onvif
                                 : ServiceReference1.AutoFocusMode.MANUAL;
                         }, _cancellationTokenSource.Token);
                         break;
-                    case FunctionKeyType.MANUAL_IRIS:
+                    case FunctionKeyType.ManualIrisOnOff:
                         if (IsH1Plugin())
                         {
                             await HandleH1ManualIrisToggleAsync(state);

@@ -340,7 +340,7 @@ public class OnvifRtspModule<TSettings> : ImageModuleBase, IOnvifModule where TS
 
                     OnStreamsReady();
 
-                    ReportSyncState(SyncState.Synced);
+                    ReportSyncState(SyncState.Detected);
                     return;
                 }
                 catch (System.ServiceModel.CommunicationException e)

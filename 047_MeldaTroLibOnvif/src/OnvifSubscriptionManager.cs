@@ -92,7 +92,7 @@ namespace MeldaTro.Lib.Onvif
 
                 // Stop before start so the stream reconnects with the new configuration.
                 _metadataStreamer.StopStream();
-                await _metadataStreamer.StartStream();
+                _metadataStreamer.StartMetaDataStream();
 
             }
             catch (Exception ex)

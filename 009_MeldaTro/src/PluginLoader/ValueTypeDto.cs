@@ -25,6 +25,10 @@ public enum ValueTypeDto
 
     /// <summary>See protobuf enum value UUID for more documentation</summary>
     [Google.Protobuf.Reflection.OriginalNameAttribute("UUID")]
-    Uuid = 4
+    Uuid = 4,
+
+    // The value type 047 ExtensionSchemaExtensions maps Alvezo.Metadata.ValueType.Variant to.
+    [Google.Protobuf.Reflection.OriginalNameAttribute("VARIANT")]
+    Variant = 5
 }
 #endregion
