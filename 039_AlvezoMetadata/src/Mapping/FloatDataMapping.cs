@@ -29,8 +29,7 @@ public class FloatDataMapping<TOutput> : IDataMapping
     {
         if (obj is TOutput)
         {
-            // Writes an Int node, so fractional values do not survive the round trip.
-            return new DataNode.Int(Convert.ToInt32(obj));
+            return new DataNode.Float(Convert.ToSingle(obj));
         }
         return null;
     }

@@ -3,7 +3,7 @@ using System;
 namespace Alvezo.Metadata.Mapping;
 
 /// <summary>
-/// Integer nodes are read through a float, so values beyond 2^24 may lose precision.
+/// Integer and float nodes are read through a double, which holds every int exactly.
 /// </summary>
 internal class IntDataMapping<TOutput> : IDataMapping
     where TOutput : struct
@@ -15,11 +15,11 @@ internal class IntDataMapping<TOutput> : IDataMapping
 
     public object? FromDataNode(DataNode node)
     {
-        float value = node switch
+        double value = node switch
         {
-            DataNode.Int i => (float)i.Value,
-            DataNode.Float f => (float)f.Value,
-            _ => 0f
+            DataNode.Int i => i.Value,
+            DataNode.Float f => f.Value,
+            _ => 0d
         };
         // Throws OverflowException when the value falls outside TOutput's range, e.g. 300 into
         // byte.
