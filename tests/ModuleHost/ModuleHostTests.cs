@@ -3,11 +3,16 @@ using System.Net.Http.Json;
 using System.Text.Json;
 using Alvezo.Modules;
 using Alvezo.Modules.Enumerations;
+using Alvezo.Modules.Interfaces;
 using Alvezo.Shared.Modules.Interfaces;
+using Alvezo.Shared.Modules.MicroUi;
 using Alvezo.UiNuget.Feature.Modules;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.Extensions.FileProviders;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
+using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
 
@@ -121,14 +126,12 @@ public class ModuleHostTests
     public class LoopbackUrlModule : IMainBase
     {
         public static void InitializeModule(IModuleInitialization init) =>
-            init.ConfigureHost(h => h.WebHostBuilder.UseUrls("http://127.0.0.1:0"));
+            init.ConfigureHost(h => h.HostBuilder.ConfigureAppConfiguration((_, c) =>
+                c.AddInMemoryCollection(new Dictionary<string, string?> { ["urls"] = "http://127.0.0.1:0" })));
     }
 
-    [Fact]
-    public async Task WebApp_ServesInfoControllerAndSwagger()
+    private static async Task<(Task Run, HttpClient Http)> StartWeb(IModuleBuilder builder)
     {
-        var info = new ProductVersionInfo(new ProductName("WebTestApp"), new ProductVersion(2, 3), new DefaultApiVersion(1, 0), new AppDescription("web"));
-        var builder = ModuleBuilder.CreateDefaultWeb(info).AddModule<FeatureUiNuget>().AddModule<LoopbackUrlModule>();
         var run = builder.Run(exitImmediately: RunModuleExitMode.ContinueExecution);
         await builder.WaitTillModulesStartedAsync().WaitAsync(TimeSpan.FromSeconds(20));
         var services = await builder.GetServiceProviderAsync();
@@ -136,7 +139,15 @@ public class ModuleHostTests
         services.GetRequiredService<IHostApplicationLifetime>().ApplicationStarted.Register(() => started.TrySetResult());
         await started.Task.WaitAsync(TimeSpan.FromSeconds(20));
         var address = services.GetRequiredService<IServer>().Features.Get<IServerAddressesFeature>()!.Addresses.First();
-        using var http = new HttpClient { BaseAddress = new Uri(address) };
+        return (run, new HttpClient { BaseAddress = new Uri(address) });
+    }
+
+    [Fact]
+    public async Task WebApp_ServesInfoControllerAndSwagger()
+    {
+        var info = new ProductVersionInfo(new ProductName("WebTestApp"), new ProductVersion(2, 3), new DefaultApiVersion(1, 0), new AppDescription("web"));
+        var builder = ModuleBuilder.CreateDefaultWeb(info).AddModule<FeatureUiNuget>().AddModule<LoopbackUrlModule>();
+        var (run, http) = await StartWeb(builder);
 
         var version = await http.GetFromJsonAsync<JsonElement>("/api/Info/ApplicationVersion");
         Assert.Equal("WebTestApp", version.GetProperty("productName").GetString());
@@ -147,4 +158,46 @@ public class ModuleHostTests
         await builder.Stop();
         await run.WaitAsync(TimeSpan.FromSeconds(20));
     }
+
+    public interface IDemoHostService { }
+
+    public class DemoUiModule : MicroUiModuleBase, IMicroUi
+    {
+        public static readonly string WwwRoot = Directory.CreateTempSubdirectory("demo-ui").FullName;
+        public static void InitializeModule(IModuleInitialization init) => InitializeModuleBase<DemoUiModule>(init, new DemoUiModule());
+        public string Name => "demo";
+        public bool ProvidesUi => true;
+        public bool ProvidesApi => true;
+        public IEnumerable<string> IndexFiles => new[] { "index.html" };
+        public IFileProvider? StaticFilesProvider => new PhysicalFileProvider(WwwRoot);
+        public IEnumerable<Type> ApiControllers => new[] { typeof(DemoUiController) };
+        public IEnumerable<Type> RequiredHostServices => new[] { typeof(IDemoHostService) };
+        public IEnumerable<OpenApiDocumentAccessor> OpenApiDocumentAccessors => new[] { new OpenApiDocumentAccessor("Demo", "demo.json", () => "{\"openapi\":\"3.0.1\"}") };
+        public Func<RequestContext, Task>? DynamicIndexRequestHandler => null;
+    }
+
+    [Fact]
+    public async Task MicroUiModule_ServesApiUiAndDocument_AndReportsMissingHostService()
+    {
+        File.WriteAllText(Path.Combine(DemoUiModule.WwwRoot, "index.html"), "<html>demo</html>");
+        var builder = ModuleBuilder.CreateDefaultWeb().AddModule<DemoUiModule>().AddModule<LoopbackUrlModule>();
+        var (run, http) = await StartWeb(builder);
+
+        Assert.Equal("hello", await http.GetStringAsync("/api/demo/hello"));
+        Assert.Equal("<html>demo</html>", await http.GetStringAsync("/app/demo"));
+        var document = await http.GetFromJsonAsync<JsonElement>("/api-documents/demo/demo.json");
+        Assert.Equal("/api", document.GetProperty("servers")[0].GetProperty("url").GetString());
+        // The missing host service is a validation error that does not stop the application.
+        Assert.Equal(ModuleEntryState.ConfigureFailed, builder.GetModuleState<DemoUiModule>().ModuleState);
+
+        await builder.Stop();
+        await run.WaitAsync(TimeSpan.FromSeconds(20));
+    }
+}
+
+/// <summary>MVC finds only top-level public controllers.</summary>
+public class DemoUiController : ControllerBase
+{
+    [HttpGet("demo/hello")]
+    public string Hello() => "hello";
 }
