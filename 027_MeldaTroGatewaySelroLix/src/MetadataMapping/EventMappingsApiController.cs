@@ -3,6 +3,7 @@ using MeldaTro.Gateway.Api.Service;
 using MeldaTro.Gateway.SelroLix.ActionMapping.Models;
 using MeldaTro.Gateway.SelroLix.MetadataMapping.Service;
 using MeldaTro.Gateway.Protobuf;
+using Guid = System.Guid;
 
 namespace MeldaTro.Gateway.SelroLix.MetadataMapping;
 

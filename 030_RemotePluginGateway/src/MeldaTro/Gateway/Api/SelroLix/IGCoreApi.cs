@@ -2,6 +2,7 @@ using OneOf;
 using MeldaTro.Gateway.Api.Results;
 using MeldaTro.Gateway.Protobuf;
 using MeldaTro.Gateway.Protobuf.Internal;
+using Guid = System.Guid;
 
 namespace MeldaTro.Gateway.Api.SelroLix;
 

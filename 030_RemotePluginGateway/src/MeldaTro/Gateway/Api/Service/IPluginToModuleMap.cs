@@ -1,4 +1,5 @@
 using MeldaTro.Gateway.Protobuf;
+using Guid = System.Guid;
 
 namespace MeldaTro.Gateway.Api.Service;
 

@@ -2,6 +2,7 @@ using System.Globalization;
 using System.Linq;
 using System.Text;
 using MeldaTro.Gateway.Protobuf;
+using Guid = System.Guid;
 
 // ReSharper disable once CheckNamespace
 namespace MeldaTro.Gateway.SelroLix.ActionMapping;

@@ -15,6 +15,7 @@ using RemotePluginGateway.API.Service;
 using RemotePluginGateway.API.Service.Database;
 using RemotePluginGateway.API.Service.Database.Models;
 using RemotePluginGateway.Util;
+using Guid = System.Guid;
 
 
 namespace MeldaTro.Gateway.SelroLix.Service
