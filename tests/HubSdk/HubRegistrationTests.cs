@@ -1,10 +1,12 @@
 using System.Diagnostics;
 using System.Text.Json;
+using Alvezo.GHub.Sdk.Services;
 using HubStandIn;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging.Abstractions;
 
 namespace BackEnd.Tests.HubSdk;
 
@@ -27,7 +29,8 @@ public class HubRegistrationTests
 
     private static string RunApp(string name, Dictionary<string, string>? env, params string[] args)
     {
-        var psi = new ProcessStartInfo(Path.Combine(AppDir, "HubSdkApp")) { RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = Path.GetTempPath() };
+        var workDir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), name)).FullName; // holds its config store cache
+        var psi = new ProcessStartInfo(Path.Combine(AppDir, "HubSdkApp")) { RedirectStandardOutput = true, RedirectStandardError = true, WorkingDirectory = workDir };
         foreach (var a in args) psi.ArgumentList.Add(a);
         psi.Environment["HUBSDK_APP_NAME"] = name;
         foreach (var (k, v) in env ?? []) psi.Environment[k] = v;
@@ -38,8 +41,8 @@ public class HubRegistrationTests
         return stdout.Result + stderr.Result;
     }
 
-    private static Guid Provision(string name, string url, string password = "admin") =>
-        RunApp(name, null, "--generate-service-token", "--ghub-url", url, "--user", "admin", "--password", password, "--service-4cc", "TEST")
+    private static Guid Provision(string name, string url) =>
+        RunApp(name, null, "--generate-service-token", "--ghub-url", url, "--user", "admin", "--password", "admin", "--service-4cc", "TEST")
             .Contains("Service Token generated successfull.")
             ? JsonDocument.Parse(File.ReadAllText(Path.Combine(ConfigDir(name), "serviceID.json"))).RootElement.GetProperty("ServiceID").GetGuid()
             : Guid.Empty;
@@ -53,19 +56,29 @@ public class HubRegistrationTests
         var name = "HubSdkTest" + Guid.NewGuid().ToString("N")[..8];
         try
         {
-            Assert.Equal(Guid.Empty, Provision(name, url, "wrong"));
+            var identity = new GIdentityClient(NullLogger<GIdentityClient>.Instance, new HttpClient());
+            await Assert.ThrowsAsync<Exception>(() => identity.GetAccessTokenAsync(url, "admin", "wrong"));
             var id = Provision(name, url);
             Assert.StartsWith("54534554", id.ToString("N")); // "TEST"
 
-            Assert.Contains($"connected {id}", RunApp(name, null));
-            var events = hub.Services.GetRequiredService<HubState>().Events.ToArray();
+            var output = RunApp(name, null);
+            Assert.Contains($"connected {id}", output);
+            var state = hub.Services.GetRequiredService<HubState>();
+            var events = state.Events.ToArray();
             Assert.Contains($"ServiceConnect {id} HubSdkApp", events);
             Assert.Equal($"ServiceDisconnect {id}", events.Last());
+
+            // The config entry and the resource the app wrote through its connection.
+            Assert.Equal(new byte[] { 1, 2, 3 }, state.ConfigStore[$"{id}/HubSdkApp/probe"].Value);
+            var resource = Assert.Single(state.Resources);
+            Assert.Contains($"resource {resource.Key}", output);
+            Assert.Equal(id, resource.Value.GetProperty("parentResourceId").GetGuid());
         }
         finally
         {
             await hub.StopAsync();
-            if (Directory.Exists(ConfigDir(name))) Directory.Delete(ConfigDir(name), true);
+            foreach (var dir in new[] { ConfigDir(name), Path.Combine(Path.GetTempPath(), name) })
+                if (Directory.Exists(dir)) Directory.Delete(dir, true);
         }
     }
 
@@ -76,7 +89,10 @@ public class HubRegistrationTests
         var name = "HubSdkTest" + Guid.NewGuid().ToString("N")[..8];
         try
         {
-            Assert.NotEqual(Guid.Empty, Provision(name, url));
+            var id = Provision(name, url);
+            var shown = RunApp(name, null, "--show-service-id");
+            Assert.Contains($"Service ID: {id}", shown);
+            Assert.DoesNotContain("standalone", shown);
             Assert.Contains("standalone", RunApp(name, null, "--nohub"));
             Assert.Contains("standalone", RunApp(name, new() { ["FeatureManagement__DisableHubConnection"] = "true" }));
             Assert.DoesNotContain(hub.Services.GetRequiredService<HubState>().Events, e => e.StartsWith("ServiceConnect"));
@@ -84,7 +100,8 @@ public class HubRegistrationTests
         finally
         {
             await hub.StopAsync();
-            if (Directory.Exists(ConfigDir(name))) Directory.Delete(ConfigDir(name), true);
+            foreach (var dir in new[] { ConfigDir(name), Path.Combine(Path.GetTempPath(), name) })
+                if (Directory.Exists(dir)) Directory.Delete(dir, true);
         }
     }
 }

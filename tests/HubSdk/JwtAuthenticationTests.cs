@@ -40,7 +40,7 @@ public class JwtTestModule : IMainBase
 {
     public static void InitializeModule(IModuleInitialization init)
     {
-        init.ConfigureHost(h => h.WebHostBuilder.UseUrls("http://127.0.0.1:0"));
+        init.ConfigureHost(h => h.WebHostBuilder.ConfigureKestrel(k => k.Listen(IPAddress.Loopback, 0)));
         init.RegisterServices(r =>
         {
             r.Services.AddHttpClient(HttpsConstants.HttpClientAuth).ConfigurePrimaryHttpMessageHandler(() => new HttpClientHandler

@@ -1,4 +1,5 @@
 using Alvezo.GHub.Sdk;
+using Alvezo.GHub.Sdk.Models;
 using Alvezo.GHub.Sdk.Utils;
 using Alvezo.Modules;
 using Alvezo.Modules.Enumerations;
@@ -7,7 +8,8 @@ using Alvezo.Shared.Modules.Interfaces;
 using Microsoft.Extensions.Logging;
 
 // Console module app: the hub registration module plus a probe that prints "connected <id>" once the
-// service is registered (or "standalone"), after which the app stops itself.
+// service is registered (then writes a config entry and registers a resource), or "standalone";
+// after that the app stops itself.
 var info = new ProductVersionInfo(new ProductName("HubSdkApp"), new ProductVersion(1, 0), new DefaultApiVersion(1, 0), new AppDescription("hub SDK test app"));
 var builder = ModuleBuilder.CreateConsoleWithoutWeb(info)
     .AddModule<AppRegistrationModule>()
@@ -46,8 +48,11 @@ public class ConnectionProbe(IHubConnection hub) : IMainEntry
             for (var i = 0; i < 100 && !hub.IsConnected(); i++)
                 await Task.Delay(100, token);
             Console.WriteLine(hub.IsConnected() ? $"connected {hub.ServiceId}" : "not connected");
+            await hub.WriteConfig("probe", [1, 2, 3]);
+            var resources = await hub.ConnectResourcesAsync([new ResourceRegistration { Name = "camera-1", ParentResourceId = hub.ServiceId }]);
+            Console.WriteLine($"resource {resources?.Single().Id}");
             // HUBSDK_APP_STAY_MS keeps the app registered longer (the SDK pings every 10 s).
-            await Task.Delay(int.Parse(Environment.GetEnvironmentVariable("HUBSDK_APP_STAY_MS") ?? "500"), token);
+            await Task.Delay(int.Parse(Environment.GetEnvironmentVariable("HUBSDK_APP_STAY_MS") ?? "0"), token);
         }
         Done.TrySetResult();
     }
