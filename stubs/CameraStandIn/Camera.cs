@@ -51,8 +51,6 @@ public class Camera : IAsyncDisposable
         builder.Logging.ClearProviders();
         builder.WebHost.ConfigureKestrel(k => k.Listen(IPAddress.Loopback, httpPort));
         _web = builder.Build();
-        _web.Map("/standin/input", (bool state) => { RaiseDigitalInput(state); return "ok"; });
-        _web.Map("/standin/requests", () => string.Join("\n", Requests));
         _web.Run(HandleAsync);
         await _web.StartAsync();
         HttpPort = new Uri(_web.Urls.First()).Port;
@@ -61,6 +59,17 @@ public class Camera : IAsyncDisposable
     private async Task HandleAsync(HttpContext context)
     {
         var request = context.Request;
+        if (request.Path == "/standin/input")
+        {
+            RaiseDigitalInput(request.Query["state"] == "true");
+            await context.Response.WriteAsync("ok");
+            return;
+        }
+        if (request.Path == "/standin/requests")
+        {
+            await context.Response.WriteAsync(string.Join("\n", Requests));
+            return;
+        }
         if (!Authorized(request.Headers.Authorization.ToString(), request.Method))
         {
             context.Response.StatusCode = 401;
