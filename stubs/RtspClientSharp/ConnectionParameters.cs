@@ -32,7 +32,6 @@ public class ConnectionParameters
     public Uri ConnectionUri { get; }
     public NetworkCredential Credentials { get; }
     public RequiredTracks RequiredTracks { get; set; } = RequiredTracks.All;
-    public TimeSpan ConnectTimeout { get; set; } = TimeSpan.FromSeconds(30);
     public TimeSpan ReceiveTimeout { get; set; } = TimeSpan.FromSeconds(10);
     public RtpTransportProtocol RtpTransport { get; set; } = RtpTransportProtocol.AutoDetect;
     public bool AllowInvalidCertificates { get; set; }

@@ -37,7 +37,7 @@ public class RtspClient : IDisposable
         CloseConnection();
         var uri = ConnectionParameters.ConnectionUri;
         using var timeout = CancellationTokenSource.CreateLinkedTokenSource(token);
-        timeout.CancelAfter(ConnectionParameters.ConnectTimeout);
+        timeout.CancelAfter(ConnectionParameters.ReceiveTimeout);
         try
         {
             _tcp = new TcpClient { NoDelay = true };
