@@ -134,7 +134,7 @@ public class Main : IDisposable, IAsyncDisposable
 					// MetadataAppender section.
 					s.Services.AddSingleton<IOptionsMonitor<MeldaTro.Gateway.Service.MetadataAppenderOptions>, OptionsMonitor<MeldaTro.Gateway.Service.MetadataAppenderOptions>>();
 					s.Services.AddSingleton<MeldaTro.Gateway.Service.ImageMetadataAppenderService>();
-				}, priority: (PriorityModuleRegisterConfig)75);
+				}, (PriorityModuleRegisterConfig)75);
 	}
 
 	public async Task Run()

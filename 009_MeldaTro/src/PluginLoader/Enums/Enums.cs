@@ -40,7 +40,11 @@ public enum DigitalInputState
 
     /// <summary>See protobuf enum value UNKNOWN_INPUT_STATE for more documentation</summary>
     [Google.Protobuf.Reflection.OriginalNameAttribute("UNKNOWN_INPUT_STATE")]
-    UnknownInputState = 1023
+    UnknownInputState = 1023,
+    // Names the gateway (056) uses; aliases are left out of JSON (PreferredAlias = false).
+    [Google.Protobuf.Reflection.OriginalNameAttribute("INACTIVE", PreferredAlias = false)] Inactive = 0,
+    [Google.Protobuf.Reflection.OriginalNameAttribute("NOSIGNAL", PreferredAlias = false)] NoSignal = 1,
+    [Google.Protobuf.Reflection.OriginalNameAttribute("ACTIVE", PreferredAlias = false)] Active = 2,
 }
 
 /// <summary>Holder for enum DigitalOutputState.</summary>
@@ -164,7 +168,11 @@ public enum ImageCodecType
 
     /// <summary>See protobuf enum value RAW for more documentation</summary>
     [Google.Protobuf.Reflection.OriginalNameAttribute("RAW")]
-    Raw = 1023
+    Raw = 1023,
+    // Names the gateway (056) uses; aliases are left out of JSON (PreferredAlias = false).
+    [Google.Protobuf.Reflection.OriginalNameAttribute("JPEG", PreferredAlias = false)] Jpeg = 0,
+    [Google.Protobuf.Reflection.OriginalNameAttribute("MPEG4")] Mpeg4 = 3,
+    [Google.Protobuf.Reflection.OriginalNameAttribute("ICT_COPY")] IctCopy = 4,
 }
 
 /// <summary>Holder for enum PluginCategory.</summary>
@@ -295,7 +303,12 @@ public enum SyncState
 
     /// <summary>See protobuf enum value FAILED for more documentation</summary>
     [Google.Protobuf.Reflection.OriginalNameAttribute("FAILED")]
-    Failed = 2
+    Failed = 2,
+    // Names the gateway (056) uses; aliases are left out of JSON (PreferredAlias = false).
+    [Google.Protobuf.Reflection.OriginalNameAttribute("UNKNOWN", PreferredAlias = false)] Unknown = 0,
+    [Google.Protobuf.Reflection.OriginalNameAttribute("IN_SYNC", PreferredAlias = false)] InSync = 1,
+    [Google.Protobuf.Reflection.OriginalNameAttribute("ERROR_SYNC", PreferredAlias = false)] ErrorSync = 2,
+    [Google.Protobuf.Reflection.OriginalNameAttribute("OUT_OF_SYNC")] OutOfSync = 3,
 }
 
 /// <summary>Holder for enum ZoomDirection.</summary>

@@ -1,6 +1,7 @@
 using System.Globalization;
 using System.Text.RegularExpressions;
 using MeldaTro.Gateway.Protobuf;
+using Guid = System.Guid;
 
 namespace MeldaTro.Gateway;
 

@@ -1,5 +1,5 @@
 using System.Collections.Concurrent;
-using Alvezo.Video;
+using Alvezo.Codecs;
 using Google.Protobuf;
 using PluginLoader.Enums;
 

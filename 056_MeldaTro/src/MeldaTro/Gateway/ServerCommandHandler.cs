@@ -1,4 +1,5 @@
 using Google.Protobuf.Collections;
+using PluginLoader;
 
 using MeldaTro.Api.Interfaces;
 using MeldaTro.Api.Structures;
@@ -201,8 +202,8 @@ namespace MeldaTro.Gateway
 		/// </summary>
 		private static PluginModuleType ModuleTypeNameToEnum(string typeName) => typeName switch
 		{
-			"IIOModule" => PluginModuleType.IO,
-			"IPTZModule" => PluginModuleType.PTZ,
+			"IIOModule" => PluginModuleType.Io,
+			"IPTZModule" => PluginModuleType.Ptz,
 			"IImageModule" => PluginModuleType.Image,
 			"IMetadataModule" => PluginModuleType.Metadata,
 			_ => PluginModuleType.Image

@@ -7,6 +7,8 @@ using RemotePluginGateway.API.Service.Database.Models;
 
 namespace RemotePluginGateway.Database;
 
+using IDataProtector = Microsoft.AspNetCore.DataProtection.IDataProtector;
+
 /// <summary>
 /// Passwords are encrypted just before writing and decrypted straight after, so callers always hold
 /// plain text and the stored form is always ciphertext.

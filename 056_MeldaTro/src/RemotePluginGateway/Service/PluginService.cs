@@ -11,7 +11,6 @@ using OneOf;
 using OneOf.Types;
 using RemotePluginGateway.Util;
 using RemotePluginGateway.API.Util;
-using Models = RemotePluginGateway.API.Models;
 
 namespace RemotePluginGateway.Service;
 

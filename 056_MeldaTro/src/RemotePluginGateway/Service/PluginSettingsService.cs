@@ -116,7 +116,7 @@ public class PluginSettingsService : IPluginSettingsService
         {
             // A fresh list is built for each module. Record is checked before Live, so missing
             // profiles are appended in that order.
-            List<DbStreamTag> streamTags = [DbStreamTag.Record, DbStreamTag.Live];
+            List<DbStreamTag> streamTags = [DbStreamTag.Recording, DbStreamTag.Live];
             streamTags.ForEach(streamTag =>
             {
                 var videoProfiles = nms.StreamingSettings.VideoProfiles;

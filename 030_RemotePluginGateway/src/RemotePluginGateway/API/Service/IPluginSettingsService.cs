@@ -45,6 +45,6 @@ public interface IPluginSettingsService
     /// <summary>
     /// The named error carries the failing setting name together with its message.
     /// </summary>
-    Task<OneOf<CameraFeedbackDto, NotFound, Unknown, Error<(string name, string msg)>>> ValidateSettings(
+    Task<OneOf<CameraFeedbackDto, NotFound, Unknown, Error<(string ErrorCode, string Message)>>> ValidateSettings(
         Guid pluginLoaderId, string pluginType, SettingsSectionDto section, PluginSettingsDto settings);
 }

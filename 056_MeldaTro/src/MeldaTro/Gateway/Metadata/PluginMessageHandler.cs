@@ -41,7 +41,7 @@ public class PluginMessageHandler : IPluginMessageHandler
     metaDataInfo.mcId = Guid.Empty;
 
     DataNode node = null;
-    if (Alvezo.Metadata.MultiFormat.MultiFormatIo.Instance.TryReadNode(pluginMessage.Data.Span, ref node) &&
+    if (Alvezo.Metadata.MultiFormat.MultiFormatIo.Instance.TryReadNode(pluginMessage.Data.Span, out node) &&
         node is DataNodeGroup group
     )
     {
@@ -53,7 +53,7 @@ public class PluginMessageHandler : IPluginMessageHandler
         int globalId = 0;
 
         DataNode s1 = null;
-        if (source.TryGetValue("video", ref s1) &&
+        if (source.TryGetValue("video", out s1) &&
             (s1 as DataNode.Uuid) is { } videoNode &&
             videoNode.Value != Guid.Empty)
         {

@@ -14,4 +14,12 @@ public interface IModuleToMediaChannelMap
   void Add(Guid moduleId, Guid mediaChannelId, int globalId, int localId);
   void Clear();
   bool IsEmpty { get; }
+  /// <summary>
+  /// The module mapped to a media channel's global id.
+  /// </summary>
+  bool TryGetModuleId(uint globalId, out Guid moduleId);
+  /// <summary>
+  /// Raised after a mapping is added or the map is cleared.
+  /// </summary>
+  event Action? OnMappingChanged;
 }

@@ -9,7 +9,7 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Alvezo.Metadata.DataNode;
+using Group = Alvezo.Metadata.DataNode.Group;
 using Guid = System.Guid;
 
 namespace MeldaTro.Gateway.Service;
@@ -101,7 +101,7 @@ public class ImageMetadataAppenderService
                         ? DateTimeOffset.UtcNow
                         : cimg.Image.ReceiveTimeUtc.ToDateTimeOffset()).ToUnixTimeMilliseconds()
                     ),
-                FrameType = cimg.Image.FrameType
+                FrameType = (FrameType)cimg.Image.FrameType
             };
         }
     }

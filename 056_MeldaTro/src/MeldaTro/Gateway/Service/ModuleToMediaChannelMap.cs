@@ -11,6 +11,14 @@ internal class ModuleToMediaChannelMap : IModuleToMediaChannelMap
 
   public bool IsEmpty => _moduleToMediaChannel.IsEmpty;
 
+  public event Action? OnMappingChanged;
+
+  public bool TryGetModuleId(uint globalId, out Guid moduleId)
+  {
+    moduleId = _moduleToMediaChannel.FirstOrDefault(e => e.Value.GlobalId == globalId).Key;
+    return moduleId != Guid.Empty;
+  }
+
   public bool TryGet(Guid moduleId, out MediaChannelMapping mapping)
   {
     return _moduleToMediaChannel.TryGetValue(moduleId, out mapping);
@@ -20,10 +28,12 @@ internal class ModuleToMediaChannelMap : IModuleToMediaChannelMap
   {
     // Indexer assignment, so re-adding a module replaces its earlier mapping instead of failing.
     _moduleToMediaChannel[moduleId] = new MediaChannelMapping(mediaChannelId, globalId, localId);
+    OnMappingChanged?.Invoke();
   }
 
   public void Clear()
   {
     _moduleToMediaChannel.Clear();
+    OnMappingChanged?.Invoke();
   }
 }

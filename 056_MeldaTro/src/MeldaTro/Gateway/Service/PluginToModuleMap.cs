@@ -2,6 +2,7 @@ using ConcurrentCollections;
 using MeldaTro.Gateway.Api.Service;
 using MeldaTro.Gateway.Protobuf;
 using System.Collections.Concurrent;
+using Guid = System.Guid;
 
 namespace MeldaTro.Gateway.Service;
 

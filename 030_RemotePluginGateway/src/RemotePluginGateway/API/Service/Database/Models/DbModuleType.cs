@@ -12,4 +12,5 @@ public enum DbModuleType
     ImageModule = Image,
     IoModule = Io,
     PtzModule = Ptz,
+    Channel = Image,
 }
