@@ -62,5 +62,9 @@ public class CoreCommandBytesTests
         });
         Assert.True(command.ModuleCommandParams.PtzModuleCommandParam.OnCameraTourStartParams.HasTourName);
         RoundTrip(new PluginCommandReturnValue { Status = PluginCommandReturnValue.Types.PluginCommandStatus.Ok, MessageId = 11, ReturnValueListGuid = new[] { System.Guid.NewGuid() }.Wrap() });
+        // first commit's message code under descriptors generated here (data stream, PTZ, HTTP plugin commands)
+        RoundTrip(new PluginCommandReturnValue { ReturnValueRequestModuleDataStreamReply = new() { Channel = 2, InitialParameters = new() { Video = new() { FrameDistanceMs = 40 } } } });
+        RoundTrip(new PTZModuleCommandParam { OnSpecialFunctionsParams = new OnSpecialFunctionsParams { State = true, SpecialKey = 3 } });
+        RoundTrip(new PluginCommandParams { HttpPluginCommandParam = new() { StartStreamParams = new() { Url = "rtsp://127.0.0.1/stream" } } });
     }
 }
