@@ -17,7 +17,7 @@ public partial class NetType
 {
     public static implicit operator NetType(Type type) => new() { FullName = type.FullName ?? string.Empty };
 
-    public static implicit operator Type?(NetType? type) => type == null
+    public static implicit operator Type?(NetType? type) => string.IsNullOrEmpty(type?.FullName)
         ? null
         : AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(type.FullName)).FirstOrDefault(t => t != null);
 }
