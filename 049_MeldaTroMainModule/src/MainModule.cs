@@ -20,7 +20,7 @@ namespace MeldaTro.MainModule
     using System.Threading;
     using System.Threading.Tasks;
 
-    using Grpc.Net.Client;
+    using global::Grpc.Net.Client;
 
     using Alvezo.GHub.Sdk.Handlers;
     using Microsoft.Extensions.Configuration;
@@ -117,7 +117,7 @@ namespace MeldaTro.MainModule
         /// </summary>
         private GrpcChannel CreateGrpcChannel()
         {
-            var certList = _certificateList.GetCertificates(CertType.Client);
+            var certList = _certificateList.GetCertificates(CertType.AuthClientSendToServer);
             var certListSsl = _certificateList.GetCertificates(CertType.Ssl);
 
             var socketsHandler = new SocketsHttpHandler

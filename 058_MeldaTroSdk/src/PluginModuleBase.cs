@@ -31,7 +31,8 @@ public abstract class PluginModuleBase : IBaseModule, IBaseModulePreInit
     /// <summary>
     /// Gets the injected logger of this module.
     /// </summary>
-    ILogger IBaseModulePreInit.Logger { get; set; } = default!;
+    // The pre-init members carry no initializers: the loader sets them before the constructor runs.
+    ILogger IBaseModulePreInit.Logger { get; set; }
 
     /// <summary>
     /// Gets the module's GUID.
@@ -44,17 +45,17 @@ public abstract class PluginModuleBase : IBaseModule, IBaseModulePreInit
     /// <summary>
     /// The <see cref="SendCommandDelegate"/> to send commands to the Plugin Loader.
     /// </summary>
-    SendCommandDelegate IBaseModulePreInit.SendCommandHandler { get; set; } = default!;
+    SendCommandDelegate IBaseModulePreInit.SendCommandHandler { get; set; }
 
     /// <summary>
     /// The <see cref="PushCommandDelegate"/> to push commands to the Plugin Loader.
     /// </summary>
-    PushCommandDelegate IBaseModulePreInit.PushCommandHandler { get; set; } = default!;
+    PushCommandDelegate IBaseModulePreInit.PushCommandHandler { get; set; }
 
     /// <summary>
     /// The plugin instance that owns this module.
     /// </summary>
-    IRemotePlugin IBaseModulePreInit.Owner { get; set; } = default!;
+    IRemotePlugin IBaseModulePreInit.Owner { get; set; }
 
     /// <summary>
     /// Gets a value indicating whether the module has been disposed.

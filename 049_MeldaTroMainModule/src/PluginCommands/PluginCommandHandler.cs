@@ -2,7 +2,6 @@ using System.Reflection;
 using System.Collections.Concurrent;
 using Microsoft.Extensions.Logging;
 using MeldaTro.Api.Interfaces;
-using MeldaTro.Api.PluginExecutionModels;
 using MeldaTro.Api.Structures;
 using MeldaTro.SharedUtils;
 using PluginLoader;
@@ -102,7 +101,7 @@ namespace MeldaTro.MainModule.PluginCommands
 
             // An unknown PluginName falls back to an empty RemotePluginInfo instead of failing
             // here; the loader then decides whether it can create an instance.
-            var remotePluginInfo = _pluginLoader.GetRemotePluginInfo().FirstOrDefault(r => r.DisplayName == p.PluginName) ?? new MeldaTro.Api.PluginExecutionModels.RemotePluginInfo();
+            var remotePluginInfo = _pluginLoader.GetRemotePluginInfo().FirstOrDefault(r => r.DisplayName == p.PluginName) ?? new global::Models.PluginLoader.RemotePluginInfo();
             var createdPlugin = _pluginLoader.CreateRemotePluginInstance(remotePluginInfo, pluginGuid, new PluginConfig(p.Json), _sendDel,
                     _pushDel) ?? throw new InvalidOperationException("Plugin could not be instantiated due to an invalid config.");
             createdPlugin.NotifyModules();
@@ -265,7 +264,7 @@ namespace MeldaTro.MainModule.PluginCommands
 
             return parameters.Section switch
             {
-                Enums.SettingsSection.Connection => await ValidateConnectionSettings(feedbackChannel,
+                global::PluginLoader.Enums.SettingsSection.ConnectionSettings => await ValidateConnectionSettings(feedbackChannel,
                     pluginSettings),
                 _ => throw new ArgumentOutOfRangeException(nameof(parameters))
             };

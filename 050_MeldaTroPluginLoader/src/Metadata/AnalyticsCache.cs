@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics.CodeAnalysis;
-using Alvezo.Metadata.DataNode;
+using Group = Alvezo.Metadata.DataNode.Group;
 using Microsoft.Extensions.Caching.Memory;
 using MeldaTro.PluginLoader.Metadata.ValueConverters;
 

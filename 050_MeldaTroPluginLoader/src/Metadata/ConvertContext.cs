@@ -1,5 +1,5 @@
 using System.Xml;
-using Alvezo.Metadata.DataNode;
+using static Alvezo.Metadata.DataNode;
 using MeldaTro.PluginLoader.Metadata.ConverterEngine;
 
 namespace MeldaTro.PluginLoader.Metadata;

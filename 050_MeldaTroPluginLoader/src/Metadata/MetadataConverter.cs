@@ -1,5 +1,5 @@
 using System.Xml;
-using Alvezo.Metadata.DataNode;
+using static Alvezo.Metadata.DataNode;
 
 namespace MeldaTro.PluginLoader.Metadata;
 

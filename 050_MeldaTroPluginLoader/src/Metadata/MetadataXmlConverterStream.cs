@@ -9,6 +9,7 @@ using MeldaTro.PluginLoader.Metadata.ConverterEngine;
 using MeldaTro.PluginLoader.Metadata.ValueConverters;
 using Alvezo.Metadata;
 using static Alvezo.Metadata.DataNode;
+using TimeSpan = System.TimeSpan;
 using System.Text;
 using static Alvezo.Metadata.Constants.NodeNames;
 

@@ -1,4 +1,5 @@
 using MeldaTro.PluginLoader.Models;
+using Microsoft.Extensions.FileSystemGlobbing;
 
 namespace MeldaTro.PluginLoader.Util;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
 using System.Globalization;
 using System.Reflection;
-using Alvezo.GHub.Sdk.Device.Modules;
 using Alvezo.Metadata;
 
 namespace MeldaTro.PluginLoader.Metadata.ValueBindings;

@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Linq;
-using Alvezo.GHub.Sdk.Device.Modules;
 using MeldaTro.PluginLoader.Metadata.ContextVariables;
 using MeldaTro.PluginLoader.Metadata.Utf8Cursor;
 

@@ -1,4 +1,4 @@
-using Alvezo.Metadata.DataNode;
+using static Alvezo.Metadata.DataNode;
 
 namespace MeldaTro.PluginLoader.Metadata.ConverterEngine.Nodes;
 
