@@ -145,7 +145,16 @@ public enum FunctionKeyType
 
     /// <summary>See protobuf enum value UNKNOWN_KEY_TYPE for more documentation</summary>
     [Google.Protobuf.Reflection.OriginalNameAttribute("UNKNOWN_KEY_TYPE")]
-    UnknownKeyType = 1023
+    UnknownKeyType = 1023,
+    // Names the gateway (045) uses; aliases are left out of JSON (PreferredAlias = false).
+    [Google.Protobuf.Reflection.OriginalNameAttribute("CAMERA_LIGHT", PreferredAlias = false)] CameraLight = LightOnOff,
+    [Google.Protobuf.Reflection.OriginalNameAttribute("CAMERA_WASH", PreferredAlias = false)] CameraWash = WashOnOff,
+    [Google.Protobuf.Reflection.OriginalNameAttribute("CAMERA_PUMP", PreferredAlias = false)] CameraPump = PumpOnOff,
+    [Google.Protobuf.Reflection.OriginalNameAttribute("CAMERA_TEXT", PreferredAlias = false)] CameraText = OsdOnOff,
+    [Google.Protobuf.Reflection.OriginalNameAttribute("CAMERA_MANUAL_IRIS", PreferredAlias = false)] CameraManualIris = ManualIrisOnOff,
+    [Google.Protobuf.Reflection.OriginalNameAttribute("AUTO_FOCUS", PreferredAlias = false)] AutoFocus = AutoFocusOnOff,
+    [Google.Protobuf.Reflection.OriginalNameAttribute("CAMERA_SPEC_FUNC", PreferredAlias = false)] CameraSpecFunc = SpecialFunction,
+    [Google.Protobuf.Reflection.OriginalNameAttribute("CAMERA_ON", PreferredAlias = false)] CameraOn = CameraOnOff,
 }
 
 /// <summary>Holder for enum ImageCodecType.</summary>
@@ -327,6 +336,10 @@ public enum ZoomDirection
 
     /// <summary>See protobuf enum value ZOOM_NONE for more documentation</summary>
     [Google.Protobuf.Reflection.OriginalNameAttribute("ZOOM_NONE")]
-    ZoomNone = 2
+    ZoomNone = 2,
+    // Names the gateway (045) uses; aliases are left out of JSON (PreferredAlias = false).
+    [Google.Protobuf.Reflection.OriginalNameAttribute("OUT", PreferredAlias = false)] Out = ZoomOut,
+    [Google.Protobuf.Reflection.OriginalNameAttribute("IN", PreferredAlias = false)] In = ZoomIn,
+    [Google.Protobuf.Reflection.OriginalNameAttribute("STOP", PreferredAlias = false)] Stop = ZoomNone,
 }
 #endregion

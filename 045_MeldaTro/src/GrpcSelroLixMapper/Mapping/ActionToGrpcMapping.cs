@@ -1,6 +1,7 @@
 using ALVEZO.Gng.PLC;
 using GrpcSelroLixMapper.Helper;
-using MeldaTro.Gateway.ActionStringParser;
+using static MeldaTro.Gateway.ActionStringParser;
+using MediaChannel = MeldaTro.Gateway.ActionStringParser.MediaChannel;
 
 namespace GrpcSelroLixMapper.Mapping
 {

@@ -4,7 +4,7 @@ using ALVEZO.Gng.PLC;
 using GrpcSelroLixMapper.Helper;
 using PluginLoader;
 using PluginLoader.Enums;
-using MeldaTro.Gateway.ActionStringParser;
+using static MeldaTro.Gateway.ActionStringParser;
 
 namespace GrpcSelroLixMapper.Mapping
 {

@@ -10,5 +10,5 @@ public interface ISetupConverterService
     /// the import finishes.
     /// </summary>
     void ImportFromSelroLixSetup(HardwareSetup setup, KeyValuePair<string, byte[]>[] globalData);
-    (HardwareSetup, KeyValuePair<string, byte[]>[]) ExportToSelroLixSetup();
+    (HardwareSetup hardwareSetup, KeyValuePair<string, byte[]>[] globalData) ExportToSelroLixSetup();
 }

@@ -1,4 +1,4 @@
-using Alvezo.Metadata.DataNode;
+using Group = Alvezo.Metadata.DataNode.Group;
 
 namespace MeldaTro.Gateway.SelroLix.ActionMapping;
 

@@ -1,5 +1,5 @@
 using MeldaTro.Gateway.SelroLix.ActionMapping.Models;
-using Alvezo.Metadata.DataNode;
+using Group = Alvezo.Metadata.DataNode.Group;
 
 namespace MeldaTro.Gateway.SelroLix.Service;
 
