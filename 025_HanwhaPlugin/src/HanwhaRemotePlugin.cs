@@ -1,0 +1,60 @@
+using MeldaTro.Api.Interfaces;
+using MeldaTro.Lib.Onvif;
+using MeldaTro.Sdk;
+using Microsoft.Extensions.Logging.Abstractions;
+
+namespace HanwhaPlugin;
+
+/// <summary>
+/// A Hanwha camera: ONVIF image, IO and metadata modules and the Hanwha PTZ module, sharing one
+/// <see cref="OnvifRuntimeData"/> made from the connection settings.
+/// </summary>
+public class HanwhaRemotePlugin : PluginBase
+{
+    private OnvifRuntimeData _runtimeData;
+
+    public HanwhaRemotePlugin()
+    {
+        _runtimeData = CreateRuntimeData();
+        AddOnvifModule<IImageModule, OnvifRtspModule<HanwhaPluginIndividualSettings>>();
+        AddOnvifModule<IPTZModule, HanwhaPtzModule>();
+        AddOnvifModule<IIOModule, OnvifIoModule>();
+        AddOnvifModule<IMetadataModule, OnvifMetadataModule>();
+    }
+
+    private OnvifRuntimeData CreateRuntimeData() =>
+        new(new OnvifHelper(PluginSettings!.DeviceSettings.ConnectionSettings, Logger ?? NullLogger.Instance));
+
+    private void AddOnvifModule<TInterface, TImpl>() where TImpl : PluginModuleBase, IOnvifModule =>
+        AddModuleCapability<TInterface>(context =>
+        {
+            var module = CreateModuleInstance<TImpl>(context.ModuleId, context.SubModules.Select(m => m.ModuleId));
+            Start(module);
+            return module;
+        });
+
+    /// <summary>
+    /// PTZ and metadata modules are started by the image module that holds them once it has their profiles.
+    /// </summary>
+    private void Start(IOnvifModule module)
+    {
+        module.RuntimeData = _runtimeData;
+        module.OnAfterSettingsChanged();
+        if (module is not OnvifPtzModule<HanwhaPluginIndividualSettings> and not OnvifMetadataModule)
+            module.OnRuntimeDataReady();
+    }
+
+    protected override void OnSettingsChanged()
+    {
+        _runtimeData.Dispose();
+        _runtimeData = CreateRuntimeData();
+    }
+
+    protected override void OnSettingsUpdatedInModules()
+    {
+        foreach (var module in GetModulesOfType<IOnvifModule>())
+            Start(module);
+    }
+
+    protected override void OnDispose() => _runtimeData.Dispose();
+}

@@ -1,0 +1,86 @@
+using System.Runtime.Loader;
+using CameraStandIn;
+using MeldaTro.Api.Interfaces;
+using MeldaTro.PluginLoader;
+using MeldaTro.PluginLoader.Metadata;
+using MeldaTro.PluginLoader.Options;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Options;
+using PluginLoader;
+using PluginLoader.Enums;
+using PluginLoader.Modules;
+
+namespace BackEnd.Tests.Hanwha;
+
+public class HanwhaPluginTests
+{
+    private sealed class Config(string json) : IPluginConfig
+    {
+        public string? GetPluginConfiguration() => json;
+    }
+
+    /// <summary>The loader's plugins/ folder that the 025 build copies the plugin into.</summary>
+    private static string PluginFolder()
+    {
+        var dir = new DirectoryInfo(AppContext.BaseDirectory);
+        var configuration = dir.Parent!.Name;
+        while (!File.Exists(Path.Combine(dir.FullName, "BackEnd.slnx"))) dir = dir.Parent!;
+        return Path.Combine(dir.FullName, "043_Utils", "bin", configuration, "net10.0", "plugins");
+    }
+
+    private static async Task<string> WaitForRequest(Camera camera, string part)
+    {
+        for (var i = 0; i < 100; i++)
+        {
+            var hit = camera.Requests.FirstOrDefault(r => r.Contains(part));
+            if (hit != null) return hit;
+            await Task.Delay(100);
+        }
+        throw new TimeoutException($"No request with '{part}': {string.Join(" | ", camera.Requests)}");
+    }
+
+    [Fact]
+    public async Task LoaderFindsThePluginAndItsPtzModuleAreaZoomsOnTheDiscoveredChannel()
+    {
+        await using var camera = new Camera("admin", "secret");
+        await camera.StartAsync();
+        var services = new ServiceCollection().AddLogging()
+            .AddSingleton<IOnvifXmlMetadataConverterFactory>(new OnvifXmlMetadataConverterFactory(Path.Combine(AppContext.BaseDirectory, "MetadataTemplates")))
+            .BuildServiceProvider();
+        var loader = new RemotePluginLoader(services, Options.Create(new ApplicationOptions { PluginPath = PluginFolder() }),
+            services.GetRequiredService<ILogger<RemotePluginLoader>>(), services.GetRequiredService<ILoggerFactory>());
+
+        var info = Assert.Single(loader.GetRemotePluginInfo(), i => i.DisplayName == "Hanwha");
+        Assert.Contains("HanwhaAreaZoomChannelID", info.DefaultSettings);
+
+        Guid ptzId = Guid.NewGuid(), metadataId = Guid.NewGuid(), imageId = Guid.NewGuid();
+        var settings = $$$"""
+            {"DeviceSettings":{"ConnectionSettings":{"Host":"127.0.0.1","Port":{{{camera.HttpPort}}},"RTSPPort":{{{camera.RtspPort}}},"User":"admin","PassEnc":"secret"},
+             "IndividualSettings":{"EnablePtzDiscovery":true,"HanwhaAreaZoomChannelID":5}},
+             "ChannelSettings":{"0":{"HeadId":0,"ImageModuleId":"{{{imageId}}}"} } }
+            """;
+        var plugin = loader.CreateRemotePluginInstance(info, Guid.NewGuid(), new Config(settings),
+            _ => Task.FromResult(new PluginCommandReturnValue()), _ => Task.CompletedTask)!;
+        Assert.NotEqual(AssemblyLoadContext.Default, AssemblyLoadContext.GetLoadContext(plugin.GetType().Assembly));
+
+        Assert.Equal(PluginCommandReturnValue.Types.PluginCommandStatus.Success,
+            plugin.CreatePluginModule(new CreateModuleParams { ModuleId = ptzId, ModuleType = typeof(IPTZModule) }).Status);
+        plugin.CreatePluginModule(new CreateModuleParams { ModuleId = metadataId, ModuleType = typeof(IMetadataModule) });
+        plugin.CreatePluginModule(new CreateModuleParams { ModuleId = imageId, ModuleType = typeof(IImageModule), SubmoduleReferences = { ptzId, metadataId } });
+
+        // Channel 0 answers with an error code, channel 1 is the PTZ one: discovery wins over the configured 5.
+        await WaitForRequest(camera, "ptzsettings&action=view&Channel=1");
+        plugin.HandleGenericCommand(new ModuleCommandParams
+        {
+            ModuleId = ptzId,
+            PtzModuleCommandParam = new PTZModuleCommandParam
+            {
+                OnCameraAreaZoomParams = new OnCameraAreaZoomParams { X = 100.5f, Y = 50, ZoomDirection = ZoomDirection.ZoomIn, RectangleWidth = 7, RectangleHeight = 4, Width = 640, Height = 480 }
+            }
+        });
+        Assert.Equal("GET /stw-cgi/ptzcontrol.cgi?msubmenu=areazoom&action=control&Type=ZoomIn&Channel=1&X1=97&X2=103&Y1=48&Y2=52&TileWidth=640&TileHeight=480",
+            await WaitForRequest(camera, "areazoom"));
+        ((IDisposable)plugin).Dispose();
+    }
+}
