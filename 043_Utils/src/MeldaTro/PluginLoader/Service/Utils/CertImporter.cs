@@ -10,8 +10,6 @@ class CertImporter
     public static void Import()
     {
         var certDir = Path.GetFullPath("/etc/alvezo/pluginloader/");
-        // Without the folder (no package install) there is nothing to import.
-        if (!Directory.Exists(certDir)) return;
 
         using (var store = new X509Store(StoreName.My, StoreLocation.CurrentUser))
         {
