@@ -81,6 +81,22 @@ public class HanwhaPluginTests
         });
         Assert.Equal("GET /stw-cgi/ptzcontrol.cgi?msubmenu=areazoom&action=control&Type=ZoomIn&Channel=1&X1=97&X2=103&Y1=48&Y2=52&TileWidth=640&TileHeight=480",
             await WaitForRequest(camera, "areazoom"));
+
+        // New settings restart the modules on fresh runtime data: without discovery the configured channel is used.
+        await plugin.UpdatePluginSettings(new UpdatePluginSettingsParams
+        {
+            UpdatedSettings = """{"DeviceSettings":{"IndividualSettings":{"EnablePtzDiscovery":false,"HanwhaAreaZoomChannelID":5}}}"""
+        });
+        for (var i = 0; i < 100 && !camera.Requests.Any(r => r.Contains("areazoom") && r.Contains("Channel=5")); i++)
+        {
+            plugin.HandleGenericCommand(new ModuleCommandParams
+            {
+                ModuleId = ptzId,
+                PtzModuleCommandParam = new PTZModuleCommandParam { OnCameraAreaZoomParams = new OnCameraAreaZoomParams { X = 10, Y = 10, Width = 640, Height = 480 } }
+            });
+            await Task.Delay(100);
+        }
+        Assert.Contains(camera.Requests, r => r.Contains("areazoom&action=control&Type=1x&Channel=5"));
         ((IDisposable)plugin).Dispose();
     }
 }
