@@ -293,7 +293,9 @@ public enum StreamSelectionBehaviour
     NearestResolution = 4,
 
     // Names the SDK's stream selection (058 ImageModuleBase) uses.
-    Default = 5, MatchingOrSmaller = 6, MatchingOrSmallerOrDefault = 7, SmallerOrMatching = 8, SmallerOrMatchingOrDefault = 9
+    Default = 5, MatchingOrSmaller = 6, MatchingOrSmallerOrDefault = 7, SmallerOrMatching = 8, SmallerOrMatchingOrDefault = 9,
+    // Name the bridge (045) uses.
+    [Google.Protobuf.Reflection.OriginalNameAttribute("BY_SOCKET_DELEGATED_IP")] BySocketDelegatedIp = 10,
 }
 
 /// <summary>Holder for enum SyncState.</summary>

@@ -20,7 +20,7 @@ namespace GrpcSelroLixMapper.Mapping
             {
                 OnSetDigitalOutputParams = new OnSetDigitalOutputParams
                 {
-                    OutputId = id,
+                    OutputId = (uint)id,
                     OutputState = (PluginLoader.Enums.DigitalOutputState)state
                 }
             }, pluginSettings.RemotePluginId, moduleId);

@@ -232,7 +232,7 @@ public class GatewayCommandHandler : IGatewayCommandHandler
                             }
                         }
                 },
-                isValidResponse: static r =>
+                validateResult: static r =>
                     r.Status == PluginCommandReturnValue.Types.PluginCommandStatus.Successful);
             var res = MirrorReturnValue(rs);
             // This sets the UpdateImageStreamState result field on a settings update, whether the
@@ -404,15 +404,15 @@ public class GatewayCommandHandler : IGatewayCommandHandler
                         {
                             ImageResolution = new ImageResolution
                             {
-                                Width = command.Resolution.Width,
-                                Height = command.Resolution.Height,
+                                Width = (int)command.Resolution.Width,
+                                Height = (int)command.Resolution.Height,
                             },
                             StreamTask = new StreamTask
                             {
                                 StreamTag = command.Tag,
                                 AudioActivated = command.AudioActivated,
                                 FrameDistanceInMilliseconds = command.FrameDistanceMs,
-                                QualityLevel = (int)command.QualityLevel,
+                                QualityLevel = (uint)command.QualityLevel,
                                 StreamSelectionBehaviour = StreamSelectionBehaviour.BySocketDelegatedIp
                             }
                         }

@@ -69,7 +69,7 @@ namespace MeldaTro.Gateway.SelroLix.Service
                 {
                     var hardwareModule = new HardwareModule
                     {
-                        PluginId = module.PluginId, LocalId = module.LocalId, Type = module.Type,
+                        PluginId = module.PluginId, LocalId = module.LocalId, Type = module.Type.ToProtoModuleType(),
                         UsePtz = module.UsePTZ, DisplayName = module.DisplayName, ModuleId = module.Id,
                         SendMetadata = module.SendMetaData
                     };
@@ -129,7 +129,7 @@ namespace MeldaTro.Gateway.SelroLix.Service
                 
                 setup.MediaChannels.Add(new MediaChannel
                 {
-                    LocalId = mediaChannel.LocalId,
+                    LocalId = (uint)mediaChannel.LocalId,
                     ChannelId = mediaChannel.Id,
                     DisplayName = mediaChannel.DisplayName ?? $"Media Channel {mediaChannel.LocalId:D3}",
                     Description = mediaChannel.Description ?? string.Empty,
@@ -222,7 +222,7 @@ namespace MeldaTro.Gateway.SelroLix.Service
                         Id = module.ModuleId,
                         LocalId = module.LocalId,
                         PluginId = module.PluginId,
-                        Type = module.Type,
+                        Type = module.Type.ToDbModuleType(),
                         UsePTZ = module.UsePtz,
                         SendMetaData = module.SendMetadata
                     };

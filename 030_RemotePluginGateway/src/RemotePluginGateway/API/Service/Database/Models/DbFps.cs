@@ -7,5 +7,10 @@ public enum DbFps
 {
     Ccir,
     Eia,
-    Free
+    Free,
+
+    // Names the setup import (045) uses: CCIR is 25 fps, EIA 30 fps.
+    _25 = Ccir,
+    _30 = Eia,
+    _Default = Free
 }
