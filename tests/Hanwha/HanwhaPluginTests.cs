@@ -40,11 +40,9 @@ public class HanwhaPluginTests
         throw new TimeoutException($"No request with '{part}': {string.Join(" | ", camera.Requests)}");
     }
 
-    [Fact]
-    public async Task LoaderFindsThePluginAndItsPtzModuleAreaZoomsOnTheDiscoveredChannel()
+    /// <summary>The Hanwha plugin as the loader finds it in its plugins/ folder, set to the camera stand-in.</summary>
+    private static (IRemotePlugin, Models.PluginLoader.RemotePluginInfo) CreatePlugin(Camera camera, Guid imageId, SendCommandDelegate send)
     {
-        await using var camera = new Camera("admin", "secret");
-        await camera.StartAsync();
         var services = new ServiceCollection().AddLogging()
             .AddSingleton<IOnvifXmlMetadataConverterFactory>(new OnvifXmlMetadataConverterFactory(Path.Combine(AppContext.BaseDirectory, "MetadataTemplates")))
             .BuildServiceProvider();
@@ -52,16 +50,22 @@ public class HanwhaPluginTests
             services.GetRequiredService<ILogger<RemotePluginLoader>>(), services.GetRequiredService<ILoggerFactory>());
 
         var info = Assert.Single(loader.GetRemotePluginInfo(), i => i.DisplayName == "Hanwha");
-        Assert.Contains("HanwhaAreaZoomChannelID", info.DefaultSettings);
-
-        Guid ptzId = Guid.NewGuid(), metadataId = Guid.NewGuid(), imageId = Guid.NewGuid();
         var settings = $$$"""
             {"DeviceSettings":{"ConnectionSettings":{"Host":"127.0.0.1","Port":{{{camera.HttpPort}}},"RTSPPort":{{{camera.RtspPort}}},"User":"admin","PassEnc":"secret"},
              "IndividualSettings":{"EnablePtzDiscovery":true,"HanwhaAreaZoomChannelID":5}},
              "ChannelSettings":{"0":{"HeadId":0,"ImageModuleId":"{{{imageId}}}"} } }
             """;
-        var plugin = loader.CreateRemotePluginInstance(info, Guid.NewGuid(), new Config(settings),
-            _ => Task.FromResult(new PluginCommandReturnValue()), _ => Task.CompletedTask)!;
+        return (loader.CreateRemotePluginInstance(info, Guid.NewGuid(), new Config(settings), send, _ => Task.CompletedTask)!, info);
+    }
+
+    [Fact]
+    public async Task LoaderFindsThePluginAndItsPtzModuleAreaZoomsOnTheDiscoveredChannel()
+    {
+        await using var camera = new Camera("admin", "secret");
+        await camera.StartAsync();
+        Guid ptzId = Guid.NewGuid(), metadataId = Guid.NewGuid(), imageId = Guid.NewGuid();
+        var (plugin, info) = CreatePlugin(camera, imageId, _ => Task.FromResult(new PluginCommandReturnValue()));
+        Assert.Contains("HanwhaAreaZoomChannelID", info.DefaultSettings);
         Assert.NotEqual(AssemblyLoadContext.Default, AssemblyLoadContext.GetLoadContext(plugin.GetType().Assembly));
 
         Assert.Equal(PluginCommandReturnValue.Types.PluginCommandStatus.Success,
@@ -97,6 +101,32 @@ public class HanwhaPluginTests
             await Task.Delay(100);
         }
         Assert.Contains(camera.Requests, r => r.Contains("areazoom&action=control&Type=1x&Channel=5"));
+        ((IDisposable)plugin).Dispose();
+    }
+
+    [Fact]
+    public async Task IoModuleReportsTheCameraInputAndSetsItsRelay()
+    {
+        await using var camera = new Camera("admin", "secret");
+        await camera.StartAsync();
+        var sent = new System.Collections.Concurrent.ConcurrentQueue<PluginCommandWrapper>();
+        var (plugin, _) = CreatePlugin(camera, Guid.NewGuid(), c => { sent.Enqueue(c); return Task.FromResult(new PluginCommandReturnValue()); });
+        var ioId = Guid.NewGuid();
+        plugin.CreatePluginModule(new CreateModuleParams { ModuleId = ioId, ModuleType = typeof(IIOModule) });
+
+        for (var i = 0; i < 50 && !sent.Any(c => c.ModuleCommandParams?.IoModuleCommandParam?.OnDigitalInputChangedParams?.InputState == DigitalInputState.High); i++)
+        {
+            camera.RaiseDigitalInput(true);
+            await Task.Delay(200);
+        }
+        Assert.Contains(sent, c => c.ModuleCommandParams?.IoModuleCommandParam?.OnDigitalInputChangedParams?.InputState == DigitalInputState.High);
+
+        plugin.HandleGenericCommand(new ModuleCommandParams
+        {
+            ModuleId = ioId,
+            IoModuleCommandParam = new IOModuleCommandParam { OnSetDigitalOutputParams = new OnSetDigitalOutputParams { OutputId = 0, OutputState = DigitalOutputState.Close } }
+        });
+        Assert.Contains("closed", await WaitForRequest(camera, "SetRelayOutputSettings"));
         ((IDisposable)plugin).Dispose();
     }
 }
