@@ -1,0 +1,29 @@
+using Alvezo.Shared.Modules.Interfaces;
+using Alvezo.Shared.Modules.MicroUi;
+using Microsoft.Extensions.FileProviders;
+
+namespace Alvezo.Modules.MicroUi.MetadataMappingUi;
+
+/// <summary>
+/// The web interface of the metadata-to-action mappings, served from the module's static files.
+/// </summary>
+public class MicroUiMetadataMappingUiModule : MicroUiModuleBase
+{
+    public static void InitializeModule(IModuleInitialization init)
+    {
+        InitializeModuleBase<MicroUiMetadataMappingUiModule>(init, new MicroUi());
+    }
+
+    private class MicroUi : IMicroUi
+    {
+        public string Name => "metadata-mapping-ui";
+        public bool ProvidesApi => false;
+        public bool ProvidesUi => true;
+        public IFileProvider? StaticFilesProvider => null;
+        public IEnumerable<string> IndexFiles => ["index.html", "index.htm"];
+        public IEnumerable<Type> ApiControllers => [];
+        public IEnumerable<Type> RequiredHostServices => [];
+        public IEnumerable<OpenApiDocumentAccessor> OpenApiDocumentAccessors => [];
+        public Func<RequestContext, Task>? DynamicIndexRequestHandler => null;
+    }
+}
