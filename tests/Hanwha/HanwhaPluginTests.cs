@@ -41,7 +41,7 @@ public class HanwhaPluginTests
     }
 
     /// <summary>The Hanwha plugin as the loader finds it in its plugins/ folder, set to the camera stand-in.</summary>
-    private static (IRemotePlugin, Models.PluginLoader.RemotePluginInfo) CreatePlugin(Camera camera, Guid imageId, SendCommandDelegate send)
+    private static (IRemotePlugin, Models.PluginLoader.RemotePluginInfo) CreatePlugin(Camera camera, Guid imageId, SendCommandDelegate send, PushCommandDelegate? push = null)
     {
         var services = new ServiceCollection().AddLogging()
             .AddSingleton<IOnvifXmlMetadataConverterFactory>(new OnvifXmlMetadataConverterFactory(Path.Combine(AppContext.BaseDirectory, "MetadataTemplates")))
@@ -55,7 +55,7 @@ public class HanwhaPluginTests
              "IndividualSettings":{"EnablePtzDiscovery":true,"HanwhaAreaZoomChannelID":5}},
              "ChannelSettings":{"0":{"HeadId":0,"ImageModuleId":"{{{imageId}}}"} } }
             """;
-        return (loader.CreateRemotePluginInstance(info, Guid.NewGuid(), new Config(settings), send, _ => Task.CompletedTask)!, info);
+        return (loader.CreateRemotePluginInstance(info, Guid.NewGuid(), new Config(settings), send, push ?? (_ => Task.CompletedTask))!, info);
     }
 
     [Fact]
@@ -64,7 +64,8 @@ public class HanwhaPluginTests
         await using var camera = new Camera("admin", "secret");
         await camera.StartAsync();
         Guid ptzId = Guid.NewGuid(), metadataId = Guid.NewGuid(), imageId = Guid.NewGuid();
-        var (plugin, info) = CreatePlugin(camera, imageId, _ => Task.FromResult(new PluginCommandReturnValue()));
+        var pushed = new System.Collections.Concurrent.ConcurrentQueue<PluginCommandWrapper>();
+        var (plugin, info) = CreatePlugin(camera, imageId, _ => Task.FromResult(new PluginCommandReturnValue()), c => { pushed.Enqueue(c); return Task.CompletedTask; });
         Assert.Contains("HanwhaAreaZoomChannelID", info.DefaultSettings);
         Assert.NotEqual(AssemblyLoadContext.Default, AssemblyLoadContext.GetLoadContext(plugin.GetType().Assembly));
 
@@ -75,6 +76,9 @@ public class HanwhaPluginTests
 
         // Channel 0 answers with an error code, channel 1 is the PTZ one: discovery wins over the configured 5.
         await WaitForRequest(camera, "ptzsettings&action=view&Channel=1");
+        // The image module started its metadata submodule: the camera's ONVIF XML arrives as metadata frames.
+        for (var i = 0; i < 50 && !pushed.Any(c => c.PluginMessage?.OriginModule == metadataId); i++) await Task.Delay(100);
+        Assert.Contains(pushed, c => c.PluginMessage?.OriginModule == metadataId);
         plugin.HandleGenericCommand(new ModuleCommandParams
         {
             ModuleId = ptzId,
