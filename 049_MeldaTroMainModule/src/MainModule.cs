@@ -131,6 +131,8 @@ namespace MeldaTro.MainModule
                         // certificate and the server certificate hash must equal one of them.
                         if (certListSsl.Any())
                         {
+                            // The tool's root is not in the platform's trust store: an unknown root is allowed, the hash below pins.
+                            chain?.ChainPolicy.VerificationFlags |= X509VerificationFlags.AllowUnknownCertificateAuthority;
                             if (chain != null && !certListSsl.Any(c => chain.Build(c.Certificate)))
                             {
                                 return false;
