@@ -67,7 +67,8 @@ public class ApiHostModule : IMainBase
 
         var authBuilder = reg.Services.AddAuthorizationBuilder();
         // fallback policy: require an authenticated user, unless the hub connection is disabled and certificate authentication is off
-        authBuilder.SetFallbackPolicy(new AuthorizationPolicyBuilder()
+        // (without the hub the user comes from the client certificate, not from the default Bearer scheme)
+        authBuilder.SetFallbackPolicy(new AuthorizationPolicyBuilder(disableHubConnectionFlag && isCertAuthEnabled ? "Certificate" : "Bearer")
                         .RequireAssertion(context => disableHubConnectionFlag
                             ? isCertAuthEnabled ?
                               context.User?.Identity?.IsAuthenticated ?? false
