@@ -182,7 +182,7 @@ public class ValidateAuthenticationCertificate : Ports.IValidateAuthenticationCe
             
         return building 
                && contains //contains is checked by build but additional safety if it would be wrong
-               && chain.ChainStatus.Any(s => s.Status == X509ChainStatusFlags.UntrustedRoot || s.Status == X509ChainStatusFlags.NoError);
+               && (chain.ChainStatus.Length == 0 || chain.ChainStatus.Any(s => s.Status == X509ChainStatusFlags.UntrustedRoot || s.Status == X509ChainStatusFlags.NoError)); // a fully trusted chain reports no status at all
     }
     
     public static X509VerificationFlags BuildVerificationFlags(HttpsCertificateAuthenticationConfig config)
