@@ -65,9 +65,9 @@ public sealed class PluginCommandDispatcher
     public async Task<PluginCommandReturnValue> DispatchAsync(Guid pluginId, PluginCommandWrapper command, System.Threading.CancellationToken cancel)
     {
         // One completion source per plugin is shared by every caller and by the mapping event,
-        // whichever arrives first creates it. The wait ignores the cancellation token, so it ends
-        // only when the plugin is mapped or the entry is cancelled.
-        var pluginClientBaseAddress = await _pluginBlockers.GetOrAdd(pluginId, _ => new TaskCompletionSource<IPluginLoaderClient>()).Task;
+        // whichever arrives first creates it. The wait ends when the plugin is mapped, the entry is
+        // cancelled or the caller's token fires.
+        var pluginClientBaseAddress = await _pluginBlockers.GetOrAdd(pluginId, _ => new TaskCompletionSource<IPluginLoaderClient>()).Task.WaitAsync(cancel);
 
         var result = await pluginClientBaseAddress.SendCommandAsync(command, cancel);
 

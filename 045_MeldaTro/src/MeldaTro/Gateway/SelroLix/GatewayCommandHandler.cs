@@ -235,9 +235,7 @@ public class GatewayCommandHandler : IGatewayCommandHandler
                 validateResult: static r =>
                     r.Status == PluginCommandReturnValue.Types.PluginCommandStatus.Successful);
             var res = MirrorReturnValue(rs);
-            // This sets the UpdateImageStreamState result field on a settings update, whether the
-            // command succeeded or failed.
-            res.UpdateImageStreamState = new UpdateImageStreamStateResult();
+            res.UpdatePluginSettings = new UpdatePluginSettingsResult();
             return res;
         }, CancellationToken.None).GetAwaiter().GetResult();
     }
