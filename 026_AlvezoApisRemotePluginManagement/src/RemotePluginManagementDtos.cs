@@ -14,6 +14,7 @@ namespace Alvezo.Apis.RemotePluginManagement
     public partial class ErrorResponseDto
     {
         [System.Text.Json.Serialization.JsonPropertyName("status")]
+        [System.Text.Json.Serialization.JsonConverter(typeof(System.Text.Json.Serialization.JsonStringEnumConverter))]
         public ErrorStatusDto Status { get; set; }
 
         [System.Text.Json.Serialization.JsonPropertyName("body")]

@@ -1,5 +1,6 @@
 using System.Text.Json.Nodes;
 using MeldaTro.Sdk;
+using MeldaTro.Sdk.Utils;
 using RemotePluginGateway.API.Service.Database.Models;
 
 namespace RemotePluginGateway.Util
@@ -112,7 +113,6 @@ namespace RemotePluginGateway.Util
             _ => DbModuleType.Image
         };
 
-        static JsonObject? ToJson(LiteDB.BsonDocument? bson) =>
-            bson is null ? null : JsonNode.Parse(LiteDB.JsonSerializer.Serialize(bson)) as JsonObject;
+        static JsonObject? ToJson(LiteDB.BsonDocument? bson) => bson?.ToJsonObject();
     }
 }

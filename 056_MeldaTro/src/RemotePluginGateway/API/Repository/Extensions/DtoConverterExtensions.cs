@@ -3,6 +3,7 @@ using System.Text.Json.Nodes;
 using Alvezo.Apis.RemotePluginManagement;
 using LiteDB;
 using MeldaTro.Sdk;
+using MeldaTro.Sdk.Utils;
 using RemotePluginGateway.API.Service.Database.Models;
 using RemotePluginGateway.API.Util;
 
@@ -14,8 +15,6 @@ namespace RemotePluginGateway;
 /// </summary>
 public static class DtoConverterExtensions
 {
-    public const string MaskedPassword = "********";
-
     public static PluginDto ToApiPlugin(this DbPlugin plugin, string? pluginVersion, string? loaderVersion, string? loaderName) => new()
     {
         Id = plugin.Id,
@@ -55,7 +54,7 @@ public static class DtoConverterExtensions
                 Port = settings.DeviceSettings.ConnectionSettings.Port,
                 RtspPort = settings.DeviceSettings.ConnectionSettings.RtspPort,
                 User = settings.DeviceSettings.ConnectionSettings.User,
-                Password = settings.DeviceSettings.ConnectionSettings.Password
+                Password = settings.DeviceSettings.ConnectionSettings.Password ?? string.Empty
             },
             IndividualSettings = ToBson(settings.DeviceSettings.IndividualSettings)
         }
@@ -77,7 +76,7 @@ public static class DtoConverterExtensions
                     Port = connection?.Port ?? 0,
                     RtspPort = connection?.RtspPort ?? 0,
                     User = connection?.User,
-                    Password = maskSensitiveData ? MaskedPassword : connection?.Password
+                    Password = maskSensitiveData ? null : connection?.Password
                 },
                 IndividualSettings = ToJson(settings.DeviceSettings?.IndividualSettings)
             },
@@ -250,9 +249,7 @@ public static class DtoConverterExtensions
         };
     }
 
-    static BsonDocument? ToBson(JsonObject? json) =>
-        json is null ? null : LiteDB.JsonSerializer.Deserialize(json.ToJsonString()) as BsonDocument;
+    static BsonDocument? ToBson(JsonObject? json) => json?.ToBsonDocument();
 
-    static JsonObject? ToJson(BsonDocument? bson) =>
-        bson is null ? null : JsonNode.Parse(LiteDB.JsonSerializer.Serialize(bson)) as JsonObject;
+    static JsonObject? ToJson(BsonDocument? bson) => bson?.ToJsonObject();
 }
