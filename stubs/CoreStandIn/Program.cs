@@ -2,7 +2,8 @@
 // API 0.1.x and its callback, calls Gateway.Startup, answers each SelroLixCommand plainly (printing it, keeping pushed
 // configuration and global data in memory to hand back; GetHardwareInfo always answers with no serials) and passes
 // each GatewayCommand read from standard input (protobuf JSON, one a line) to Gateway.HandleGatewayCommand,
-// printing the result.
+// printing the result. `--setup FILE` loads the core's own saved setup (a HardwareSetup in protobuf JSON) before the
+// start; it hands out no serials.
 using System.Runtime.InteropServices;
 using Google.Protobuf;
 using MeldaTro.Gateway.Protobuf.Internal;
@@ -31,6 +32,9 @@ public static unsafe class Program
 
     public static int Main(string[] args)
     {
+        var setupArg = Array.IndexOf(args, "--setup");
+        if (setupArg >= 0 && setupArg + 1 < args.Length)
+            _setup = JsonParser.Default.Parse<HardwareSetup>(File.ReadAllText(args[setupArg + 1]));
         Console.WriteLine($"core stand-in: starting the gateway (API 0.1.0) returned {Start(0, 1, 0)}");
         string? line;
         while ((line = Console.ReadLine()) != null)
