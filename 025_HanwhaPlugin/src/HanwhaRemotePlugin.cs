@@ -16,7 +16,7 @@ public class HanwhaRemotePlugin : PluginBase
     public HanwhaRemotePlugin()
     {
         _runtimeData = CreateRuntimeData();
-        AddOnvifModule<IImageModule, OnvifRtspModule<HanwhaPluginIndividualSettings>>();
+        AddOnvifModule<IImageModule, OnvifRtspModule<HanwhaPluginIndividualSettings>>(WithSubModules);
         AddOnvifModule<IPTZModule, HanwhaPtzModule>();
         AddOnvifModule<IIOModule, OnvifIoModule>();
         AddOnvifModule<IMetadataModule, OnvifMetadataModule>();
@@ -25,13 +25,31 @@ public class HanwhaRemotePlugin : PluginBase
     private OnvifRuntimeData CreateRuntimeData() =>
         new(new OnvifHelper(PluginSettings!.DeviceSettings.ConnectionSettings, Logger ?? NullLogger.Instance));
 
-    private void AddOnvifModule<TInterface, TImpl>() where TImpl : PluginModuleBase, IOnvifModule =>
+    private void AddOnvifModule<TInterface, TImpl>(Func<ModuleCreateContext, IEnumerable<Guid>>? subModules = null)
+        where TImpl : PluginModuleBase, IOnvifModule =>
         AddModuleCapability<TInterface>(context =>
         {
-            var module = CreateModuleInstance<TImpl>(context.ModuleId, context.SubModules.Select(m => m.ModuleId));
+            var module = CreateModuleInstance<TImpl>(context.ModuleId, subModules?.Invoke(context) ?? context.SubModules.Select(m => m.ModuleId));
             Start(module);
             return module;
         });
+
+    /// <summary>
+    /// The image module streams only with a metadata submodule and steers PTZ through its PTZ submodule; image modules
+    /// made from the channel settings get none, so each missing one is created for it here.
+    /// </summary>
+    private IEnumerable<Guid> WithSubModules(ModuleCreateContext context)
+    {
+        var subModules = context.SubModules.ToList();
+        if (!subModules.OfType<IPTZModule>().Any())
+            subModules.Add(CreateSubModule<IPTZModule>());
+        if (!subModules.OfType<IMetadataModule>().Any())
+            subModules.Add(CreateSubModule<IMetadataModule>());
+        return subModules.Select(m => m.ModuleId);
+    }
+
+    private IBaseModule CreateSubModule<TInterface>() =>
+        GetModuleCapabilities().Single(c => c.ModuleInterface == typeof(TInterface)).CreateInstance(Guid.NewGuid(), []);
 
     /// <summary>
     /// PTZ and metadata modules are started by the image module that holds them once it has their profiles.

@@ -1,6 +1,6 @@
 // Part of the camera stand-in: answers the ONVIF SOAP 1.2 operations the ONVIF library calls (device, media,
-// media2, PTZ, imaging, device IO, events with pull points) with one fixed camera: one video source, one profile
-// (H.264 64x48, PTZ, metadata), one digital input and one relay. Unknown operations get an ActionNotSupported fault.
+// media2, PTZ, imaging, device IO, events with pull points) with one fixed camera: one video source, two profiles
+// (H.264 64x48, the first with PTZ and metadata), one digital input and one relay. Unknown operations get an ActionNotSupported fault.
 using System.Collections.Concurrent;
 using System.Threading.Channels;
 using System.Xml.Linq;
@@ -57,9 +57,12 @@ internal class Soap
             "tds:GetDNS" => "<tds:DNSInformation><tt:FromDHCP>false</tt:FromDHCP></tds:DNSInformation>",
             "tds:SetRelayOutputSettings" => SetRelay(Value("IdleState")),
             "trt:GetProfiles" => $"<trt:Profiles token=\"Profile_1\" fixed=\"true\"><tt:Name>Profile_1</tt:Name>{SourceConfig("tt:VideoSourceConfiguration")}" +
-                $"{EncoderConfig("tt:VideoEncoderConfiguration")}{PtzConfig("tt:PTZConfiguration")}{MetadataConfig("tt:MetadataConfiguration")}</trt:Profiles>",
+                $"{EncoderConfig("tt:VideoEncoderConfiguration")}{PtzConfig("tt:PTZConfiguration")}{MetadataConfig("tt:MetadataConfiguration")}</trt:Profiles>" +
+                $"<trt:Profiles token=\"Profile_2\" fixed=\"true\"><tt:Name>Profile_2</tt:Name>{SourceConfig("tt:VideoSourceConfiguration")}{EncoderConfig("tt:VideoEncoderConfiguration")}</trt:Profiles>",
             "tr2:GetProfiles" => $"<tr2:Profiles token=\"Profile_1\" fixed=\"true\"><tr2:Name>Profile_1</tr2:Name><tr2:Configurations>{SourceConfig("tr2:VideoSource")}" +
-                $"{Encoder2Config("tr2:VideoEncoder")}{PtzConfig("tr2:PTZ")}{MetadataConfig("tr2:Metadata")}</tr2:Configurations></tr2:Profiles>",
+                $"{Encoder2Config("tr2:VideoEncoder")}{PtzConfig("tr2:PTZ")}{MetadataConfig("tr2:Metadata")}</tr2:Configurations></tr2:Profiles>" +
+                $"<tr2:Profiles token=\"Profile_2\" fixed=\"true\"><tr2:Name>Profile_2</tr2:Name><tr2:Configurations>{SourceConfig("tr2:VideoSource")}" +
+                $"{Encoder2Config("tr2:VideoEncoder")}</tr2:Configurations></tr2:Profiles>",
             "trt:GetVideoSources" => "<trt:VideoSources token=\"VideoSource_1\"><tt:Framerate>10</tt:Framerate>" +
                 "<tt:Resolution><tt:Width>64</tt:Width><tt:Height>48</tt:Height></tt:Resolution></trt:VideoSources>",
             "trt:GetVideoSourceConfigurations" => SourceConfig("trt:Configurations"),
@@ -84,8 +87,8 @@ internal class Soap
             "trt:GetVideoEncoderConfiguration" => EncoderConfig("trt:Configuration"),
             "tr2:GetVideoEncoderConfigurations" => Encoder2Config("tr2:Configurations"),
             "tr2:GetMetadataConfigurations" => MetadataConfig("tr2:Configurations"),
-            "trt:CreateProfile" => $"<trt:Profile token=\"Profile_{Interlocked.Increment(ref _nextId) + 1}\"><tt:Name>{Value("Name")}</tt:Name></trt:Profile>",
-            "tr2:CreateProfile" => $"<tr2:Token>Profile_{Interlocked.Increment(ref _nextId) + 1}</tr2:Token>",
+            "trt:CreateProfile" => $"<trt:Profile token=\"Profile_{Interlocked.Increment(ref _nextId) + 2}\"><tt:Name>{Value("Name")}</tt:Name></trt:Profile>",
+            "tr2:CreateProfile" => $"<tr2:Token>Profile_{Interlocked.Increment(ref _nextId) + 2}</tr2:Token>",
             "trt:DeleteProfile" or "tr2:DeleteProfile" or "trt:AddVideoEncoderConfiguration" or "trt:AddVideoSourceConfiguration"
                 or "tr2:AddConfiguration" or "trt:SetVideoEncoderConfiguration" or "tr2:SetVideoEncoderConfiguration"
                 or "tr2:SetMetadataConfiguration" => "",

@@ -50,13 +50,14 @@ public class HanwhaPluginTests
             services.GetRequiredService<ILogger<RemotePluginLoader>>(), services.GetRequiredService<ILoggerFactory>());
 
         var info = Assert.Single(loader.GetRemotePluginInfo(), i => i.DisplayName == "Hanwha");
-        var settings = $$$"""
+        return (loader.CreateRemotePluginInstance(info, Guid.NewGuid(), new Config(Settings(camera, imageId)), send, push ?? (_ => Task.CompletedTask))!, info);
+    }
+
+    private static string Settings(Camera camera, Guid imageId) => $$$"""
             {"DeviceSettings":{"ConnectionSettings":{"Host":"127.0.0.1","Port":{{{camera.HttpPort}}},"RTSPPort":{{{camera.RtspPort}}},"User":"admin","PassEnc":"secret"},
              "IndividualSettings":{"EnablePtzDiscovery":true,"HanwhaAreaZoomChannelID":5}},
              "ChannelSettings":{"0":{"HeadId":0,"ImageModuleId":"{{{imageId}}}"} } }
             """;
-        return (loader.CreateRemotePluginInstance(info, Guid.NewGuid(), new Config(settings), send, push ?? (_ => Task.CompletedTask))!, info);
-    }
 
     [Fact]
     public async Task LoaderFindsThePluginAndItsPtzModuleAreaZoomsOnTheDiscoveredChannel()
@@ -105,6 +106,51 @@ public class HanwhaPluginTests
             await Task.Delay(100);
         }
         Assert.Contains(camera.Requests, r => r.Contains("areazoom&action=control&Type=1x&Channel=5"));
+        ((IDisposable)plugin).Dispose();
+    }
+
+    [Fact]
+    public async Task ImageModuleFromTheSettingsGetsPtzAndMetadataSubmodulesAndPushesTheClipFrames()
+    {
+        await using var camera = new Camera("admin", "secret");
+        await camera.StartAsync();
+        var imageId = Guid.NewGuid();
+        var sent = new System.Collections.Concurrent.ConcurrentQueue<PluginCommandWrapper>();
+        var pushed = new System.Collections.Concurrent.ConcurrentQueue<PluginCommandWrapper>();
+        var (plugin, _) = CreatePlugin(camera, imageId, c => { sent.Enqueue(c); return Task.FromResult(new PluginCommandReturnValue()); },
+            c => { pushed.Enqueue(c); return Task.CompletedTask; });
+        // As the loader does after creating an instance: the settings' channel names the image module.
+        await plugin.UpdatePluginSettings(new UpdatePluginSettingsParams { UpdatedSettings = Settings(camera, imageId) });
+
+        var created = sent.Select(c => c.ModuleCommandParams?.BaseModuleCommandParam?.NotifyModuleCreatedParams).ToList();
+        var image = Assert.Single(created, c => c?.ModuleType == "IImageModule");
+        Assert.Equal(["IMetadataModule", "IPTZModule"], image!.Submodules.GetValue().Values.Order());
+        Assert.Contains(created, c => c?.ModuleType == "IPTZModule");
+
+        for (var i = 0; i < 50 && !sent.Any(c => c.ModuleCommandParams?.ImageModuleCommandParam?.StreamTaskResponseParams?.StreamId?.GetValue() is { } id && id != Guid.Empty); i++)
+        {
+            plugin.HandleGenericCommand(new ModuleCommandParams
+            {
+                ModuleId = imageId,
+                ImageModuleCommandParam = new ImageModuleCommandParam
+                {
+                    HandleStreamTaskParams = new HandleStreamTaskParams { ImageResolution = new ImageResolution { Width = 64, Height = 48 }, StreamTask = new StreamTask { StreamTag = "live" } }
+                }
+            });
+            await Task.Delay(100);
+        }
+        var streamId = sent.Select(c => c.ModuleCommandParams?.ImageModuleCommandParam?.StreamTaskResponseParams).Last(r => r?.StreamTag == "live")!.StreamId;
+        Assert.NotEqual(Guid.Empty, streamId.GetValue());
+        plugin.HandleGenericCommand(new ModuleCommandParams
+        {
+            ModuleId = imageId,
+            ImageModuleCommandParam = new ImageModuleCommandParam { StartImageStreamParams = new StartImageStreamParams { StreamId = streamId } }
+        });
+        for (var i = 0; i < 50 && pushed.Count(c => c.ModuleCommandParams?.ImageModuleCommandParam?.NewImageCommandParam != null) < 3; i++) await Task.Delay(100);
+        var frames = pushed.Select(c => c.ModuleCommandParams?.ImageModuleCommandParam?.NewImageCommandParam).Where(f => f != null).ToList();
+        Assert.True(frames.Count >= 3, $"{frames.Count} frames");
+        Assert.All(frames, f => Assert.Equal(ImageCodecType.H264, f!.Codec));
+        Assert.Equal(FrameType.I, frames[0]!.FrameType);
         ((IDisposable)plugin).Dispose();
     }
 
