@@ -1,10 +1,12 @@
 // Stands in for the native core (a host program, not rebuilt) that loads the gateway: it fills StartupParams with
 // API 0.1.x and its callback, calls Gateway.Startup, answers each SelroLixCommand plainly (printing it, keeping pushed
-// configuration and global data in memory to hand back; GetHardwareInfo always answers with no serials) and passes
-// each GatewayCommand read from standard input (protobuf JSON, one a line) to Gateway.HandleGatewayCommand,
-// printing the result.
+// configuration and global data in memory to hand back; GetHardwareInfo always answers with no serials, GetActionInfos
+// with the action library's codes by name) and passes each GatewayCommand read from standard input (protobuf JSON, one
+// a line) to Gateway.HandleGatewayCommand, printing the result.
 using System.Runtime.InteropServices;
+using ALVEZO.Gng.PLC;
 using Google.Protobuf;
+using MeldaTro.Gateway.Protobuf;
 using MeldaTro.Gateway.Protobuf.Internal;
 using MeldaTro.Gateway.SelroLix;
 
@@ -89,6 +91,35 @@ public static unsafe class Program
         return (void*)_lastResultHandle.AddrOfPinnedObject();
     }
 
+    static readonly (string, ActionParameterType)[] Camera = [("Camera", ActionParameterType.Mediachannel)];
+    static readonly (string, ActionParameterType)[] CameraSpeed = [.. Camera, ("Speed", ActionParameterType.Int)];
+
+    /// <summary>The parameters of the core's actions; an action not named here takes its camera only.</summary>
+    static readonly Dictionary<string, (string, ActionParameterType)[]> ActionParameters = new()
+    {
+        ["PanLeft"] = CameraSpeed, ["PanRight"] = CameraSpeed, ["TiltUp"] = CameraSpeed, ["TiltDown"] = CameraSpeed,
+        ["ZoomIn"] = CameraSpeed, ["ZoomOut"] = CameraSpeed, ["FocusNear"] = CameraSpeed, ["FocusFar"] = CameraSpeed,
+        ["PrePosCallUp"] = [.. Camera, ("Position", ActionParameterType.Int)],
+        ["IPCameraRawCommand"] = [.. Camera, ("URL", ActionParameterType.Text), ("POST", ActionParameterType.Text)],
+        ["IPCameraRawCommandEx"] = [.. Camera, ("URL", ActionParameterType.Text), ("HTTPRequestMethod", ActionParameterType.Text), ("HTTPMessageBody", ActionParameterType.Text)],
+        ["CameraRAWOutput"] = [.. Camera, ("Output", ActionParameterType.Text), ("HTTPRequestMethod", ActionParameterType.Text), ("HTTPMessageBody", ActionParameterType.Text)],
+        ["CodePlcRecordActionTourStart"] = [.. Camera, ("TourID", ActionParameterType.Int), ("TourName", ActionParameterType.Text)],
+        ["CodePlcRecordActionSetOutput"] = [("Contact", ActionParameterType.Mediachannel), ("State", ActionParameterType.Int)],
+    };
+
+    /// <summary>The actions the core knows (the action library's codes, by name) with their parameters.</summary>
+    static ActionInfosWrapper ActionInfos()
+    {
+        var infos = new ActionInfosWrapper();
+        foreach (var name in Enum.GetNames<ActionCode.Code>())
+        {
+            var info = new ActionInfo { Name = name, Code = (int)Enum.Parse<ActionCode.Code>(name) };
+            info.Parameters.Add(ActionParameters.GetValueOrDefault(name, Camera).Select(p => new ActionParameterInfo { Name = p.Item1, Type = p.Item2 }));
+            infos.Actions.Add(info);
+        }
+        return infos;
+    }
+
     static bool HandleSelroLixCommand(void* context, void* commandWireData, int commandWireSize, RequestProtoBytesBuffer requestBuffer)
     {
         var command = SelroLixCommand.Parser.ParseFrom(new ReadOnlySpan<byte>(commandWireData, commandWireSize));
@@ -110,7 +141,7 @@ public static unsafe class Program
                     result.GetHardwareInfo = new GetHardwareInfoResult();
                     break;
                 case SelroLixCommand.ArgsOneofCase.GetActionInfos:
-                    result.GetActionInfos = new GetActionInfosResult { Infos = new() };
+                    result.GetActionInfos = new GetActionInfosResult { Infos = ActionInfos() };
                     break;
                 case SelroLixCommand.ArgsOneofCase.StoreGlobalData:
                     GlobalData[command.StoreGlobalData.Key] = command.StoreGlobalData.Bytes;

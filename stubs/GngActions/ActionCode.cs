@@ -1,5 +1,6 @@
 // Stands in for the action-code definitions of the core's action library (namespace ALVEZO.Gng.PLC), written from
-// 045's callers: action strings are looked up by name (Enum.TryParse), so only the names matter here.
+// 045's callers: action strings are looked up by name (Enum.TryParse), so only the names matter here (and which
+// names share a code).
 namespace ALVEZO.Gng.PLC;
 
 public static class ActionCode
@@ -100,6 +101,29 @@ public static class ActionCode
         CodePlcRecordActionZoomAtXY,
         CodePlcRecordActionZoomInStart,
         CodePlcRecordActionZoomOutStart,
+
+        // Action-string names: 045's ActionToGrpcMapping parses the name into a code of its subscribed list and
+        // CameraControlActionAnalyzer then switches on the same name, so each name the analyzer knows is the code
+        // that leads to it.
+        PanLeft = CodePlcRecordActionPanLeftStart,
+        PanRight = CodePlcRecordActionPanRightStart,
+        TiltUp = CodePlcRecordActionTiltUpStart,
+        TiltDown = CodePlcRecordActionTiltDownStart,
+        ZoomIn = CodePlcRecordActionZoomInStart,
+        ZoomOut = CodePlcRecordActionZoomOutStart,
+        FocusNear = CodePlcRecordActionFocusNearStart,
+        FocusFar = CodePlcRecordActionFocusFarStart,
+        IrisOpen = CodePlcRecordActionIrisOpen,
+        IrisClose = CodePlcRecordActionIrisClose,
+        PanStop = CodePlcRecordActionStop,
+        TiltStop = CodePlcRecordActionStop,
+        ZoomStop = CodePlcRecordActionStop,
+        FocusStop = CodePlcRecordActionStop,
+        IrisStop = CodePlcRecordActionStop,
+        IPCameraRawCommand = CodePlcRecordActionCameraApiArbitrary,
+        IPCameraRawCommandEx = CodePlcRecordActionCameraApiArbitrary,
+        CameraRAWOutput = CodePlcRecordActionCameraApiArbitrary,
+        PrePosCallUp = CodePlcRecordActionJumpToPreset,
     }
 }
 

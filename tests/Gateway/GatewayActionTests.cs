@@ -1,0 +1,66 @@
+using System.Reflection;
+using MeldaTro.Gateway.Protobuf;
+using MeldaTro.Gateway.Protobuf.Internal;
+using MeldaTro.Gateway.SelroLix;
+using MeldaTro.Gateway.SelroLix.Mapping;
+using MeldaTro.Gateway.SelroLix.Service;
+using Microsoft.Extensions.Logging.Abstractions;
+using PluginLoader;
+using RemotePluginGateway.API;
+
+namespace BackEnd.Tests.Gateway;
+
+public class GatewayActionTests
+{
+    // Keeps what the handler sends to the loaders.
+    public class SentCommands : DispatchProxy
+    {
+        public readonly TaskCompletionSource<PluginCommandWrapper> Sent = new(TaskCreationOptions.RunContinuationsAsynchronously);
+        protected override object? Invoke(MethodInfo? m, object?[]? a)
+        {
+            Sent.TrySetResult((PluginCommandWrapper)a![0]!);
+            return Task.FromResult(new PluginCommandReturnValue());
+        }
+    }
+
+    static ModuleMapping Module(System.Guid id, PluginModuleType type, int resourceType) =>
+        new() { ModuleId = id, ModuleType = type, Resources = { new ResourceMapping { GlobalNumber = 1, ResourceType = resourceType } } };
+
+    [Fact]
+    public async Task PtzActionOnAMappedCameraGoesToItsPtzModule_OtherActionsAreRefused()
+    {
+        var gateway = DispatchProxy.Create<IPluginGateway, SentCommands>();
+        var actions = new ActionSchemasService();
+        // The core's action list: PanLeft takes its camera (media channel) and a speed.
+        actions.SetActionSchemas(new ActionInfosWrapper
+        {
+            Actions = { new ActionInfo { Name = "PanLeft", Parameters = { new ActionParameterInfo { Name = "Camera", Type = ActionParameterType.Mediachannel }, new ActionParameterInfo { Name = "Speed", Type = ActionParameterType.Int } } } }
+        });
+        var handler = new GatewayCommandHandler(gateway, new SelroLixInternalMapping(), null!, actions, null!, null!, null!,
+            new GatewaySerialCommandDispatcher(gateway, NullLogger<GatewaySerialCommandDispatcher>.Instance));
+        var pluginId = System.Guid.NewGuid();
+        var ptzId = System.Guid.NewGuid();
+        GatewayCommandResult Act(string action, System.Guid? plugin = null) =>
+            handler.Handle(new GatewayCommand { ReceiveAction = new ReceiveActionCommand { PluginId = plugin ?? pluginId, ActionData = action } });
+
+        Assert.Equal(GatewayCommandResult.Types.Status.Success, handler.Handle(new GatewayCommand
+        {
+            UpdatePluginMapping = new() { PluginId = pluginId, Modules = { Module(System.Guid.NewGuid(), PluginModuleType.Imaging, 0), Module(ptzId, PluginModuleType.Ptz, 3) } }
+        }).Status);
+        // a mapping with a module type it does not know is refused whole: the plugin keeps its mapping
+        Assert.Equal("Unknown module type (Parameter 'ModuleType')", handler.Handle(new GatewayCommand
+        {
+            UpdatePluginMapping = new() { PluginId = pluginId, Modules = { Module(System.Guid.NewGuid(), PluginModuleType.Metadata, 0) } }
+        }).Message);
+
+        Assert.StartsWith("could not parse action: Unknown action 'TiltUp'", Act("TiltUp (Camera: {7, 1, Cam}, Speed: 30)").Message);
+        Assert.Equal("unknown plugin", Act("PanLeft (Camera: {7, 1, Cam}, Speed: 30)", System.Guid.NewGuid()).Message);
+        Assert.Equal("unknown action", Act("PanLeft (Camera: {7, 2, Cam}, Speed: 30)").Message);
+
+        Assert.Equal(GatewayCommandResult.ArgsOneofCase.ReceiveAction, Act("PanLeft (Camera: {7, 1, Cam}, Speed: 30)").ArgsCase);
+        var sent = await ((SentCommands)(object)gateway).Sent.Task.WaitAsync(TimeSpan.FromSeconds(5));
+        Assert.Equal(pluginId, (System.Guid)sent.Instance);
+        Assert.Equal(ptzId, (System.Guid)sent.ModuleCommandParams.ModuleId);
+        Assert.Equal(-30, sent.ModuleCommandParams.PtzModuleCommandParam.OnPanParams.Speed);
+    }
+}
