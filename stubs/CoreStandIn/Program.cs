@@ -1,14 +1,15 @@
 // Stands in for the native core (a host program, not rebuilt) that loads the gateway: it fills StartupParams with
 // API 0.1.x and its callback, calls Gateway.Startup, answers each SelroLixCommand plainly (printing it, keeping pushed
 // configuration and global data in memory to hand back; GetHardwareInfo always answers with no serials, GetActionInfos
-// with the action library's codes by name) and passes each GatewayCommand read from standard input (protobuf JSON, one
-// a line) to Gateway.HandleGatewayCommand, printing the result.
+// with the action library's codes by name and the analytics actions the gateway maps events to) and passes each
+// GatewayCommand read from standard input (protobuf JSON, one a line) to Gateway.HandleGatewayCommand, printing the result.
 using System.Runtime.InteropServices;
 using ALVEZO.Gng.PLC;
 using Google.Protobuf;
 using MeldaTro.Gateway.Protobuf;
 using MeldaTro.Gateway.Protobuf.Internal;
 using MeldaTro.Gateway.SelroLix;
+using MeldaTro.Gateway.SelroLix.ActionMapping.Models;
 
 namespace CoreStandIn;
 
@@ -117,8 +118,24 @@ public static unsafe class Program
             info.Parameters.Add(ActionParameters.GetValueOrDefault(name, Camera).Select(p => new ActionParameterInfo { Name = p.Item1, Type = p.Item2 }));
             infos.Actions.Add(info);
         }
+        // The core's analytics actions: those that the gateway's predefined action mappings fill, with the parameters they fill.
+        foreach (var mappings in SelroLixActionMappingConfigurationRoot.Default.SelroLixActionMappings.GroupBy(m => m.Action))
+            infos.Actions.Add(new ActionInfo
+            {
+                Name = mappings.Key,
+                Parameters = { mappings.SelectMany(m => m.ParameterTemplates.Keys).Distinct().Select(p => new ActionParameterInfo { Name = p, Type = AnalyticsParameterType(p) }) }
+            });
         return infos;
     }
+
+    static ActionParameterType AnalyticsParameterType(string name) => name switch
+    {
+        "Channel" => ActionParameterType.Channel,
+        "TimeStamp" or "Time" or "Since" => ActionParameterType.Timestamp,
+        "PositionX" or "PositionY" or "Confidence" => ActionParameterType.Double,
+        "TotalCount" or "Age" or "VehicleClass" => ActionParameterType.Uint32,
+        _ => ActionParameterType.String,
+    };
 
     static bool HandleSelroLixCommand(void* context, void* commandWireData, int commandWireSize, RequestProtoBytesBuffer requestBuffer)
     {
