@@ -54,7 +54,9 @@ public class EventMappingsApiController : IEventMappingsController
         {
             // The channel is always templated from the event source for these actions, so the rule
             // needs no user-supplied parameters.
-            config.ParameterTemplates["channel"] = "{{source.channel}}";
+            // (under the action's own parameter name, from the event as the predefined mappings read it)
+            foreach (var channel in action.Parameters)
+                config.ParameterTemplates[channel.Name] = "data.source.channel";
         }
         var result = _mappingManager.CreateMapping(config);
 

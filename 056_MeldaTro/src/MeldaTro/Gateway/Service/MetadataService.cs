@@ -100,7 +100,8 @@ public class MetadataService : IMetadataService
                 {
                     Type = valueSchema.Type switch
                     {
-                        Alvezo.Metadata.ValueType.String => Alvezo.Apis.MetadataInfo.ValueType.String,
+                        // the API has no uuid type: a uuid travels as its string
+                        Alvezo.Metadata.ValueType.String or Alvezo.Metadata.ValueType.Uuid => Alvezo.Apis.MetadataInfo.ValueType.String,
                         Alvezo.Metadata.ValueType.Double => Alvezo.Apis.MetadataInfo.ValueType.Double,
                         Alvezo.Metadata.ValueType.Int64 => Alvezo.Apis.MetadataInfo.ValueType.Int64,
                         Alvezo.Metadata.ValueType.Boolean => Alvezo.Apis.MetadataInfo.ValueType.Boolean,
