@@ -55,6 +55,7 @@ public class EventMappingTests : IDisposable
     {
         Environment.SetEnvironmentVariable("DB_FILENAME", _dbFile);
         _data = new DataService();
+        Environment.SetEnvironmentVariable("DB_FILENAME", null);
         _data.MediaChannelRepository.Create(new DbMediaChannel { Id = _channel, LocalId = 1, GlobalId = 7, DisplayName = "Gate" });
         _actions.SetActionSchemas(new ActionInfosWrapper
         {

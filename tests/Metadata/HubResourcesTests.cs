@@ -39,6 +39,7 @@ public class HubResourcesTests
         var dbFile = Path.Combine(Path.GetTempPath(), $"hub-resources-{Guid.NewGuid():N}.db");
         Environment.SetEnvironmentVariable("DB_FILENAME", dbFile);
         var data = new DataService();
+        Environment.SetEnvironmentVariable("DB_FILENAME", null);
         using var cts = new CancellationTokenSource(TimeSpan.FromSeconds(20));
         try
         {
