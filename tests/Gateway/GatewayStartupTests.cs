@@ -106,6 +106,7 @@ public class GatewayStartupTests
             ["HttpsDefault__UseCertificateAuthentication"] = "DontUse",
             ["DB_FILENAME"] = Path.Combine(Path.GetTempPath(), $"gateway-{Guid.NewGuid()}.db"),
         };
+        AppDomain.CurrentDomain.ProcessExit += (_, _) => File.Delete(settings["DB_FILENAME"]);
         foreach (var (name, value) in settings) Environment.SetEnvironmentVariable(name, value);
         try
         {
