@@ -20,7 +20,7 @@ namespace MeldaTro.Lib.Onvif;
 /// <summary>
 /// General Onvif implementation of an RTSP streaming instance.
 /// </summary>
-public abstract class OnvifMediaBaseRtspStreamer : IOnvifImageStreamer
+public abstract class OnvifMediaBaseRtspStreamer : IOnvifImageStreamer, IDisposable
 {
     private readonly Guid _id;
     private readonly uint _cameraProfileIndex;

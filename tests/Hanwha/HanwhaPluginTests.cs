@@ -141,16 +141,24 @@ public class HanwhaPluginTests
         }
         var streamId = sent.Select(c => c.ModuleCommandParams?.ImageModuleCommandParam?.StreamTaskResponseParams).Last(r => r?.StreamTag == "live")!.StreamId;
         Assert.NotEqual(Guid.Empty, streamId.GetValue());
-        plugin.HandleGenericCommand(new ModuleCommandParams
-        {
-            ModuleId = imageId,
-            ImageModuleCommandParam = new ImageModuleCommandParam { StartImageStreamParams = new StartImageStreamParams { StreamId = streamId } }
-        });
+        // The stream task started the chosen stream.
         for (var i = 0; i < 50 && pushed.Count(c => c.ModuleCommandParams?.ImageModuleCommandParam?.NewImageCommandParam != null) < 3; i++) await Task.Delay(100);
         var frames = pushed.Select(c => c.ModuleCommandParams?.ImageModuleCommandParam?.NewImageCommandParam).Where(f => f != null).ToList();
         Assert.True(frames.Count >= 3, $"{frames.Count} frames");
         Assert.All(frames, f => Assert.Equal(ImageCodecType.H264, f!.Codec));
         Assert.Equal(FrameType.I, frames[0]!.FrameType);
+
+        // Stopping the stream disposes its streamer: no more frames come.
+        plugin.HandleGenericCommand(new ModuleCommandParams
+        {
+            ModuleId = imageId,
+            ImageModuleCommandParam = new ImageModuleCommandParam { StopImageStreamParams = new StopImageStreamParams { StreamId = streamId } }
+        });
+        int Frames() => pushed.Count(c => c.ModuleCommandParams?.ImageModuleCommandParam?.NewImageCommandParam != null);
+        await Task.Delay(300);
+        var count = Frames();
+        await Task.Delay(500);
+        Assert.Equal(count, Frames());
         ((IDisposable)plugin).Dispose();
     }
 
