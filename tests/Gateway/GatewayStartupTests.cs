@@ -104,6 +104,7 @@ public class GatewayStartupTests
             ["HttpsSslServer__Certificate__Location"] = "CurrentUser",
             ["HttpsSslServer__Certificate__Store"] = "My",
             ["HttpsDefault__UseCertificateAuthentication"] = "DontUse",
+            ["UPDATE_CERT_LOCATION"] = "currentuser",
             ["DB_FILENAME"] = Path.Combine(Path.GetTempPath(), $"gateway-{Guid.NewGuid()}.db"),
         };
         AppDomain.CurrentDomain.ProcessExit += (_, _) => File.Delete(settings["DB_FILENAME"]);
