@@ -64,8 +64,8 @@ internal class OnvifMetaTools(ILogger logger)
 
     /// <summary>
     /// Probes one camera and returns its connection status, its heads with PTZ, resolution and
-    /// stream-limit details, and any error messages. The method reports failures through the status
-    /// and messages and does not rethrow them. Snapshot retrieval is not part of this probe.
+    /// stream-limit details and preview, and any error messages. The method reports failures through the status
+    /// and messages and does not rethrow them.
     /// </summary>
     public async Task<Tuple<CameraConnectionStatus, List<CameraHead>, IEnumerable<string>>> GetHeads(PluginSettings settings, CancellationToken cancellation)
     {
@@ -167,11 +167,12 @@ internal class OnvifMetaTools(ILogger logger)
             var t_ptz = GetPTZSupported(cameraHeads, ptz, profiles, cts.Token);
             var t_res = GetAvailableResolutions(cameraHeads, profiles, media_helper, cts.Token);
             var t_maxs = GetMaximumNumberOfStreams(cameraHeads, profiles, media_helper, cts.Token);
+            var t_snap = GetSnapshotURL(cameraHeads, media_helper, profiles, settings.DeviceSettings.ConnectionSettings, cts.Token);
 
-            // Waits for the stream check, PTZ, resolution and stream-limit tasks together. The
+            // Waits for the stream check, PTZ, resolution, stream-limit and preview tasks together. The
             // awaited tasks rethrow their faults inside an AggregateException, so the catches
             // below see them only through the general Exception branch.
-            Task.WaitAll([t_validate, t_ptz, t_res, t_maxs], cancellation);
+            Task.WaitAll([t_validate, t_ptz, t_res, t_maxs, t_snap], cancellation);
         }
         catch (MessageSecurityException)
         {

@@ -41,14 +41,18 @@ public class HanwhaPluginTests
     }
 
     /// <summary>The Hanwha plugin as the loader finds it in its plugins/ folder, set to the camera stand-in.</summary>
-    private static (IRemotePlugin, Models.PluginLoader.RemotePluginInfo) CreatePlugin(Camera camera, Guid imageId, SendCommandDelegate send, PushCommandDelegate? push = null)
+    private static RemotePluginLoader CreateLoader(out ServiceProvider services)
     {
-        var services = new ServiceCollection().AddLogging()
+        services = new ServiceCollection().AddLogging()
             .AddSingleton<IOnvifXmlMetadataConverterFactory>(new OnvifXmlMetadataConverterFactory(Path.Combine(AppContext.BaseDirectory, "MetadataTemplates")))
             .BuildServiceProvider();
-        var loader = new RemotePluginLoader(services, Options.Create(new ApplicationOptions { PluginPath = PluginFolder() }),
+        return new RemotePluginLoader(services, Options.Create(new ApplicationOptions { PluginPath = PluginFolder() }),
             services.GetRequiredService<ILogger<RemotePluginLoader>>(), services.GetRequiredService<ILoggerFactory>());
+    }
 
+    private static (IRemotePlugin, Models.PluginLoader.RemotePluginInfo) CreatePlugin(Camera camera, Guid imageId, SendCommandDelegate send, PushCommandDelegate? push = null)
+    {
+        var loader = CreateLoader(out _);
         var info = Assert.Single(loader.GetRemotePluginInfo(), i => i.DisplayName == "Hanwha");
         return (loader.CreateRemotePluginInstance(info, Guid.NewGuid(), new Config(Settings(camera, imageId)), send, push ?? (_ => Task.CompletedTask))!, info);
     }
@@ -160,6 +164,35 @@ public class HanwhaPluginTests
         await Task.Delay(500);
         Assert.Equal(count, Frames());
         ((IDisposable)plugin).Dispose();
+    }
+
+    [Fact]
+    public async Task LoaderValidatesConnectionSettingsWithTheHanwhaFeedbackChannel()
+    {
+        await using var camera = new Camera("admin", "secret");
+        await camera.StartAsync();
+        var loader = CreateLoader(out var services);
+        var handler = new MeldaTro.MainModule.PluginCommands.PluginCommandHandler(loader, services.GetRequiredService<ILoggerFactory>(),
+            _ => Task.FromResult(new PluginCommandReturnValue()), _ => Task.CompletedTask);
+        Task<PluginCommandReturnValue> Validate(string type, string password) => handler.ValidateSettings(new ValidateSettingsParams
+        {
+            PluginType = type,
+            Section = SettingsSection.ConnectionSettings,
+            Settings = $$$"""{"DeviceSettings":{"ConnectionSettings":{"Host":"127.0.0.1","Port":{{{camera.HttpPort}}},"RTSPPort":{{{camera.RtspPort}}},"User":"admin","PassEnc":"{{{password}}}"} } }"""
+        });
+
+        var feedback = (await Validate("Hanwha", "secret")).ReturnValueCameraFeedback.ConnectionSettings;
+        Assert.Equal(ConnectionSettingsFeedback.Types.CameraConnectionStatus.CameraConnectionStatusConnected, feedback.Status);
+        Assert.Equal(1, feedback.CameraHeads);
+        var head = Assert.Single(feedback.CameraHeadInformation);
+        // The preview is the camera's snapshot JPEG, base64.
+        Assert.Equal([0xff, 0xd8], Convert.FromBase64String(head.PreviewImage)[..2]);
+
+        feedback = (await Validate("Hanwha", "wrong")).ReturnValueCameraFeedback.ConnectionSettings;
+        Assert.Equal(ConnectionSettingsFeedback.Types.CameraConnectionStatus.CameraConnectionStatusInvalidCredentials, feedback.Status);
+        Assert.Contains("Invalid credentials", feedback.ErrorMessages.Value);
+
+        Assert.Equal(PluginCommandReturnValue.Types.PluginCommandStatus.PluginNotFound, (await Validate("NoSuchPlugin", "secret")).Status);
     }
 
     [Fact]

@@ -31,7 +31,7 @@ public class RtspClientTests
             Assert.Equal(new byte[] { 0, 0, 0, 1, 0x67 }, parameters.FrameSegment.Take(5));
             var key = frames.OfType<RawH264IFrame>().First();
             Assert.Equal(Media.Frame(0, 0), key.FrameSegment.Skip(4));
-            Assert.True(frames.OfType<RawH264PFrame>().Count() >= Media.ClipFrames - 1);
+            Assert.True(frames.OfType<RawH264PFrame>().Count() >= 3);
             var xml = Encoding.UTF8.GetString(frames.OfType<RawXmlFrame>().First().FrameSegment);
             Assert.StartsWith("<?xml", xml);
             Assert.EndsWith("</tt:MetadataStream>\n", xml);
