@@ -12,6 +12,7 @@ namespace HanwhaPlugin;
 public class HanwhaRemotePlugin : PluginBase
 {
     private OnvifRuntimeData _runtimeData;
+    private readonly Dictionary<Guid, List<Guid>> _createdSubModules = new();
 
     public HanwhaRemotePlugin()
     {
@@ -36,20 +37,25 @@ public class HanwhaRemotePlugin : PluginBase
 
     /// <summary>
     /// The image module streams only with a metadata submodule and steers PTZ through its PTZ submodule; image modules
-    /// made from the channel settings get none, so each missing one is created for it here.
+    /// made from the channel settings get none, so each missing one is created for it here (and removed with it).
     /// </summary>
     private IEnumerable<Guid> WithSubModules(ModuleCreateContext context)
     {
         var subModules = context.SubModules.ToList();
+        var created = _createdSubModules[context.ModuleId] = [];
         if (!subModules.OfType<IPTZModule>().Any())
-            subModules.Add(CreateSubModule<IPTZModule>());
+            subModules.Add(CreateSubModule<IPTZModule>(created));
         if (!subModules.OfType<IMetadataModule>().Any())
-            subModules.Add(CreateSubModule<IMetadataModule>());
+            subModules.Add(CreateSubModule<IMetadataModule>(created));
         return subModules.Select(m => m.ModuleId);
     }
 
-    private IBaseModule CreateSubModule<TInterface>() =>
-        GetModuleCapabilities().Single(c => c.ModuleInterface == typeof(TInterface)).CreateInstance(Guid.NewGuid(), []);
+    private IBaseModule CreateSubModule<TInterface>(List<Guid> created)
+    {
+        var id = Guid.NewGuid();
+        created.Add(id);
+        return GetModuleCapabilities().Single(c => c.ModuleInterface == typeof(TInterface)).CreateInstance(id, []);
+    }
 
     /// <summary>
     /// PTZ and metadata modules are started by the image module that holds them once it has their profiles.
@@ -70,6 +76,11 @@ public class HanwhaRemotePlugin : PluginBase
 
     protected override void OnSettingsUpdatedInModules()
     {
+        foreach (var (imageId, subModules) in _createdSubModules.Where(e => GetModule(e.Key) is null).ToList())
+        {
+            subModules.ForEach(id => RemovePluginModule(new PluginLoader.RemoveModuleParams { ModuleId = id }));
+            _createdSubModules.Remove(imageId);
+        }
         foreach (var module in GetModulesOfType<IOnvifModule>())
             Start(module);
     }

@@ -163,6 +163,10 @@ public class HanwhaPluginTests
         var count = Frames();
         await Task.Delay(500);
         Assert.Equal(count, Frames());
+
+        // A channel without image module removes the module and the submodules made for it.
+        await plugin.UpdatePluginSettings(new UpdatePluginSettingsParams { UpdatedSettings = $$"""{"ChannelSettings":{"0":{"ImageModuleId":"{{Guid.Empty}}"} } }""" });
+        Assert.Empty(plugin.GetInstanceDescriptor().Modules);
         ((IDisposable)plugin).Dispose();
     }
 

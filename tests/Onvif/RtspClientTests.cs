@@ -20,9 +20,17 @@ public class RtspClientTests
         var frames = new List<RawFrame>();
         using var client = new RtspClient(new ConnectionParameters(new Uri($"rtsp://127.0.0.1:{camera.RtspPort}/stream1"),
             new NetworkCredential("admin", "secret")) { RequiredTracks = RequiredTracks.Video | RequiredTracks.Metadata });
-        client.FrameReceived += (_, frame) => { lock (frames) frames.Add(frame); };
+        // Receives until the clip has gone round once (at most 5 s).
+        using var cts = new CancellationTokenSource(5000);
+        client.FrameReceived += (_, frame) =>
+        {
+            lock (frames)
+            {
+                frames.Add(frame);
+                if (frames.OfType<RawH264PFrame>().Count() >= Media.ClipFrames - 1 && frames.OfType<RawXmlFrame>().Any()) cts.Cancel();
+            }
+        };
         await client.ConnectAsync(new RtspRequestParams());
-        using var cts = new CancellationTokenSource(1300);
         await Assert.ThrowsAnyAsync<OperationCanceledException>(() => client.ReceiveAsync(cts.Token));
 
         lock (frames)
@@ -31,7 +39,7 @@ public class RtspClientTests
             Assert.Equal(new byte[] { 0, 0, 0, 1, 0x67 }, parameters.FrameSegment.Take(5));
             var key = frames.OfType<RawH264IFrame>().First();
             Assert.Equal(Media.Frame(0, 0), key.FrameSegment.Skip(4));
-            Assert.True(frames.OfType<RawH264PFrame>().Count() >= 3);
+            Assert.True(frames.OfType<RawH264PFrame>().Count() >= Media.ClipFrames - 1);
             var xml = Encoding.UTF8.GetString(frames.OfType<RawXmlFrame>().First().FrameSegment);
             Assert.StartsWith("<?xml", xml);
             Assert.EndsWith("</tt:MetadataStream>\n", xml);
