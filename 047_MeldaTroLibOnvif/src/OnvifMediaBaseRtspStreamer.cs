@@ -494,9 +494,10 @@ public abstract class OnvifMediaBaseRtspStreamer : IOnvifImageStreamer, IDisposa
 
         try
         {
-            // This prevents a second start while a stream is running. StartStreamInternal also
-            // guards against this with its own semaphore wait.
-            if (StreamActive())
+            // This prevents a second start while a stream is running or still starting (a second task
+            // would replace the one StopStream waits for). StartStreamInternal also guards against
+            // this with its own semaphore wait.
+            if (StreamActive() || !currentTask.IsCompleted)
                 return;
             
             currentTask = Task.Run(() => StartStreamInternal());

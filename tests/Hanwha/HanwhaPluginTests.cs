@@ -145,7 +145,12 @@ public class HanwhaPluginTests
         }
         var streamId = sent.Select(c => c.ModuleCommandParams?.ImageModuleCommandParam?.StreamTaskResponseParams).Last(r => r?.StreamTag == "live")!.StreamId;
         Assert.NotEqual(Guid.Empty, streamId.GetValue());
-        // The stream task started the chosen stream.
+        // The stream task started the chosen stream; the core's start right after it changes nothing.
+        plugin.HandleGenericCommand(new ModuleCommandParams
+        {
+            ModuleId = imageId,
+            ImageModuleCommandParam = new ImageModuleCommandParam { StartImageStreamParams = new StartImageStreamParams { StreamId = streamId } }
+        });
         for (var i = 0; i < 50 && pushed.Count(c => c.ModuleCommandParams?.ImageModuleCommandParam?.NewImageCommandParam != null) < 3; i++) await Task.Delay(100);
         var frames = pushed.Select(c => c.ModuleCommandParams?.ImageModuleCommandParam?.NewImageCommandParam).Where(f => f != null).ToList();
         Assert.True(frames.Count >= 3, $"{frames.Count} frames");
