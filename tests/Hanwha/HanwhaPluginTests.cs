@@ -41,14 +41,18 @@ public class HanwhaPluginTests
     }
 
     /// <summary>The Hanwha plugin as the loader finds it in its plugins/ folder, set to the camera stand-in.</summary>
-    private static (IRemotePlugin, Models.PluginLoader.RemotePluginInfo) CreatePlugin(Camera camera, Guid imageId, SendCommandDelegate send, PushCommandDelegate? push = null)
+    private static RemotePluginLoader CreateLoader(out ServiceProvider services)
     {
-        var services = new ServiceCollection().AddLogging()
+        services = new ServiceCollection().AddLogging()
             .AddSingleton<IOnvifXmlMetadataConverterFactory>(new OnvifXmlMetadataConverterFactory(Path.Combine(AppContext.BaseDirectory, "MetadataTemplates")))
             .BuildServiceProvider();
-        var loader = new RemotePluginLoader(services, Options.Create(new ApplicationOptions { PluginPath = PluginFolder() }),
+        return new RemotePluginLoader(services, Options.Create(new ApplicationOptions { PluginPath = PluginFolder() }),
             services.GetRequiredService<ILogger<RemotePluginLoader>>(), services.GetRequiredService<ILoggerFactory>());
+    }
 
+    private static (IRemotePlugin, Models.PluginLoader.RemotePluginInfo) CreatePlugin(Camera camera, Guid imageId, SendCommandDelegate send, PushCommandDelegate? push = null)
+    {
+        var loader = CreateLoader(out _);
         var info = Assert.Single(loader.GetRemotePluginInfo(), i => i.DisplayName == "Hanwha");
         return (loader.CreateRemotePluginInstance(info, Guid.NewGuid(), new Config(Settings(camera, imageId)), send, push ?? (_ => Task.CompletedTask))!, info);
     }
@@ -141,7 +145,12 @@ public class HanwhaPluginTests
         }
         var streamId = sent.Select(c => c.ModuleCommandParams?.ImageModuleCommandParam?.StreamTaskResponseParams).Last(r => r?.StreamTag == "live")!.StreamId;
         Assert.NotEqual(Guid.Empty, streamId.GetValue());
-        // The stream task started the chosen stream.
+        // The stream task started the chosen stream; the core's start right after it changes nothing.
+        plugin.HandleGenericCommand(new ModuleCommandParams
+        {
+            ModuleId = imageId,
+            ImageModuleCommandParam = new ImageModuleCommandParam { StartImageStreamParams = new StartImageStreamParams { StreamId = streamId } }
+        });
         for (var i = 0; i < 50 && pushed.Count(c => c.ModuleCommandParams?.ImageModuleCommandParam?.NewImageCommandParam != null) < 3; i++) await Task.Delay(100);
         var frames = pushed.Select(c => c.ModuleCommandParams?.ImageModuleCommandParam?.NewImageCommandParam).Where(f => f != null).ToList();
         Assert.True(frames.Count >= 3, $"{frames.Count} frames");
@@ -159,7 +168,40 @@ public class HanwhaPluginTests
         var count = Frames();
         await Task.Delay(500);
         Assert.Equal(count, Frames());
+
+        // A channel without image module removes the module and the submodules made for it.
+        await plugin.UpdatePluginSettings(new UpdatePluginSettingsParams { UpdatedSettings = $$"""{"ChannelSettings":{"0":{"ImageModuleId":"{{Guid.Empty}}"} } }""" });
+        Assert.Empty(plugin.GetInstanceDescriptor().Modules);
         ((IDisposable)plugin).Dispose();
+    }
+
+    [Fact]
+    public async Task LoaderValidatesConnectionSettingsWithTheHanwhaFeedbackChannel()
+    {
+        await using var camera = new Camera("admin", "secret");
+        await camera.StartAsync();
+        var loader = CreateLoader(out var services);
+        var handler = new MeldaTro.MainModule.PluginCommands.PluginCommandHandler(loader, services.GetRequiredService<ILoggerFactory>(),
+            _ => Task.FromResult(new PluginCommandReturnValue()), _ => Task.CompletedTask);
+        Task<PluginCommandReturnValue> Validate(string type, string password) => handler.ValidateSettings(new ValidateSettingsParams
+        {
+            PluginType = type,
+            Section = SettingsSection.ConnectionSettings,
+            Settings = $$$"""{"DeviceSettings":{"ConnectionSettings":{"Host":"127.0.0.1","Port":{{{camera.HttpPort}}},"RTSPPort":{{{camera.RtspPort}}},"User":"admin","PassEnc":"{{{password}}}"} } }"""
+        });
+
+        var feedback = (await Validate("Hanwha", "secret")).ReturnValueCameraFeedback.ConnectionSettings;
+        Assert.Equal(ConnectionSettingsFeedback.Types.CameraConnectionStatus.CameraConnectionStatusConnected, feedback.Status);
+        Assert.Equal(1, feedback.CameraHeads);
+        var head = Assert.Single(feedback.CameraHeadInformation);
+        // The preview is the camera's snapshot JPEG, base64.
+        Assert.Equal([0xff, 0xd8], Convert.FromBase64String(head.PreviewImage)[..2]);
+
+        feedback = (await Validate("Hanwha", "wrong")).ReturnValueCameraFeedback.ConnectionSettings;
+        Assert.Equal(ConnectionSettingsFeedback.Types.CameraConnectionStatus.CameraConnectionStatusInvalidCredentials, feedback.Status);
+        Assert.Contains("Invalid credentials", feedback.ErrorMessages.Value);
+
+        Assert.Equal(PluginCommandReturnValue.Types.PluginCommandStatus.PluginNotFound, (await Validate("NoSuchPlugin", "secret")).Status);
     }
 
     [Fact]
