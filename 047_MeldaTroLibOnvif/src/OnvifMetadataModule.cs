@@ -51,10 +51,8 @@ namespace MeldaTro.Lib.Onvif
         public OnvifMetadataModule()
             : base()
         {
-            // When the owner assembly has no directory, the templates path becomes the relative
-            // "MetadataTemplates", resolved against the working directory.
-            string? pluginDir = Path.GetDirectoryName(Owner.GetType().Assembly.Location);
-            _templatesPath = Path.Combine(pluginDir ?? string.Empty, "MetadataTemplates");
+            // The loader's "MetadataTemplates", the folder its ONVIF XML converter reads templates from.
+            _templatesPath = Path.Combine(AppContext.BaseDirectory, "MetadataTemplates");
         }
 
         public ILogger GetLogger() => Logger;
@@ -368,7 +366,7 @@ namespace MeldaTro.Lib.Onvif
 
         public void SaveKeyedTemplate(XElement keyedTemplate, string topicPath)
         {
-            // Save generated keyed templates to MetadataTemplates for debugging
+            // Save generated keyed templates to MetadataTemplates, where the converter looks them up
             string outDir = Path.Combine(_templatesPath, "GeneratedTemplates");
             // The directory is created before the save, but a failure here is not caught and
             // reaches the caller's handler.

@@ -166,10 +166,10 @@ internal class Soap
 
     private static readonly string EventProperties =
         "<tev:TopicNamespaceLocation>http://www.onvif.org/onvif/ver10/topics/topicns.xml</tev:TopicNamespaceLocation><wsnt:FixedTopicSet>true</wsnt:FixedTopicSet>" +
-        "<wstop:TopicSet><tns1:Device><tns1:Trigger>" +
-        $"<tns1:DigitalInput wstop:topic=\"true\">{string.Format(MessageDescription, "InputToken")}</tns1:DigitalInput>" +
-        $"<tns1:Relay wstop:topic=\"true\">{string.Format(MessageDescription, "RelayToken")}</tns1:Relay>" +
-        "</tns1:Trigger></tns1:Device></wstop:TopicSet>" +
+        "<wstop:TopicSet><tns1:Device><Trigger>" +
+        $"<DigitalInput wstop:topic=\"true\">{string.Format(MessageDescription, "InputToken")}</DigitalInput>" +
+        $"<Relay wstop:topic=\"true\">{string.Format(MessageDescription, "RelayToken")}</Relay>" +
+        "</Trigger></tns1:Device></wstop:TopicSet>" +
         "<wsnt:TopicExpressionDialect>http://www.onvif.org/ver10/tev/topicExpression/ConcreteSet</wsnt:TopicExpressionDialect>" +
         "<tev:MessageContentFilterDialect>http://www.onvif.org/ver10/tev/messageContentFilter/ItemFilter</tev:MessageContentFilterDialect>" +
         "<tev:MessageContentSchemaLocation>http://www.onvif.org/onvif/ver10/schema/onvif.xsd</tev:MessageContentSchemaLocation>";
