@@ -118,16 +118,21 @@ public static class Media
         return o.ToArray();
     }
 
-    public static string MetadataXml(bool inputState, int objectX)
+    /// <summary>Document <paramref name="n"/> of one a second: a person walks through the picture in 10 s (a new object id
+    /// each time), then the scene stays empty for 15 s, so the tracker sees its objects end.</summary>
+    public static string MetadataXml(bool inputState, int n)
     {
         var now = DateTime.UtcNow.ToString("yyyy-MM-ddTHH:mm:ss.fffZ");
+        var objectX = n % 25;
+        var person = objectX >= 10 ? "" :
+            $"<tt:Object ObjectId=\"{n / 25 + 1}\"><tt:Appearance><tt:Shape>" +
+            $"<tt:BoundingBox left=\"{objectX / 10.0 - 0.5:0.0}\" top=\"0.5\" right=\"{objectX / 10.0:0.0}\" bottom=\"0.0\"/>" +
+            "<tt:CenterOfGravity x=\"0.0\" y=\"0.25\"/></tt:Shape><tt:Class><tt:Type Likelihood=\"0.9\">Human</tt:Type></tt:Class>" +
+            "</tt:Appearance></tt:Object>";
         return "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n" +
             "<tt:MetadataStream xmlns:tt=\"http://www.onvif.org/ver10/schema\" xmlns:wsnt=\"http://docs.oasis-open.org/wsn/b-2\" " +
             "xmlns:tns1=\"http://www.onvif.org/ver10/topics\">" +
-            $"<tt:VideoAnalytics><tt:Frame UtcTime=\"{now}\" Source=\"VideoSource_1\"><tt:Object ObjectId=\"1\"><tt:Appearance><tt:Shape>" +
-            $"<tt:BoundingBox left=\"{objectX / 10.0 - 0.5:0.0}\" top=\"0.5\" right=\"{objectX / 10.0:0.0}\" bottom=\"0.0\"/>" +
-            "<tt:CenterOfGravity x=\"0.0\" y=\"0.25\"/></tt:Shape><tt:Class><tt:Type Likelihood=\"0.9\">Human</tt:Type></tt:Class>" +
-            "</tt:Appearance></tt:Object></tt:Frame></tt:VideoAnalytics>" +
+            $"<tt:VideoAnalytics><tt:Frame UtcTime=\"{now}\" Source=\"VideoSource_1\">{person}</tt:Frame></tt:VideoAnalytics>" +
             "<tt:Event><wsnt:NotificationMessage><wsnt:Topic Dialect=\"http://www.onvif.org/ver10/tev/topicExpression/ConcreteSet\">" +
             "tns1:Device/Trigger/DigitalInput</wsnt:Topic><wsnt:Message>" + InputMessage(inputState, "Changed") +
             "</wsnt:Message></wsnt:NotificationMessage></tt:Event></tt:MetadataStream>\n";

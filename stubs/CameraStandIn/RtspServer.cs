@@ -169,7 +169,7 @@ internal class RtspServer : IDisposable
         {
             for (var n = 0; !token.IsCancellationRequested; n++)
             {
-                var xml = Media.Utf8(Media.MetadataXml(_camera.InputState, n % 10));
+                var xml = Media.Utf8(Media.MetadataXml(_camera.InputState, n));
                 var timestamp = (uint)(n * 90000);
                 // Two packets per document, so the receiver has to join them up to the marker bit.
                 var half = xml.Length / 2;
