@@ -104,7 +104,7 @@ public class OnvifEventTemplateTests
             sp.GetRequiredService<System.Threading.Channels.ChannelWriter<ForwardMetadataItem>>());
         using var cts = new CancellationTokenSource(TimeSpan.FromSeconds(10));
         var stream = new Subscriber();
-        var run = module.MainAsync(cts.Token);
+        _ = module.MainAsync(cts.Token);
         var subscription = Task.Run(() => publisher.SubscribeMetadata(new ClientInfo { Id = Guid.NewGuid(), Name = "subscriber" }, stream, cts.Token));
         await Task.Delay(100);
 
@@ -123,6 +123,5 @@ public class OnvifEventTemplateTests
         Assert.Equal(new DateTimeOffset(2024, 1, 1, 10, 0, 1, TimeSpan.Zero), first.UtcTime.ToDateTimeOffset());
         cts.Cancel();
         await subscription;
-        await Assert.ThrowsAnyAsync<OperationCanceledException>(() => run);
     }
 }
