@@ -114,6 +114,52 @@ public class HanwhaPluginTests
     }
 
     [Fact]
+    public async Task PtzModuleMovesStopsAndCallsUpAndSavesPresets()
+    {
+        await using var camera = new Camera("admin", "secret");
+        await camera.StartAsync();
+        Guid ptzId = Guid.NewGuid(), imageId = Guid.NewGuid();
+        var (plugin, _) = CreatePlugin(camera, imageId, _ => Task.FromResult(new PluginCommandReturnValue()));
+        plugin.CreatePluginModule(new CreateModuleParams { ModuleId = ptzId, ModuleType = typeof(IPTZModule) });
+        plugin.CreatePluginModule(new CreateModuleParams { ModuleId = imageId, ModuleType = typeof(IImageModule), SubmoduleReferences = { ptzId } });
+        await WaitForRequest(camera, "ptzsettings&action=view&Channel=1");
+        PluginCommandReturnValue Ptz(PTZModuleCommandParam param) => plugin.HandleGenericCommand(new ModuleCommandParams { ModuleId = ptzId, PtzModuleCommandParam = param });
+        string[] Sent(string operation) => camera.Requests.Where(r => r.StartsWith(operation + " ")).ToArray();
+
+        // Right, down and zoom in at full speed make one continuous move: ONVIF's tilt up and zoom tele are positive.
+        Ptz(new PTZModuleCommandParam { OnPanParams = new OnPanParams { Speed = 255 } });
+        Ptz(new PTZModuleCommandParam { OnTiltParams = new OnTiltParams { Speed = 255 } });
+        Ptz(new PTZModuleCommandParam { OnZoomInOutParams = new OnZoomInOutParams { Speed = -255 } });
+        bool FullMove() => Sent("tptz:ContinuousMove").Any(r => r.Contains(">Profile_1<") && r.Contains("<PanTilt x=\"1\" y=\"-1\"") && r.Contains("<Zoom x=\"1\""));
+        for (var i = 0; i < 50 && !FullMove(); i++) await Task.Delay(100);
+        Assert.True(FullMove(), string.Join(" | ", Sent("tptz:ContinuousMove")));
+        Ptz(new PTZModuleCommandParam { OnPanParams = new OnPanParams { Speed = 0 } });
+        Ptz(new PTZModuleCommandParam { OnTiltParams = new OnTiltParams { Speed = 0 } });
+        Ptz(new PTZModuleCommandParam { OnZoomInOutParams = new OnZoomInOutParams { Speed = 0 } });
+        Assert.Contains(">Profile_1<", await WaitForRequest(camera, "tptz:Stop"));
+
+        // Preset 0 is the home position; an unknown preset is ignored; preset 1 is called up by its token.
+        Ptz(new PTZModuleCommandParam { OnPrePosCallUpParams = new OnPrePosCallUpParams { Position = 0 } });
+        await WaitForRequest(camera, "tptz:GotoHomePosition");
+        Assert.Equal(PluginCommandReturnValue.Types.PluginCommandStatus.PccOk, Ptz(new PTZModuleCommandParam { OnPrePosCallUpParams = new OnPrePosCallUpParams { Position = 9 } }).Status);
+        Ptz(new PTZModuleCommandParam { OnPrePosCallUpParams = new OnPrePosCallUpParams { Position = 1 } });
+        Assert.Contains("<PresetToken xmlns=\"http://www.onvif.org/ver20/ptz/wsdl\">Preset_1<", await WaitForRequest(camera, "tptz:GotoPreset"));
+
+        // Saving beyond the camera's 16 presets sends nothing; saving 2 names it "2" and the camera's new token is called up.
+        Ptz(new PTZModuleCommandParam { OnPrePosSaveParams = new OnPrePosSaveParams { Position = 17 } });
+        Ptz(new PTZModuleCommandParam { OnPrePosSaveParams = new OnPrePosSaveParams { Position = 2 } });
+        for (var i = 0; i < 50 && !Sent("tptz:GotoPreset").Any(r => r.Contains(">Preset_2<")); i++)
+        {
+            Ptz(new PTZModuleCommandParam { OnPrePosCallUpParams = new OnPrePosCallUpParams { Position = 2 } });
+            await Task.Delay(100);
+        }
+        Assert.Contains(">2</PresetName>", Assert.Single(Sent("tptz:SetPreset")));
+        Assert.Contains(Sent("tptz:GotoPreset"), r => r.Contains(">Preset_2<"));
+        Assert.All(Sent("tptz:GotoPreset"), r => Assert.Matches(">Preset_[12]<", r));
+        ((IDisposable)plugin).Dispose();
+    }
+
+    [Fact]
     public async Task ImageModuleFromTheSettingsGetsPtzAndMetadataSubmodulesAndPushesTheClipFrames()
     {
         await using var camera = new Camera("admin", "secret");
