@@ -85,17 +85,18 @@ public class GatewayMetadataTests
         }
     }
 
-    [Fact]
-    public async Task SubscribeMetadata_ReceivesAPluginsFrameOfAMappedChannel()
+    /// <summary>
+    /// Hands the frames to the gateway as the loader's event messages for an image module mapped to global number 7
+    /// (the gateway's own map, as NotifySetupChanged fills it) and returns the first frame a SubscribeMetadata client gets.
+    /// </summary>
+    internal static async Task<GInsights.MessageBroker.Protos.MetadataFrame> FirstPublishedFrame(Guid imageModule, params DataNode.Group[] frames)
     {
         var services = new ServiceCollection();
         services.AddMetadataForwarding();
         var sp = services.BuildServiceProvider();
         var publisher = new MetadataPublisherService(NullLogger<MetadataPublisherService>.Instance);
         var module = new MetadataPublisherModule(NullLogger<MetadataPublisherModule>.Instance, sp.GetRequiredService<System.Threading.Channels.ChannelReader<ForwardMetadataItem>>(), publisher);
-        // The gateway's own map (internal), as NotifySetupChanged fills it.
         var channels = (IModuleToMediaChannelMap)Activator.CreateInstance(typeof(PluginMessageHandler).Assembly.GetType("MeldaTro.Gateway.Service.ModuleToMediaChannelMap")!, true)!;
-        var imageModule = Guid.NewGuid();
         channels.Add(imageModule, Guid.NewGuid(), 7, 1);
         var handler = new PluginMessageHandler(new InMemoryMessageBus(), new InMemoryMetadataHub(), channels,
             sp.GetRequiredService<System.Threading.Channels.ChannelWriter<ForwardMetadataItem>>());
@@ -105,16 +106,28 @@ public class GatewayMetadataTests
         _ = module.MainAsync(cts.Token);
         var subscription = Task.Run(() => publisher.SubscribeMetadata(new ClientInfo { Id = Guid.NewGuid(), Name = "subscriber" }, stream, cts.Token));
         await Task.Delay(100);
-        // A frame the loader sends for the image module (a PluginMessage): the gateway adds its channel's global number.
-        var bytes = new System.Buffers.ArrayBufferWriter<byte>();
-        MultiFormatIo.Instance.WriteNode(MetadataTree.Sample(video: imageModule), bytes);
-        await handler.HandlePluginMessageAsync(new PluginLoader.PluginMessage { Data = ByteString.CopyFrom(bytes.WrittenSpan), IsEvent = true });
+        foreach (var frame in frames)
+        {
+            var bytes = new System.Buffers.ArrayBufferWriter<byte>();
+            MultiFormatIo.Instance.WriteNode(frame, bytes);
+            await handler.HandlePluginMessageAsync(new PluginLoader.PluginMessage { Data = ByteString.CopyFrom(bytes.WrittenSpan), IsEvent = true });
+        }
 
-        var frame = await stream.First.Task.WaitAsync(cts.Token);
+        var first = await stream.First.Task.WaitAsync(cts.Token);
+        cts.Cancel();
+        await subscription;
+        return first;
+    }
+
+    [Fact]
+    public async Task SubscribeMetadata_ReceivesAPluginsFrameOfAMappedChannel()
+    {
+        // A frame the loader sends for the image module (a PluginMessage): the gateway adds its channel's global number.
+        var imageModule = Guid.NewGuid();
+        var frame = await FirstPublishedFrame(imageModule, MetadataTree.Sample(video: imageModule));
+
         Assert.Equal(imageModule, (Guid)frame.ImageModuleId);
         Assert.True(MultiFormatIo.Instance.TryReadNode(frame.Data.Span, out var node));
         Assert.Equal(7, At<DataNode.Int>(At<DataNode.Group>((DataNode.Group)node!, "gcoremediasource"), "mcglobalno").Value);
-        cts.Cancel();
-        await subscription;
     }
 }

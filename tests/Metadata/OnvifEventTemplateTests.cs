@@ -2,18 +2,9 @@ using System.Xml;
 using Alvezo.Metadata;
 using Alvezo.Metadata.MultiFormat;
 using BackEnd.Tests.Loader;
-using GInsights.MessageBroker.Protos;
-using Google.Protobuf;
-using Grpc.Core;
-using Infrastructure.InMemory;
 using MeldaTro.Api.Interfaces;
-using MeldaTro.Gateway.Metadata;
-using MeldaTro.Gateway.Metadata.Publish;
-using MeldaTro.Gateway.Service;
 using MeldaTro.Lib.Onvif;
-using MeldaTro.Metadata;
 using MeldaTro.PluginLoader.Metadata;
-using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging.Abstractions;
 
 namespace BackEnd.Tests.Metadata;
@@ -73,18 +64,6 @@ public class OnvifEventTemplateTests
         Assert.False(frame.TryGet<DataNode.List>("unknownXml", out _));
     }
 
-    private sealed class Subscriber : IServerStreamWriter<GInsights.MessageBroker.Protos.MetadataFrame>
-    {
-        public readonly TaskCompletionSource<GInsights.MessageBroker.Protos.MetadataFrame> First = new();
-        public WriteOptions? WriteOptions { get; set; }
-        public Task WriteAsync(GInsights.MessageBroker.Protos.MetadataFrame message) => WriteAsync(message, default);
-        public Task WriteAsync(GInsights.MessageBroker.Protos.MetadataFrame message, CancellationToken cancellationToken)
-        {
-            First.TrySetResult(message);
-            return Task.CompletedTask;
-        }
-    }
-
     [Fact]
     public async Task AnEventWithoutTemplateHasNoTimeAndIsNotPublished()
     {
@@ -92,36 +71,14 @@ public class OnvifEventTemplateTests
         Assert.True(untemplated.TryGet<DataNode.List>("unknownXml", out _));
         Assert.False(untemplated.TryGet<DataNode.Group>("time", out _));
 
-        var services = new ServiceCollection();
-        services.AddMetadataForwarding();
-        var sp = services.BuildServiceProvider();
-        var publisher = new MetadataPublisherService(NullLogger<MetadataPublisherService>.Instance);
-        var module = new MetadataPublisherModule(NullLogger<MetadataPublisherModule>.Instance, sp.GetRequiredService<System.Threading.Channels.ChannelReader<ForwardMetadataItem>>(), publisher);
-        var channels = (IModuleToMediaChannelMap)Activator.CreateInstance(typeof(PluginMessageHandler).Assembly.GetType("MeldaTro.Gateway.Service.ModuleToMediaChannelMap")!, true)!;
-        var imageModule = Guid.NewGuid();
-        channels.Add(imageModule, Guid.NewGuid(), 7, 1);
-        var handler = new PluginMessageHandler(new InMemoryMessageBus(), new InMemoryMetadataHub(), channels,
-            sp.GetRequiredService<System.Threading.Channels.ChannelWriter<ForwardMetadataItem>>());
-        using var cts = new CancellationTokenSource(TimeSpan.FromSeconds(10));
-        var stream = new Subscriber();
-        _ = module.MainAsync(cts.Token);
-        var subscription = Task.Run(() => publisher.SubscribeMetadata(new ClientInfo { Id = Guid.NewGuid(), Name = "subscriber" }, stream, cts.Token));
-        await Task.Delay(100);
-
         // Both leave the metadata module as its PushMetadataFrame sends them: stamped with the linked image module.
+        var imageModule = Guid.NewGuid();
         foreach (var frame in new[] { untemplated, templated })
-        {
             frame.Modify().GetGroup("source").Set("video", imageModule);
-            var bytes = new System.Buffers.ArrayBufferWriter<byte>();
-            MultiFormatIo.Instance.WriteNode(frame, bytes);
-            await handler.HandlePluginMessageAsync(new PluginLoader.PluginMessage { Data = ByteString.CopyFrom(bytes.WrittenSpan), IsEvent = true });
-        }
 
-        var first = await stream.First.Task.WaitAsync(cts.Token);
+        var first = await GatewayMetadataTests.FirstPublishedFrame(imageModule, untemplated, templated);
         Assert.True(MultiFormatIo.Instance.TryReadNode(first.Data.Span, out var node));
         Assert.True(((DataNode.Group)node!).TryGet<DataNode.Group>("digitalInput", out _));
         Assert.Equal(new DateTimeOffset(2024, 1, 1, 10, 0, 1, TimeSpan.Zero), first.UtcTime.ToDateTimeOffset());
-        cts.Cancel();
-        await subscription;
     }
 }
