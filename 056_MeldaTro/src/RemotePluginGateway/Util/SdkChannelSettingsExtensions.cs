@@ -46,7 +46,7 @@ namespace RemotePluginGateway.Util
 
         public static BaseChannelSettings ToPluginChannelSettings(this DbModuleSettings settings, out JsonObject? individualSettingsJson)
         {
-            individualSettingsJson = ToJson(settings.IndividualSettings);
+            individualSettingsJson = settings.IndividualSettings?.ToJsonObject();
             var channel = new BaseChannelSettings
             {
                 ImageModuleId = settings.ModuleId,
@@ -71,7 +71,7 @@ namespace RemotePluginGateway.Util
         public static BaseDeviceSettings ToPluginDeviceSettings(this DbDeviceSettings? settings, out string individualSettingsTypeName, out JsonObject? individualSettingsJson)
         {
             individualSettingsTypeName = string.Empty;
-            individualSettingsJson = ToJson(settings?.IndividualSettings);
+            individualSettingsJson = settings?.IndividualSettings?.ToJsonObject();
             var connection = settings?.ConnectionSettings;
             var https = connection?.Scheme == DbConnectionScheme.Https;
             var device = new BaseDeviceSettings { ServerInfo = settings?.Essentials?.Server ?? string.Empty };
@@ -112,7 +112,5 @@ namespace RemotePluginGateway.Util
             MeldaTro.Gateway.Protobuf.PluginModuleType.Ptz => DbModuleType.Ptz,
             _ => DbModuleType.Image
         };
-
-        static JsonObject? ToJson(LiteDB.BsonDocument? bson) => bson?.ToJsonObject();
     }
 }

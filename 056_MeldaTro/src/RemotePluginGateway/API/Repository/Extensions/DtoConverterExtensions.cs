@@ -56,7 +56,7 @@ public static class DtoConverterExtensions
                 User = settings.DeviceSettings.ConnectionSettings.User,
                 Password = settings.DeviceSettings.ConnectionSettings.Password ?? string.Empty
             },
-            IndividualSettings = ToBson(settings.DeviceSettings.IndividualSettings)
+            IndividualSettings = settings.DeviceSettings.IndividualSettings?.ToBsonDocument()
         }
     };
 
@@ -78,7 +78,7 @@ public static class DtoConverterExtensions
                     User = connection?.User,
                     Password = maskSensitiveData ? null : connection?.Password
                 },
-                IndividualSettings = ToJson(settings.DeviceSettings?.IndividualSettings)
+                IndividualSettings = settings.DeviceSettings?.IndividualSettings?.ToJsonObject()
             },
             ChannelSettings = modulesSettings.Select(ms =>
             {
@@ -103,7 +103,7 @@ public static class DtoConverterExtensions
                         Bitrate = v.Bitrate,
                         ProtocolFormat = (ProtocolFormatDto)(int)v.ProtocolFormat
                     }).ToList() ?? [],
-                    IndividualSettings = ToJson(ms.IndividualSettings)
+                    IndividualSettings = ms.IndividualSettings?.ToJsonObject()
                 };
             }).ToList()
         };
@@ -137,7 +137,7 @@ public static class DtoConverterExtensions
             MergeBehaviour = (DbMergeBehaviour)(int)channel.MergeBehaviour,
             DssSettings = old?.StreamingSettings?.DssSettings ?? new()
         },
-        IndividualSettings = ToBson(channel.IndividualSettings) ?? old?.IndividualSettings
+        IndividualSettings = channel.IndividualSettings?.ToBsonDocument() ?? old?.IndividualSettings
     };
 
     /// <summary>
@@ -248,8 +248,4 @@ public static class DtoConverterExtensions
             ErrorMessages = connection?.ErrorMessages is { } errors ? string.Join(Environment.NewLine, errors.Value) : null
         };
     }
-
-    static BsonDocument? ToBson(JsonObject? json) => json?.ToBsonDocument();
-
-    static JsonObject? ToJson(BsonDocument? bson) => bson?.ToJsonObject();
 }
