@@ -48,7 +48,7 @@ public static unsafe class Program
                 var command = JsonParser.Default.Parse<GatewayCommand>(line);
                 // The core hands its own setup on with a setup change; one given on the line becomes the core's setup.
                 if (command.NotifySetupChanged is { } changed)
-                    lock (Lock) { if (changed.HardwareSetup is null) changed.HardwareSetup = _setup.Clone(); else _setup = changed.HardwareSetup.Clone(); }
+                    lock (GlobalData) { if (changed.HardwareSetup is null) changed.HardwareSetup = _setup.Clone(); else _setup = changed.HardwareSetup.Clone(); }
                 Console.WriteLine($"GatewayCommand result: {HandleGatewayCommand(command)}");
             }
             catch (Exception ex)
