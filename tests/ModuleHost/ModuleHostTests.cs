@@ -30,7 +30,7 @@ public class ModuleHostTests
         Path.GetFileName(Path.GetDirectoryName(BinDir)!), Path.GetFileName(BinDir));
     private const string MachineDir = "/etc/ModuleHostApp";
 
-    private static (string Output, string SystemctlCalls) RunApp(params string[] args)
+    private static (string Output, string SystemctlCalls, int ExitCode) RunApp(params string[] args)
     {
         var log = Path.GetTempFileName();
         var psi = new ProcessStartInfo(Path.Combine(AppDir, "ModuleHostApp")) { RedirectStandardOutput = true, RedirectStandardError = true, RedirectStandardInput = true };
@@ -38,36 +38,53 @@ public class ModuleHostTests
         psi.Environment["PATH"] = Path.Combine(RepoDir, "stubs/systemctl") + ":" + Environment.GetEnvironmentVariable("PATH");
         psi.Environment["SYSTEMCTL_STANDIN_LOG"] = log;
         using var p = Process.Start(psi)!;
-        var stdout = p.StandardOutput.ReadToEndAsync();
+        var output = new System.Text.StringBuilder();
+        p.OutputDataReceived += (_, e) =>
+        {
+            lock (output) output.AppendLine(e.Data);
+            // --app-wait runs until a signal: the one systemctl stop sends.
+            if (e.Data?.StartsWith("started:") == true && args.Contains("--app-wait")) Process.Start("kill", $"-TERM {p.Id}")!.WaitForExit();
+        };
+        p.BeginOutputReadLine();
         var stderr = p.StandardError.ReadToEndAsync();
         if (!p.WaitForExit(30_000)) { p.Kill(true); throw new TimeoutException(string.Join(' ', args)); }
+        p.WaitForExit();
         var calls = File.ReadAllText(log);
         File.Delete(log);
-        return (stdout.Result + stderr.Result, calls);
+        lock (output) return (output + stderr.Result, calls, p.ExitCode);
     }
 
     [Fact]
     public void ConsoleApp_InitializesParsesRunsAndStops()
     {
-        var (output, _) = RunApp();
+        var (output, _, exitCode) = RunApp();
         var lines = output.Split('\n').Select(l => l.Trim()).Where(l => l.StartsWith("lifecycle:") || l.StartsWith("started:") || l.StartsWith("ended:")).ToArray();
-        Assert.Equal(new[] { "lifecycle: init", "lifecycle: parse", "lifecycle: main Demo:Value=base", "started: Running", "lifecycle: stopped", "ended: Completed, modules-started wait RanToCompletion" }, lines);
+        Assert.Equal(new[] { "lifecycle: init", "lifecycle: parse", "lifecycle: main Demo:Value=base", "started: Running", "lifecycle: stopped", "ended: Completed" }, lines);
+        Assert.Equal(0, exitCode);
+
+        // SIGTERM stops the modules as a process exit does.
+        var terminated = RunApp("--app-wait").Output;
+        Assert.True(terminated.IndexOf("lifecycle: stopped") > terminated.IndexOf("started: Running"), terminated);
     }
 
     [Fact]
     public void CommandLineResults_EndTheRunOrLetItContinue()
     {
-        // Exit and Error end the run before any module's main and wake whoever waits for the
-        // modules to start; HandledContinue starts normally.
-        Assert.Contains("ended: Added, modules-started wait Faulted", RunApp("--app-exit").Output);
+        // Exit and Error end the run before any module's main; the process then ends normally
+        // while the app still waits for its modules to start.
+        var exit = RunApp("--app-exit");
+        Assert.Equal(0, exit.ExitCode);
+        Assert.DoesNotContain("Unhandled exception", exit.Output);
+        Assert.DoesNotContain("lifecycle: main", exit.Output);
         Assert.DoesNotContain("lifecycle: main", RunApp("--app-error").Output);
         Assert.Contains("started: Running", RunApp("--app-handled-continue").Output);
 
         // Handled (machine settings help): the later modules still parse, then the run ends.
-        var help = RunApp("--helpmachinesettings").Output;
-        Assert.Contains($"Machine Config: {MachineDir}/appsettings.machine.json", help);
-        Assert.True(help.IndexOf("lifecycle: parse") > help.IndexOf("Machine Settings Commands"));
-        Assert.DoesNotContain("lifecycle: main", help);
+        var help = RunApp("--helpmachinesettings");
+        Assert.Contains($"Machine Config: {MachineDir}/appsettings.machine.json", help.Output);
+        Assert.True(help.Output.IndexOf("lifecycle: parse") > help.Output.IndexOf("Machine Settings Commands"));
+        Assert.DoesNotContain("lifecycle: main", help.Output);
+        Assert.Equal(0, help.ExitCode);
 
         // StopEvaluatingModules (system service command): the later modules are not asked.
         var stop = RunApp("stop", "servicebinpath=bt-none").Output;

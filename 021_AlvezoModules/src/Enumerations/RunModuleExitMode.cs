@@ -7,6 +7,6 @@ public enum RunModuleExitMode
 {
     ExitImmediately,
     ContinueExecution,
-    /// <summary>Waits for all running tasks before Run returns, as ContinueExecution.</summary>
-    WaitAllCompleted = ContinueExecution
+    /// <summary>As ContinueExecution, but a run that a step ended (a command-line quit) ends the process once all running tasks completed.</summary>
+    WaitAllCompleted
 }

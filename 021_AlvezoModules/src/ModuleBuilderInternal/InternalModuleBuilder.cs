@@ -455,7 +455,11 @@ namespace Alvezo.Modules.ModuleBuilderInternal
 
 		public Task WaitForAllModulesStartedAsync() => _started.Task;
 
-		internal void TerminateEarlyIntentional(TerminateEarlyException reason) => SetTerminationException(reason);
+		/// <summary>
+		/// Only the initialization wait sees an intentional termination, which it logs and completes
+		/// normally; the other lifecycle tasks end through the runner's normal stop.
+		/// </summary>
+		internal void TerminateEarlyIntentional(TerminateEarlyException reason) => _initialized.TrySetException(reason);
 		internal void TerminateEarlyFatalError(Exception ex) => SetTerminationException(ex);
 		/// <summary>
 		/// Faults every lifecycle task so that all waiters wake up. TrySetException leaves any task

@@ -61,11 +61,12 @@ public abstract class ApplicationRunnerBase : IApplicationRunner
         // Options are read once before the first step, so steps cannot change the exit mode for
         // this run.
         ApplicationRunOptions runOpts = GetRunOptions();
+        RunStepResult rs = default;
         foreach (var d in _steps)
         {
             // Steps run one at a time in list order; an exception from a handler aborts the loop
             // and skips the wait and stop notification.
-            RunStepResult rs = await d.Handler();
+            rs = await d.Handler();
             if (rs.ShouldExit)
             {
                 // With ExitImmediately the process terminates here, so WaitForRunningTasks and
@@ -77,6 +78,7 @@ public abstract class ApplicationRunnerBase : IApplicationRunner
         }
         await _moduleBuilder.WaitForRunningTasks();
         _moduleBuilder.NotifyStopped();
+        if (rs.ShouldExit && runOpts.ExitMode == RunModuleExitMode.WaitAllCompleted) Environment.Exit(0);
     }
 
     #region Step management

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Threading.Tasks;
 using Alvezo.Modules.Enumerations;
@@ -393,8 +394,12 @@ namespace Alvezo.Modules.Runners
             // Use ctrl-c (process termination) to stop application, use same shutdown behaviour as for ctrl+c
             Console.CancelKeyPress += OnCancelKeyPress;
             AppDomain.CurrentDomain.ProcessExit += OnProcessExit;
+            // The runtime no longer raises ProcessExit for SIGTERM (systemctl stop), so it gets the same stop.
+            _sigTermRegistration = PosixSignalRegistration.Create(PosixSignal.SIGTERM, _ => OnProcessExit(null, EventArgs.Empty));
             return Task.CompletedTask;
         }
+
+        private PosixSignalRegistration? _sigTermRegistration;
 
         /// <summary>
         /// async void is required by the event signature; any exception is swallowed, because it

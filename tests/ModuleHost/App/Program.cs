@@ -8,23 +8,23 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 
 // Console module app: system service and machine settings modules plus a module reporting its
-// lifecycle. Prints "started" with the module states once the modules run, then stops itself.
+// lifecycle, started as the loader service starts (its command-line quits end the process). Prints
+// "started" with the module states once the modules run, then stops itself (with --app-wait only
+// on a signal).
 var info = new ProductVersionInfo(new ProductName("ModuleHostApp"), new ProductVersion(1, 0), new DefaultApiVersion(1, 0), new AppDescription("module host test app"));
 var builder = ModuleBuilder.CreateConsoleWithoutWeb(info)
     .AddModule<FeatureSystemService>()
     .AddModule<FeatureMachineSettings>()
     .AddModule<LifecycleModule>();
 
-var run = builder.Run(TerminationBehavior.SimplyWaitForRunningModules, ModuleRunType.NormalConsole, -1, RunModuleExitMode.ContinueExecution);
-var started = builder.WaitTillModulesStartedAsync();
-if (await Task.WhenAny(run, started) == started && started.IsCompletedSuccessfully)
-{
-    await builder.EnsureModuleRunning<LifecycleModule>();
-    Console.WriteLine($"started: {builder.GetModuleState<LifecycleModule>().ModuleState}");
-    await builder.Stop();
-}
+var run = builder.Run(TerminationBehavior.SimplyWaitForRunningModules, ModuleRunType.NormalConsole, -1, RunModuleExitMode.WaitAllCompleted);
+await builder.EnsureApplicationInitialized();
+await builder.EnsureAllSystemModulesRunning();
+await builder.EnsureModuleRunning<LifecycleModule>();
+Console.WriteLine($"started: {builder.GetModuleState<LifecycleModule>().ModuleState}");
+if (!args.Contains("--app-wait")) await builder.Stop();
 await run;
-Console.WriteLine($"ended: {builder.GetModuleState<LifecycleModule>().ModuleState}, modules-started wait {started.Status}");
+Console.WriteLine($"ended: {builder.GetModuleState<LifecycleModule>().ModuleState}");
 
 public class Marker { }
 
