@@ -7,7 +7,8 @@ namespace HanwhaPlugin;
 
 /// <summary>
 /// A Hanwha camera: ONVIF image, IO and metadata modules and the Hanwha PTZ module, sharing one
-/// <see cref="OnvifRuntimeData"/> made from the connection settings.
+/// <see cref="OnvifRuntimeData"/> made from the connection settings. The camera's inputs and relays get one IO module,
+/// made with the first settings (nothing else creates it).
 /// </summary>
 public class HanwhaRemotePlugin : PluginBase
 {
@@ -44,16 +45,16 @@ public class HanwhaRemotePlugin : PluginBase
         var subModules = context.SubModules.ToList();
         var created = _createdSubModules[context.ModuleId] = [];
         if (!subModules.OfType<IPTZModule>().Any())
-            subModules.Add(CreateSubModule<IPTZModule>(created));
+            subModules.Add(CreateModule<IPTZModule>(created));
         if (!subModules.OfType<IMetadataModule>().Any())
-            subModules.Add(CreateSubModule<IMetadataModule>(created));
+            subModules.Add(CreateModule<IMetadataModule>(created));
         return subModules.Select(m => m.ModuleId);
     }
 
-    private IBaseModule CreateSubModule<TInterface>(List<Guid> created)
+    private IBaseModule CreateModule<TInterface>(List<Guid>? created = null)
     {
         var id = Guid.NewGuid();
-        created.Add(id);
+        created?.Add(id);
         return GetModuleCapabilities().Single(c => c.ModuleInterface == typeof(TInterface)).CreateInstance(id, []);
     }
 
@@ -81,6 +82,8 @@ public class HanwhaRemotePlugin : PluginBase
             subModules.ForEach(id => RemovePluginModule(new PluginLoader.RemoveModuleParams { ModuleId = id }));
             _createdSubModules.Remove(imageId);
         }
+        if (!GetModulesOfType<IIOModule>().Any())
+            CreateModule<IIOModule>();
         foreach (var module in GetModulesOfType<IOnvifModule>())
             Start(module);
     }

@@ -23,21 +23,26 @@ public class GatewayActionTests
         }
     }
 
-    static ModuleMapping Module(System.Guid id, PluginModuleType type, int resourceType) =>
-        new() { ModuleId = id, ModuleType = type, Resources = { new ResourceMapping { GlobalNumber = 1, ResourceType = resourceType } } };
+    static ModuleMapping Module(System.Guid id, PluginModuleType type, int resourceType, int globalNumber = 1, int remoteNumber = 0) =>
+        new() { ModuleId = id, ModuleType = type, Resources = { new ResourceMapping { GlobalNumber = globalNumber, ResourceType = resourceType, RemoteNumber = remoteNumber } } };
+
+    static ActionParameterInfo Parameter(string name, ActionParameterType type) => new() { Name = name, Type = type };
+
+    /// <summary>The gateway's command handler, with the core's action list as given.</summary>
+    static GatewayCommandHandler Handler(out IPluginGateway gateway, ActionInfo action)
+    {
+        gateway = DispatchProxy.Create<IPluginGateway, SentCommands>();
+        var actions = new ActionSchemasService();
+        actions.SetActionSchemas(new ActionInfosWrapper { Actions = { action } });
+        return new GatewayCommandHandler(gateway, new SelroLixInternalMapping(), null!, actions, null!, null!, null!,
+            new GatewaySerialCommandDispatcher(gateway, NullLogger<GatewaySerialCommandDispatcher>.Instance));
+    }
 
     [Fact]
     public async Task PtzActionOnAMappedCameraGoesToItsPtzModule_OtherActionsAreRefused()
     {
-        var gateway = DispatchProxy.Create<IPluginGateway, SentCommands>();
-        var actions = new ActionSchemasService();
         // The core's action list: PanLeft takes its camera (media channel) and a speed.
-        actions.SetActionSchemas(new ActionInfosWrapper
-        {
-            Actions = { new ActionInfo { Name = "PanLeft", Parameters = { new ActionParameterInfo { Name = "Camera", Type = ActionParameterType.Mediachannel }, new ActionParameterInfo { Name = "Speed", Type = ActionParameterType.Int } } } }
-        });
-        var handler = new GatewayCommandHandler(gateway, new SelroLixInternalMapping(), null!, actions, null!, null!, null!,
-            new GatewaySerialCommandDispatcher(gateway, NullLogger<GatewaySerialCommandDispatcher>.Instance));
+        var handler = Handler(out var gateway, new ActionInfo { Name = "PanLeft", Parameters = { Parameter("Camera", ActionParameterType.Mediachannel), Parameter("Speed", ActionParameterType.Int) } });
         var pluginId = System.Guid.NewGuid();
         var ptzId = System.Guid.NewGuid();
         GatewayCommandResult Act(string action, System.Guid? plugin = null) =>
@@ -62,5 +67,23 @@ public class GatewayActionTests
         Assert.Equal(pluginId, (System.Guid)sent.Instance);
         Assert.Equal(ptzId, (System.Guid)sent.ModuleCommandParams.ModuleId);
         Assert.Equal(-30, sent.ModuleCommandParams.PtzModuleCommandParam.OnPanParams.Speed);
+    }
+
+    [Fact]
+    public async Task RelayActionOnAMappedOutputGoesToTheIoModuleAsItsOutputNumber_AnInputIsRefused()
+    {
+        var handler = Handler(out var gateway, new ActionInfo { Name = "CodePlcRecordActionSetOutput", Parameters = { Parameter("Contact", ActionParameterType.Mediachannel), Parameter("State", ActionParameterType.Int) } });
+        System.Guid pluginId = System.Guid.NewGuid(), ioId = System.Guid.NewGuid();
+        var mapping = new UpdatePluginMappingCommand { PluginId = pluginId, Modules = { Module(ioId, PluginModuleType.Io, 2, globalNumber: 2, remoteNumber: 1) } };
+        mapping.Modules[0].Resources.Add(new ResourceMapping { GlobalNumber = 1, ResourceType = 1 });
+        handler.Handle(new GatewayCommand { UpdatePluginMapping = mapping });
+        GatewayCommandResult Act(string action) => handler.Handle(new GatewayCommand { ReceiveAction = new ReceiveActionCommand { PluginId = pluginId, ActionData = action } });
+
+        Assert.Equal("unknown action", Act("CodePlcRecordActionSetOutput (Contact: {1, 1, Input}, State: 1)").Message);
+        Assert.Equal(GatewayCommandResult.ArgsOneofCase.ReceiveAction, Act("CodePlcRecordActionSetOutput (Contact: {2, 2, Relay}, State: 1)").ArgsCase);
+        var sent = await ((SentCommands)(object)gateway).Sent.Task.WaitAsync(TimeSpan.FromSeconds(5));
+        Assert.Equal(ioId, (System.Guid)sent.ModuleCommandParams.ModuleId);
+        var output = sent.ModuleCommandParams.IoModuleCommandParam.OnSetDigitalOutputParams;
+        Assert.Equal((1u, PluginLoader.Enums.DigitalOutputState.Close), (output.OutputId, output.OutputState));
     }
 }

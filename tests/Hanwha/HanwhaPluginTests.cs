@@ -13,6 +13,8 @@ using PluginLoader.Modules;
 
 namespace BackEnd.Tests.Hanwha;
 
+// The plugin writes generated event templates where the converter tests read them.
+[Collection("Metadata templates")]
 public class HanwhaPluginTests
 {
     private sealed class Config(string json) : IPluginConfig
@@ -215,9 +217,9 @@ public class HanwhaPluginTests
         await Task.Delay(500);
         Assert.Equal(count, Frames());
 
-        // A channel without image module removes the module and the submodules made for it.
+        // A channel without image module removes the module and the submodules made for it; the camera's IO module stays.
         await plugin.UpdatePluginSettings(new UpdatePluginSettingsParams { UpdatedSettings = $$"""{"ChannelSettings":{"0":{"ImageModuleId":"{{Guid.Empty}}"} } }""" });
-        Assert.Empty(plugin.GetInstanceDescriptor().Modules);
+        Assert.Equal("IIOModule", Assert.Single(plugin.GetInstanceDescriptor().Modules).ModuleType);
         ((IDisposable)plugin).Dispose();
     }
 
@@ -256,9 +258,13 @@ public class HanwhaPluginTests
         await using var camera = new Camera("admin", "secret");
         await camera.StartAsync();
         var sent = new System.Collections.Concurrent.ConcurrentQueue<PluginCommandWrapper>();
-        var (plugin, _) = CreatePlugin(camera, Guid.NewGuid(), c => { sent.Enqueue(c); return Task.FromResult(new PluginCommandReturnValue()); });
-        var ioId = Guid.NewGuid();
-        plugin.CreatePluginModule(new CreateModuleParams { ModuleId = ioId, ModuleType = typeof(IIOModule) });
+        var imageId = Guid.NewGuid();
+        var (plugin, _) = CreatePlugin(camera, imageId, c => { sent.Enqueue(c); return Task.FromResult(new PluginCommandReturnValue()); });
+        // The plugin makes its IO module with the settings, once, and tells the core of it.
+        await plugin.UpdatePluginSettings(new UpdatePluginSettingsParams { UpdatedSettings = Settings(camera, imageId) });
+        await plugin.UpdatePluginSettings(new UpdatePluginSettingsParams { UpdatedSettings = Settings(camera, imageId) });
+        var ioId = Assert.Single(sent.Where(c => c.ModuleCommandParams?.BaseModuleCommandParam?.NotifyModuleCreatedParams?.ModuleType == "IIOModule")
+            .Select(c => c.ModuleCommandParams.ModuleId).Distinct());
 
         for (var i = 0; i < 50 && !sent.Any(c => c.ModuleCommandParams?.IoModuleCommandParam?.OnDigitalInputChangedParams?.InputState == DigitalInputState.High); i++)
         {

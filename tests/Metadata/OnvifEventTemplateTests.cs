@@ -12,6 +12,7 @@ namespace BackEnd.Tests.Metadata;
 /// <summary>
 /// A camera event through the ONVIF metadata module's generated template, the loader's converter and the gateway's publisher.
 /// </summary>
+[Collection("Metadata templates")]
 public class OnvifEventTemplateTests
 {
     private const string TopicSet = """

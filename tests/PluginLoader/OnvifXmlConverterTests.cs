@@ -4,6 +4,7 @@ using Microsoft.Extensions.Logging.Abstractions;
 
 namespace BackEnd.Tests.Loader;
 
+[Collection("Metadata templates")]
 public class OnvifXmlConverterTests
 {
 
