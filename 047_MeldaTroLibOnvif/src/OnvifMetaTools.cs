@@ -191,9 +191,9 @@ internal class OnvifMetaTools(ILogger logger)
         }
         catch (CommunicationException e)
         {
-            // A CommunicationException whose message contains "400" is reported as bad
-            // credentials. Any other message is reported as a connection failure.
-            if (e.Message.Contains("400"))
+            // A CommunicationException for an HTTP (400) answer is reported as bad credentials.
+            // Any other message (its URL or port may hold 400) is reported as a connection failure.
+            if (e.Message.Contains("(400)"))
             {
                 status = CameraConnectionStatus.CameraConnectionStatusInvalidCredentials;
                 errorMessages.Add("Invalid credentials");

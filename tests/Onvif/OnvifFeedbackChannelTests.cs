@@ -34,10 +34,12 @@ public class OnvifFeedbackChannelTests
         (status, _, _) = await channel.GetConnectionFeedbackAsync(Settings(camera.HttpPort, camera.RtspPort, "wrong"));
         Assert.Equal(CameraConnectionStatus.CameraConnectionStatusInvalidCredentials, status);
 
-        var listener = new TcpListener(IPAddress.Loopback, 0);
-        listener.Start();
-        var closedPort = ((IPEndPoint)listener.LocalEndpoint).Port;
-        listener.Stop();
+        // A closed port whose number holds 400, which an HTTP (400) answer must not be mistaken for.
+        var closedPort = Enumerable.Range(40000, 100).First(port =>
+        {
+            try { var listener = new TcpListener(IPAddress.Loopback, port); listener.Start(); listener.Stop(); return true; }
+            catch (SocketException) { return false; }
+        });
         (status, _, _) = await channel.GetConnectionFeedbackAsync(Settings(closedPort, closedPort, "secret"));
         Assert.Equal(CameraConnectionStatus.CameraConnectionStatusConnectionError, status);
     }

@@ -48,7 +48,9 @@ public class ConnectionProbe(IHubConnection hub) : IMainEntry
             for (var i = 0; i < 100 && !hub.IsConnected(); i++)
                 await Task.Delay(100, token);
             Console.WriteLine(hub.IsConnected() ? $"connected {hub.ServiceId}" : "not connected");
-            await hub.WriteConfig("probe", [1, 2, 3]);
+            // A write while the SDK's first config store sync runs can meet the entry that sync just pushed (409).
+            try { await hub.WriteConfig("probe", [1, 2, 3]); }
+            catch (Exception e) { Console.WriteLine($"write: {e.Message}"); }
             var resources = await hub.ConnectResourcesAsync([new ResourceRegistration { Name = "camera-1", ParentResourceId = hub.ServiceId }]);
             Console.WriteLine($"resource {resources?.Single().Id}");
             // HUBSDK_APP_STAY_MS keeps the app registered longer (the SDK pings every 10 s).
