@@ -24,6 +24,7 @@ namespace BackEnd.Tests.Rest;
 /// The REST API's controllers over the gateway's own services and an in-memory LiteDB, with one connected loader
 /// (a Hanwha type) and the core answering as the stand-in does: no serials, its own saved setup imported.
 /// </summary>
+[Collection("Gateway database")]
 public class RestRoutesTests : IDisposable
 {
     static readonly Guid LoaderId = Guid.NewGuid(), PluginId = Guid.NewGuid(), ModuleId = Guid.NewGuid(), Unknown = Guid.NewGuid();
