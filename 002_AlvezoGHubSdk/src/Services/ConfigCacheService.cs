@@ -23,6 +23,7 @@ public class ConfigCacheService : IConfigCacheService
     /// directory.
     /// </summary>
     private readonly string _localCachePath = "configstore_cache.json";
+    private readonly object _saveLock = new();
     /// <summary>
     /// Each key maps to a byte-array model. Counter starts at 0 when an entry is added and goes up
     /// by 1 on every update or delete.
@@ -48,10 +49,13 @@ public class ConfigCacheService : IConfigCacheService
 
     private void SaveCache()
     {
-        string json = JsonSerializer.Serialize(_localCache, new JsonSerializerOptions { WriteIndented = true });
-        // Rewrites the whole file on every change. Concurrent Set calls can run two writes to the
-        // same file at once.
-        File.WriteAllText(_localCachePath, json);
+        lock (_saveLock)
+        {
+            string json = JsonSerializer.Serialize(_localCache, new JsonSerializerOptions { WriteIndented = true });
+            // Rewrites the whole file on every change. The lock keeps concurrent saves from
+            // writing to the same file at once.
+            File.WriteAllText(_localCachePath, json);
+        }
     }
 
     private bool UpdateExisting(string key, object value)
@@ -142,7 +146,7 @@ public class ConfigCacheService : IConfigCacheService
         if (_localCache.TryGetValue(key, out var value))
         {
             // Does not remove the entry. It keeps the key with an empty value and a bumped
-            // counter, so Get still returns it.
+            // counter, so Get with byte[] still returns it.
             value.Value = [];
             value.Counter++;
             // The old and new values are the same instance, which has already been mutated, so the
@@ -164,7 +168,12 @@ public class ConfigCacheService : IConfigCacheService
         if (typeof(T) == typeof(JsonElement))
         {
             // An entry with an empty value, such as one left by Delete, is not valid JSON and
-            // makes this throw. The JsonDocument is never disposed.
+            // is treated as absent. The JsonDocument is never disposed.
+            if (value.Value is null || value.Value.Length == 0)
+            {
+                return null;
+            }
+
             var document = JsonDocument.Parse(value.Value);
             JsonElement root = document.RootElement;
 
