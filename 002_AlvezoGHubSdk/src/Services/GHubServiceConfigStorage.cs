@@ -79,9 +79,9 @@ public class GHubServiceConfigStorage:IGHubServiceConfigStorage
             logger.LogErrorAndThrow("Service ID is not set. Service will run in standalone mode.");
         }
         
-        // A null path is passed on as is, so without the app constants this combine step runs on
-        // null.
-        var configFile = GetConfigFileName(path);
+        // A null path is treated like an empty one, as for the ID file, so the config file is the
+        // one a save with an empty service path writes.
+        var configFile = GetConfigFileName(path ?? string.Empty);
        
         logger.LogInformation($"GetConfig. Service config file: {configFile}");
         
@@ -122,7 +122,7 @@ public class GHubServiceConfigStorage:IGHubServiceConfigStorage
     {
         var serviceId = serviceConfig.Id;
         
-        var configFile = GetConfigFileName(path);
+        var configFile = GetConfigFileName(path ?? string.Empty);
 
         logger.LogInformation($"SaveConfig. Service config file {configFile}");
 
