@@ -94,16 +94,28 @@ public class ConfigurationComparer
             allKeys.Add(key);
 
         // Keys are sorted with the default string comparison, and values are looked up in each
-        // source dictionary using that dictionary's own comparer.
+        // source dictionary ignoring case.
         foreach (var key in allKeys.OrderBy(k => k))
         {
             yield return new ConfigurationValueInfo
             {
                 Key = key,
-                BaseValue = _baseValues.TryGetValue(key, out var baseVal) ? baseVal : null,
-                MachineValue = _machineValues.TryGetValue(key, out var machineVal) ? machineVal : null
+                BaseValue = LookupIgnoreCase(_baseValues, key),
+                MachineValue = LookupIgnoreCase(_machineValues, key)
             };
         }
+    }
+
+    private static string? LookupIgnoreCase(IDictionary<string, string?> values, string key)
+    {
+        if (values.TryGetValue(key, out var value))
+            return value;
+        foreach (var pair in values)
+        {
+            if (string.Equals(pair.Key, key, StringComparison.OrdinalIgnoreCase))
+                return pair.Value;
+        }
+        return null;
     }
 
     /// <summary>
