@@ -179,7 +179,7 @@ public class ConsoleConfigEditor
         string padding = new string(' ', Math.Max(0, (width - title.Length) / 2));
         // Lines are padded to width minus one so writing the last column never wraps the cursor
         // onto the next row.
-        string titlePadded = (padding + title + padding).PadRight(width - 1);
+        string titlePadded = (padding + title + padding).PadRight(width - 1).Substring(0, width - 1);
         _screenBuffer.Append(AnsiBgDarkBlue);
         _screenBuffer.Append(AnsiWhite);
         _screenBuffer.AppendLine(titlePadded);
@@ -196,7 +196,7 @@ public class ConsoleConfigEditor
         
         // Separator
         _screenBuffer.Append(AnsiWhite);
-        _screenBuffer.AppendLine($" {"Key",-40} {"Value",-30} {"Status",-15}".PadRight(width - 1));
+        _screenBuffer.AppendLine($" {"Key",-40} {"Value",-30} {"Status",-15}".PadRight(width - 1).Substring(0, width - 1));
         _screenBuffer.Append(AnsiReset);
         
         _screenBuffer.Append(AnsiGray);
@@ -476,7 +476,7 @@ public class ConsoleConfigEditor
                         cursorPos--;
                         // The screen cursor and the buffer index are moved together so later
                         // inserts land where the cursor appears.
-                        Console.CursorLeft--;
+                        MoveCursor(-1);
                     }
                     break;
                     
@@ -484,17 +484,17 @@ public class ConsoleConfigEditor
                     if (cursorPos < result.Length)
                     {
                         cursorPos++;
-                        Console.CursorLeft++;
+                        MoveCursor(1);
                     }
                     break;
                     
                 case ConsoleKey.Home:
-                    Console.CursorLeft -= cursorPos;
+                    MoveCursor(-cursorPos);
                     cursorPos = 0;
                     break;
                     
                 case ConsoleKey.End:
-                    Console.CursorLeft += (result.Length - cursorPos);
+                    MoveCursor(result.Length - cursorPos);
                     cursorPos = result.Length;
                     break;
                     
@@ -518,15 +518,20 @@ public class ConsoleConfigEditor
         }
     }
 
+    private static void MoveCursor(int delta)
+    {
+        int pos = Console.CursorTop * Console.BufferWidth + Console.CursorLeft + delta;
+        Console.SetCursorPosition(pos % Console.BufferWidth, pos / Console.BufferWidth);
+    }
+
     private void RedrawLine(string text, int cursorPos)
     {
-        // The line start is worked out from the screen cursor and buffer index; e.g. cursor at
-        // column 50 with index 5 gives start column 45.
-        int originalLeft = Console.CursorLeft - (cursorPos);
-        Console.CursorLeft = originalLeft;
+        // The line start is found by stepping back cursorPos cells from the screen cursor, across
+        // row breaks when the text wraps; e.g. cursor at column 50 with index 5 gives column 45.
+        MoveCursor(-cursorPos);
         // The trailing space erases the character left over after a deletion shortens the text.
         Console.Write(text + " "); // Extra space to clear deleted chars
-        Console.CursorLeft = originalLeft + cursorPos;
+        MoveCursor(cursorPos - text.Length - 1);
     }
 
     private void ResetValue()
