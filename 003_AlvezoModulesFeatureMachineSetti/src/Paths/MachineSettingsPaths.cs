@@ -166,11 +166,17 @@ public class MachineSettingsPaths
 
     private static string GetInstallationBasePath()
     {
-        // Try to get from the process main module (most accurate for the running executable)
+        // The application base directory is the app's own folder, both when started through a
+        // shared host executable and for single-file apps.
+        var baseDirectory = AppContext.BaseDirectory;
+        if (!string.IsNullOrEmpty(baseDirectory))
+        {
+            return Path.TrimEndingDirectorySeparator(baseDirectory);
+        }
+
+        // Fallback when no base directory is known: the main module's folder, then the entry
+        // assembly's folder.
         var processPath = System.Diagnostics.Process.GetCurrentProcess()?.MainModule?.FileName;
-        // The main module path is preferred over the assembly location because under a host like
-        // "dotnet app.dll" the two directories can differ, and single-file apps report an empty
-        // assembly Location.
         if (!string.IsNullOrEmpty(processPath))
         {
             // Path.GetDirectoryName returns null for a root path, which falls back to the working
