@@ -25,6 +25,10 @@ public class SigningKeyProvider : ISigningKeyProvider
     private readonly IServerDiscovery _discover;
     private readonly Lazy<Task> _dataLazy;
     private ICollection<JsonWebKey> SigningKeys { get; set; } = new Collection<JsonWebKey>();
+    /// <summary>
+    /// The certificate key and the configured keys; they stay trusted when the hub's keys are fetched.
+    /// </summary>
+    private readonly List<JsonWebKey> _localKeys = new();
 
 
     private string StorageDirectory() => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), _storagePath);
@@ -51,11 +55,13 @@ public class SigningKeyProvider : ISigningKeyProvider
             if (authCertificate != null)
             {
                 var publicKey = Https.HttpsCommand.CreateCertificate.CertificateHelper.JwkCertificateManager.GetPublicJwkFromCertificate(authCertificate.Certificate);
-                SigningKeys.Add(publicKey);
+                _localKeys.Add(publicKey);
             }
 
 
             foreach (var publicKey in _siginingKeyProviderOptions.Value.SigningKeys)
+                _localKeys.Add(publicKey);
+            foreach (var publicKey in _localKeys)
                 SigningKeys.Add(publicKey);
 
             await LoadKeysFromCacheAsync();
@@ -81,8 +87,10 @@ public class SigningKeyProvider : ISigningKeyProvider
                 new HttpDocumentRetriever(_httpClient));
 
             var _oidcConfig = await configurationManager.GetConfigurationAsync();
-            SigningKeys = _oidcConfig.JsonWebKeySet.Keys.ToList();
-            await StoreKeysAsync();
+            // The hub's keys replace the cached ones; the certificate key and the configured keys
+            // are kept.
+            SigningKeys = _localKeys.Concat(_oidcConfig.JsonWebKeySet.Keys).ToList();
+            await StoreKeysAsync(_oidcConfig.JsonWebKeySet.Keys);
         }
         catch (Exception)
         {
@@ -117,13 +125,13 @@ public class SigningKeyProvider : ISigningKeyProvider
         }
     }
 
-    private async Task StoreKeysAsync()
+    private async Task StoreKeysAsync(IEnumerable<JsonWebKey> keys)
     {
         var directory = StorageDirectory();
         if (!Directory.Exists(directory))
             Directory.CreateDirectory(directory);
 
-        foreach (var key in SigningKeys)
+        foreach (var key in keys)
         {
             var filePath = Path.Combine(directory, key.KeyId + ".key");
             string json = System.Text.Json.JsonSerializer.Serialize(key);
