@@ -57,18 +57,26 @@ namespace Alvezo.Codecs
                     bool error_resilient_mode = false;
                     if (!show_frame)
                     {
+                        br.ReadBit(); // showable_frame
+                    }
+                    if (frame_type == 3 || (frame_type == 0 && show_frame))
+                    {
+                        error_resilient_mode = true;
+                    }
+                    else
+                    {
                         error_resilient_mode = br.ReadBit();
                     }
 
                     bool disable_cdf_update = br.ReadBit();
                     br.ReadBit(); // allow_screen_content_tools
 
-                    // The fixed 10-bit skip assumes a key frame header layout here. The order hint
-                    // read after it depends on this exact bit count.
-                    if (frame_type == 0) // KEY_FRAME
+                    // frame_size_override_flag precedes the order hint for every frame type
+                    // except SWITCH_FRAME, where it is implied. The order hint read after it
+                    // depends on this exact bit count.
+                    if (frame_type != 3) // not SWITCH_FRAME
                     {
-                        // key frame specific data
-                        br.ReadBits(10); // frame_size parts, etc.
+                        br.ReadBit(); // frame_size_override_flag
                     }
 
                     // order_hint if present
