@@ -182,10 +182,13 @@ namespace Alvezo.Codecs
                     // This bit is read without a CanRead check; if it is missing, the BitReader
                     // exception ends in null.
                     bool seq_choose_screen_content_tools = br.ReadBit();
-                    if (seq_choose_screen_content_tools)
-                        br.ReadBit();
-                    else
-                        br.ReadBits(2);
+                    bool seq_force_screen_content_tools = seq_choose_screen_content_tools || br.ReadBit();
+                    if (seq_force_screen_content_tools)
+                    {
+                        bool seq_choose_integer_mv = br.ReadBit();
+                        if (!seq_choose_integer_mv)
+                            br.ReadBit(); // seq_force_integer_mv
+                    }
 
                     if (!br.CanRead(3)) return null;
                     // The stored value is the bit count minus 1, giving 1..8 bits when order hints
