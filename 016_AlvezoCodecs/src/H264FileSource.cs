@@ -38,10 +38,11 @@ public class H264FileSource : IMediaSource
     {
         // Wraps to 0 after the last frame, so playback loops. With 5 frames, index 4 becomes 0. An
         // empty list throws DivideByZeroException here.
+        bool started = _currentFrameIndex >= 0;
         _currentFrameIndex = (_currentFrameIndex + 1) % _frames.Count;
         // False only when the step wrapped back to frame 0, which the caller can use to detect the
         // end of one pass.
-        return _currentFrameIndex != 0;
+        return _currentFrameIndex != 0 || !started;
     }
 
     public int TotalFrames => _frames.Count;
