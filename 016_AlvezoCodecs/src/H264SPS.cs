@@ -77,6 +77,8 @@ namespace Alvezo.Codecs
             int level_idc = bs.u(8);
             int seq_parameter_set_id = bs.ue();
 
+            int chroma_format_idc = 1;
+            bool separate_colour_plane_flag = false;
             // Only these profiles carry chroma format, bit depth and scaling matrix fields; other
             // profiles go straight to frame_num.
             switch (profile_idc)
@@ -89,10 +91,10 @@ namespace Alvezo.Codecs
                 case 83:  // Scalable Baseline
                 case 86:  // Scalable High
                     {
-                        int chroma_format_idc = bs.ue();
+                        chroma_format_idc = bs.ue();
                         if (chroma_format_idc == 3)
                         {
-                            bool separate_colour_plane_flag = bs.b();
+                            separate_colour_plane_flag = bs.b();
                         }
 
                         int bit_depth_luma_minus8 = bs.ue();
@@ -104,11 +106,11 @@ namespace Alvezo.Codecs
                         {
                             int[,] scalingList4x4 = new int[6, 16];
                             bool[] useDefaultScalingMatrix4x4 = new bool[6];
-                            int[,] scalingList8x8 = new int[2, 64];
-                            bool[] useDefaultScalingMatrix8x8 = new bool[2];
+                            int[,] scalingList8x8 = new int[6, 64];
+                            bool[] useDefaultScalingMatrix8x8 = new bool[6];
                             bool[] seq_scaling_list_present = new bool[16];
                             // There are 6 lists of 4x4 plus 2 of 8x8, or 6 of 8x8 for 4:4:4.
-                            // Entries from index 6 go to the 8x8 table, which has room for only 2.
+                            // Entries from index 6 go to the 8x8 table, which has room for all 6.
                             for (int i = 0; i < ((chroma_format_idc != 3) ? 8 : 12); i++)
                             {
                                 seq_scaling_list_present[i] = bs.b();
@@ -167,12 +169,14 @@ namespace Alvezo.Codecs
             // Size comes in macroblocks of 16 pixels, coded minus 1. For example, 119 and 67 give
             // 1920x1088.
             Width = (ushort)((pic_width_in_mbs_minus1 + 1) * 16);
-            Height = (ushort)((pic_height_in_map_units_minus1 + 1) * 16);
+            Height = (ushort)((frame_mbs_only_flag ? 1 : 2) * (pic_height_in_map_units_minus1 + 1) * 16);
             if (frame_cropping_flag)
             {
-                // The crop unit is 2 for frame-only streams, otherwise 4. For example, a bottom
-                // offset of 4 turns 1088 into 1080.
-                int cropUnitX = frame_mbs_only_flag ? 2 : 4;
+                // The crop unit follows the chroma format and doubles vertically for field coding.
+                // For example, a bottom offset of 4 in 4:2:0 frames turns 1088 into 1080.
+                int chromaArrayType = separate_colour_plane_flag ? 0 : chroma_format_idc;
+                int cropUnitX = (chromaArrayType == 1 || chromaArrayType == 2) ? 2 : 1;
+                int cropUnitY = ((chromaArrayType == 1) ? 2 : 1) * (frame_mbs_only_flag ? 1 : 2);
 
                 frame_crop_left_offset = bs.ue();
                 frame_crop_right_offset = bs.ue();
@@ -181,9 +185,9 @@ namespace Alvezo.Codecs
 
                 Width -= (ushort)(cropUnitX * frame_crop_left_offset);
                 Width -= (ushort)(cropUnitX * frame_crop_right_offset);
-                // The horizontal unit is also used for vertical crop here.
-                Height -= (ushort)(cropUnitX * frame_crop_top_offset);
-                Height -= (ushort)(cropUnitX * frame_crop_bottom_offset);
+                // The vertical unit is used for vertical crop.
+                Height -= (ushort)(cropUnitY * frame_crop_top_offset);
+                Height -= (ushort)(cropUnitY * frame_crop_bottom_offset);
             }
 
             // Nothing after this point changes Width or Height, so the VUI fields below only move
@@ -328,15 +332,17 @@ namespace Alvezo.Codecs
         public (int w, int h) Dimension()
         {
             int Width = (this.frame_width_in_mbs_minus1 + 1) * 16;
-            int Height = (this.frame_height_in_map_units_minus1 + 1) * 16;
+            int Height = (this.frame_mbs_only_flag ? 1 : 2) * (this.frame_height_in_map_units_minus1 + 1) * 16;
             if (this.frame_cropping_flag)
             {
-                int cropUnitX = this.frame_mbs_only_flag ? 2 : 4;
+                int chromaArrayType = this.separate_colour_plane_flag ? 0 : this.chroma_format_idc;
+                int cropUnitX = (chromaArrayType == 1 || chromaArrayType == 2) ? 2 : 1;
+                int cropUnitY = ((chromaArrayType == 1) ? 2 : 1) * (this.frame_mbs_only_flag ? 1 : 2);
 
                 Width -= cropUnitX * this.frame_crop_left_offset;
                 Width -= cropUnitX * this.frame_crop_right_offset;
-                Height -= cropUnitX * this.frame_crop_top_offset;
-                Height -= cropUnitX * this.frame_crop_bottom_offset;
+                Height -= cropUnitY * this.frame_crop_top_offset;
+                Height -= cropUnitY * this.frame_crop_bottom_offset;
             }
 
             return (Width, Height);
