@@ -94,7 +94,7 @@ namespace Alvezo.Codecs
                             nutIdx.Sei.Add(ix);
                             break;
                     }
-                    if (H265.IsFrameStart(nu, frame[cstart + 5]))
+                    if (cstart + 5 < cend && H265.IsFrameStart(nu, frame[cstart + 5]))
                     {
                         keyframe = H265.IsKeyFrame(nu);
                         nutIdx.Slice.Add(ix);
