@@ -44,9 +44,9 @@ namespace Alvezo.Codecs
         public H26xBitstream(ReadOnlySpan<byte> s, H265.NUT expected)
         {
             SkipPrefix(s);
-            var nu = H265.AsNUT(s[_ofs++]);
-            if (_ofs < s.Length)
+            if (_ofs + 1 < s.Length)
             {
+                var nu = H265.AsNUT(s[_ofs++]);
                 if (nu == expected || expected == H265.NUT.FIND_ANY)
                 {
                     _buffer = s.ToArray();
