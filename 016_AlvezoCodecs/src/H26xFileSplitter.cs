@@ -159,7 +159,7 @@ namespace Alvezo.Codecs
                     // boundary.
                     if (bytesRead != buffer.Length - curPos)
                     {
-                        buffer = buffer.Take(curPos + bytesRead + 6).ToArray();
+                        Array.Resize(ref buffer, curPos + bytesRead + 6);
                         int b;
                         buffer[b = curPos + bytesRead] = 0; buffer[b + 1] = 0; buffer[b + 2] = 1;
                         buffer[b + 3] = 1; buffer[b + 4] = 1; buffer[b + 5] = 1;
@@ -197,9 +197,9 @@ namespace Alvezo.Codecs
                         buffer = temp;
                     }
                 }
-                // Whatever remains is handed over as a last frame at picCtr, without incrementing
-                // the counter.
-                if (curPos > 0)
+                // Unless the callback asked to stop, whatever remains is handed over as a last frame
+                // at picCtr, without incrementing the counter.
+                if (more && curPos > 0)
                     more = await onNewFrame(fileOfs, picCtr, buffer.AsMemory().Slice(0, curPos));
             }
             return picCtr;
