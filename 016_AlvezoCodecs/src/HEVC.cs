@@ -438,9 +438,29 @@ public class HEVC
 			if (num_short_term_ref_pic_sets > MAX_SHORT_TERM_REF_PIC_SET)
 				return false;
 
-			// Only one ue value per set is read and stored as num_delta_pocs.
+			// Each set's syntax is consumed in full and its delta POC count is stored as
+			// num_delta_pocs.
 			for (int i = 0; i < num_short_term_ref_pic_sets; i++)
-				short_term_ref_pic_set[i].num_delta_pocs = reader.ue();
+			{
+				int num = 0;
+				if (i != 0 && reader.b())
+				{
+					reader.skip(1); reader.ue();
+					for (int j = 0; j <= short_term_ref_pic_set[i - 1].num_delta_pocs; j++)
+						if (reader.b() || reader.b()) num++;
+				}
+				else
+				{
+					int neg = reader.ue(), pos = reader.ue();
+					// Each count stays under 16 (sps_max_dec_pic_buffering_minus1); larger ones mean a
+					// corrupt set, which is refused rather than read on.
+					if (neg < 0 || pos < 0 || neg + pos > 32)
+						return false;
+					for (int j = 0; j < neg + pos; j++) { reader.ue(); reader.skip(1); }
+					num = neg + pos;
+				}
+				short_term_ref_pic_set[i].num_delta_pocs = num;
+			}
 
 			long_term_ref_pics_present_flag = reader.b();
 			if (long_term_ref_pics_present_flag)
@@ -481,11 +501,13 @@ public class HEVC
 			int h = pic_height_in_luma_samples;
 			if (conformance_window_flag)
 			{
-				// Each conformance offset is doubled before it is taken off. For example, width
-				// 1920 with left 0 and right 4 gives 1920 - 8 = 1912, and height 1088 with
-				// bottom_offset 4 gives 1080.
-				w -= 2 * left_offset; w -= 2 * right_offset;
-				h -= 2 * top_offset; h -= 2 * bottom_offset;
+				// Each conformance offset is scaled by the chroma subsampling before it is taken
+				// off. For example, 4:2:0 width 1920 with left 0 and right 4 gives 1920 - 8 = 1912,
+				// and height 1088 with bottom_offset 4 gives 1080.
+				int subW = (chroma_format_idc == 1 || chroma_format_idc == 2) && !separate_colour_plane_flag ? 2 : 1;
+				int subH = chroma_format_idc == 1 && !separate_colour_plane_flag ? 2 : 1;
+				w -= subW * left_offset; w -= subW * right_offset;
+				h -= subH * top_offset; h -= subH * bottom_offset;
 			}
 			return ((ushort)w, (ushort)h);
 		}
