@@ -369,7 +369,7 @@ public class MP4
 			ulong siz = (ulong)((sizBuf[0] << 24) + (sizBuf[1] << 16) + (sizBuf[2] << 8) + sizBuf[3]);
 			var tag = Encoding.ASCII.GetString(tagBuf);
 
-			f.Seek(ofs + (long)siz, SeekOrigin.Begin);
+			f.Seek(siz == 0 ? f.Length : ofs + (long)siz, SeekOrigin.Begin);
 
 			if (tag == searchTag)
 				return ofs;
@@ -469,6 +469,8 @@ public class MP4
 				t = t.AddMilliseconds(frameDurationMs);
 				mp4Timestamp += (long)durationTicks;
 			}
+			if (size <= 0)
+				break;
 			position += size;
 		}
 
@@ -526,7 +528,7 @@ public class MP4
 
 		var d = FromSeconds(start);
 		d = d.AddMilliseconds(startMillis);
-		var deltaUTC = TimeSpan.FromSeconds((long)(mvhdEnd - start));
+		var deltaUTC = TimeSpan.FromSeconds((long)mvhdEnd - (long)start);
 		return d.ToOffset(deltaUTC);
 	}
 
@@ -792,7 +794,7 @@ public class MP4
 				break;
 
 			ofs += uuidOfs;
-			if (uuidSize >= 24 && (ofs + uuidSize) < mp4Data.Length)
+			if (uuidSize >= 24 && (ofs + uuidSize) <= mp4Data.Length)
 			{
 				// skip size/fourcc at front
 				var uuid = BitConverter.ToString(mp4Data.Slice(ofs+8, 16).ToArray()).Replace("-", "").ToLower();

@@ -123,8 +123,8 @@ namespace Alvezo.Video
 
 		public bool Update(ReadOnlySpan<byte> frame, long timestamp, int duration)
 		{
-			_sampleDuration_inticks = (int)Codecs.MP4.MillisToTicks(duration, 90000);
-			_timestamp_inticks = Codecs.MP4.MillisToTicks(timestamp, 90000);
+			_sampleDuration_inticks = (int)Codecs.MP4.MillisToTicks(duration, _timescale);
+			_timestamp_inticks = Codecs.MP4.MillisToTicks(timestamp, _timescale);
 			_nals = H26x.TryGetFrameNalOffsets(frame, _codec, 
 				out _idxAud, out _idxVps, out _idxSps, out _idxPps, out _, out _isKeyFrame);
 
@@ -551,7 +551,7 @@ namespace Alvezo.Video
 					{
 						trun.W32(1 | 4 | 256 | 512);           // data offset, first sample flags, duration present, size present
 						trun.W32(1);                           // sample count
-						trun.W32((uint)(88 + nalHeadersLength + _maxFramesPerFragment * 8));            // adding 8 for duration and size of sample for each possible NAL
+						trun.W32((uint)(88 + nalHeadersLength + 8));            // adding 8 for the mdat box header
 						trun.W32(_frameInfo._isKeyFrame ? (uint)0x40 : 0x00);   // 0x40 = I, 0 = P
 						trun.W32((uint)_frameInfo._sampleDuration_inticks);    // sample_duration
 						trun.W32((uint)bytestoSkip);            // sample size
