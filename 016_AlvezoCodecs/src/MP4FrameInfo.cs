@@ -35,10 +35,9 @@ public struct MP4FrameInfo
 
     public bool Update(ReadOnlySpan<byte> frame, long timestamp, int duration)
     {
-        // Input times are milliseconds and are converted to 90 kHz ticks here, whatever _timescale
-        // holds.
-        _sampleDuration_inticks = (int)MP4.MillisToTicks(duration, 90000);
-        _timestamp_inticks = MP4.MillisToTicks(timestamp, 90000);
+        // Input times are milliseconds and are converted to ticks of _timescale here.
+        _sampleDuration_inticks = (int)MP4.MillisToTicks(duration, _timescale);
+        _timestamp_inticks = MP4.MillisToTicks(timestamp, _timescale);
 
         _nals = H26x.TryGetFrameNalOffsets(frame, _codec, out _nutIdx, out _isKeyFrame);
         var audOfs = _nutIdx.Aud.Count > 0 ? _nutIdx.Aud[0] : -1;
