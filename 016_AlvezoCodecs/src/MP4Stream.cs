@@ -95,9 +95,8 @@ namespace Alvezo.Codecs;
 
             short millisec = (short)datetime.Millisecond;
             uint timeSinceMidnight = MP4.Seconds(datetime);
-            // Adds the offset in seconds, so a negative zone offset wraps around through the uint
-            // cast.
-            uint timeSinceMidnightWithTimezone = timeSinceMidnight + (uint)datetime.Offset.TotalSeconds;
+            // Adds the offset in seconds; a negative zone offset wraps around through the uint cast.
+            uint timeSinceMidnightWithTimezone = timeSinceMidnight + (uint)(int)datetime.Offset.TotalSeconds;
 
             using (var ftyp = new MP4Box(_fragment, "ftyp"))
             {
@@ -411,12 +410,15 @@ namespace Alvezo.Codecs;
                     return null;
                 }
 
-                BuildMoovHeader(_frameInfo, datetime);
+                if (!BuildMoovHeader(_frameInfo, datetime))
+                {
+                    return null;
+                }
                 _firstFragment = false;
             }
 
             // 773 is 0x305, the trun flags; 4 set bits give 16 extra bytes.
-            var trunExtra = (int)Popcnt.PopCount(773) * 0x4;
+            var trunExtra = System.Numerics.BitOperations.PopCount(773u) * 0x4;
 
             //mdat pre calc
             var aud = _codec == H26xCodec.H264 ? H264.AUD : H265.AUD;
@@ -478,7 +480,7 @@ namespace Alvezo.Codecs;
                         trun.W32(1);
                         // The data offset counts from the moof start and is not measured from the
                         // boxes actually written.
-                        trun.W32((int)(88 + trunExtra + _maxFramesPerFragment * 8));
+                        trun.W32((int)(88 + trunExtra + 8));
                         // 0x40 in the sample flags marks a key frame.
                         trun.W32(_frameInfo._isKeyFrame ? 0x40 : 0);
                         trun.W32(_frameInfo._sampleDuration_inticks);
