@@ -134,10 +134,9 @@ public class ModuleBuilder : IModuleBuilder, IAsyncDisposable, IRunnerConfigurat
     {
         IEnumerable<InternalModuleInfo> infos = _builder.GetSystemModuleInfos();
         IEnumerable<Alvezo.Modules.ModuleBuilderInternal.RunningTaskEntry> tasks = _builder.GetSystemModuleRunningTasks();
-        // Inner join keyed on module type: a system module with no running-task entry produces no
-        // result at all, so the null checks on t inside the selector never fire and "Added" is
-        // never reported here.
-        return infos.Join(tasks, i => i.Type, t => t.ModuleInfo.Type, (i, t) => ModuleStateResult.CreateFound(t == null ? Alvezo.Modules.Enumerations.ModuleEntryState.Added : Convert(t.RunningTask.Status), t?.RunningTask?.Exception, i.Type)).ToArray();
+        // Left join keyed on module type: a system module with no running-task entry is reported
+        // as "Added".
+        return infos.GroupJoin(tasks, i => i.Type, t => t.ModuleInfo.Type, (i, ts) => { var t = ts.FirstOrDefault(); return ModuleStateResult.CreateFound(t == null ? Alvezo.Modules.Enumerations.ModuleEntryState.Added : Convert(t.RunningTask.Status), t?.RunningTask?.Exception, i.Type); }).ToArray();
     }
 
     private static Alvezo.Modules.Enumerations.ModuleEntryState Convert(TaskStatus status)
@@ -152,9 +151,9 @@ public class ModuleBuilder : IModuleBuilder, IAsyncDisposable, IRunnerConfigurat
             case TaskStatus.WaitingToRun:
             case TaskStatus.Running:
             case TaskStatus.WaitingForChildrenToComplete:
-            // A canceled task is reported as Running, not Completed or Failed; callers polling for
-            // an end state will not see one for a canceled module.
-            case TaskStatus.Canceled: return Alvezo.Modules.Enumerations.ModuleEntryState.Running;
+                return Alvezo.Modules.Enumerations.ModuleEntryState.Running;
+            // A canceled task is reported as Completed.
+            case TaskStatus.Canceled:
             case TaskStatus.RanToCompletion: return Alvezo.Modules.Enumerations.ModuleEntryState.Completed;
             case TaskStatus.Faulted: return Alvezo.Modules.Enumerations.ModuleEntryState.Failed;
             default: return Alvezo.Modules.Enumerations.ModuleEntryState.Added;
