@@ -280,7 +280,7 @@ namespace Alvezo.Modules.ModuleBuilderInternal
 		private static WebApplicationOptions CreateWebApplicationOptions(string mainAssemblyName, string rootDir)
 		{
 			var webAppOptions = new WebApplicationOptions()
-			{ ContentRootPath = rootDir, Args = Environment.GetCommandLineArgs(), ApplicationName = mainAssemblyName };
+			{ ContentRootPath = rootDir, Args = Environment.GetCommandLineArgs().Skip(1).ToArray(), ApplicationName = mainAssemblyName };
 			return webAppOptions;
 		}
 
@@ -828,12 +828,14 @@ namespace Alvezo.Modules.ModuleBuilderInternal
                             }
                             else
                             {
-                                // The parameter is left out rather than passed as null.
+                                // The parameter is passed as null so later arguments keep their positions.
+                                argsList.Add(null);
                                 logger.LogTrace("No matching argument found for parameter {param} in module {module}", paramType, info.Type);
                             }
                         }
                     }
 
+                    while (argsList.Count < methodParams.Length) argsList.Add(null);
                     var finalArgs = argsList.ToArray();
 
                     // Second pass: a single instance that ended up at a collection position is
