@@ -72,7 +72,7 @@ internal static class DefaultConfigurationHelpers
                 if (defaultApiVersion.Minor > latestMinor) isDefaultInRange = true;
             }
             // Check if older version has a minor version that is smaller than the minimum found minor version
-            else if (defaultApiVersion.Major == oldestMajor)
+            if (defaultApiVersion.Major == oldestMajor)
             {
                 // Example: found range 2.1-1.5, default 1.2 gives 2 < 5, so it is rejected.
                 if (defaultApiVersion.Minor < oldestMinor) isDefaultInRange = true;
