@@ -226,7 +226,7 @@ namespace Alvezo.Modules.Runners
         protected void BuildAppConfiguration(IConfigurationBuilder c)
         {
             c.AddDefaultJsonConfigurations();
-            c.AddCommandLine(Environment.GetCommandLineArgs());
+            c.AddCommandLine(Environment.GetCommandLineArgs().Skip(1).ToArray());
         }
 
         /// <summary>
