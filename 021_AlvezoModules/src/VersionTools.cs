@@ -24,7 +24,7 @@ public class VersionTools
 
         // Single-file or in-memory hosts may have no entry location, so the name falls back to the
         // domain or process name with ".exe" appended; that path may not exist.
-        return uName ?? ((System.AppDomain.CurrentDomain.FriendlyName ?? Process.GetCurrentProcess().ProcessName) + ".exe");
+        return !string.IsNullOrEmpty(uName) ? uName : ((System.AppDomain.CurrentDomain.FriendlyName ?? Process.GetCurrentProcess().ProcessName) + ".exe");
     }
 
     public static string ProductVersionFromFile()
