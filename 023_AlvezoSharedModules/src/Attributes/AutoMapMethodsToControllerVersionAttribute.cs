@@ -21,11 +21,13 @@ namespace Alvezo.Shared.Modules.Attributes
     {
         /// <summary>
         /// Runs for every controller when registered as a global convention, so it acts only on
-        /// controllers that carry this attribute themselves.
+        /// controllers that carry this attribute themselves or that the register-for-all
+        /// convention has flagged in the controller properties.
         /// </summary>
         public void Apply(ControllerModel controller)
         {
-            if (!controller.Attributes.Any(a => a is AutoMapMethodsToControllerVersionAttribute))
+            if (!controller.Attributes.Any(a => a is AutoMapMethodsToControllerVersionAttribute) &&
+                !controller.Properties.ContainsKey(typeof(AutoMapMethodsToControllerVersionAttribute)))
                 return;
 
             // No version range, or an empty range string, leaves the controller's actions
@@ -234,10 +236,12 @@ namespace Alvezo.Shared.Modules.Attributes
                 // from running twice when both registrations are used.
                 if (hasVersionRange && !hasMapAttribute)
                 {
-                    // The attribute's own Apply would return early for an unmarked controller,
-                    // since it checks controller.Attributes for itself.
+                    // The attribute's own Apply returns early for an unmarked controller unless it
+                    // is flagged in controller.Properties, so the flag is set only for this call.
                     var convention = new AutoMapMethodsToControllerVersionAttribute();
+                    controller.Properties[typeof(AutoMapMethodsToControllerVersionAttribute)] = convention;
                     convention.Apply(controller);
+                    controller.Properties.Remove(typeof(AutoMapMethodsToControllerVersionAttribute));
                 }
             }
         }
