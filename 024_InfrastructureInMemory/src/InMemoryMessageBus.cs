@@ -17,24 +17,30 @@ public class InMemoryMessageBus : IMessageBus
         var subscription = _exchanges.GetOrAdd(exchange, _ => (null, []));
         if (options.SharedQueue)
         {
-            if (subscription.Item1 == null)
+            lock (subscription.Item2)
             {
-                subscription.Item1 = new Subscription(null);
-                // Stores the updated tuple so later subscribers and publishers see the shared
-                // queue.
-                _exchanges[exchange] = subscription;
-                Task.Run(subscription.Item1.ProcessQueue);
-            }
+                subscription = _exchanges[exchange];
+                if (subscription.Item1 == null)
+                {
+                    subscription.Item1 = new Subscription(null);
+                    // Stores the updated tuple so later subscribers and publishers see the shared
+                    // queue.
+                    _exchanges[exchange] = subscription;
+                    Task.Run(subscription.Item1.ProcessQueue);
+                }
 
-            subscription.Item1.Handler.Add(handler);
-            return new SharedSubscription(handler, subscription.Item1);
+                lock (subscription.Item1.Handler)
+                    subscription.Item1.Handler.Add(handler);
+                return new SharedSubscription(handler, subscription.Item1);
+            }
         }
 
         // Each own-queue subscriber gets a one-handler list and keeps the exchange's list so it
         // can remove itself on unsubscribe.
         var queueSubscription = new Subscription(subscription.Item2) { Handler = [handler] };
         Task.Run(queueSubscription.ProcessQueue);
-        subscription.Item2.Add(queueSubscription);
+        lock (subscription.Item2)
+            subscription.Item2.Add(queueSubscription);
         return queueSubscription;
     }
 
@@ -55,8 +61,9 @@ public class InMemoryMessageBus : IMessageBus
 
         if (subscriptions.Item2.Count == 0) return;
 
-        foreach (var sub in subscriptions.Item2)
-            sub.Queue.Writer.TryWrite(mess);
+        lock (subscriptions.Item2)
+            foreach (var sub in subscriptions.Item2)
+                sub.Queue.Writer.TryWrite(mess);
     }
 
 
@@ -98,13 +105,18 @@ public class InMemoryMessageBus : IMessageBus
 
         public void Publish(ReadOnlySpan<byte> message)
         {
-            if (Handler.Count == 0) return;
+            Func<ReadOnlyMemory<byte>, Task> handler;
+            lock (Handler)
+            {
+                if (Handler.Count == 0) return;
+                handler = Handler[(int)(_handlerIndex % Handler.Count)];
+            }
             IMemoryOwner<byte> mem = MemoryPool<byte>.Shared.Rent(message.Length);
             message.CopyTo(mem.Memory.Span);
             // Round-robin over the shared handlers: with 3 handlers and index 4, handler 4 % 3 = 1
             // gets the message. The rented buffer may be longer than the message, so it is sliced
             // to its length and returned to the pool when the handler's task completes.
-            Handler[(int)(_handlerIndex % Handler.Count)](mem.Memory[..message.Length]).ContinueWith(_ => mem.Dispose());
+            handler(mem.Memory[..message.Length]).ContinueWith(_ => mem.Dispose());
             Interlocked.Increment(ref _handlerIndex);
         }
 
