@@ -131,16 +131,18 @@ namespace Alvezo.Apis.RemotePluginManagement
                         if (end != -1)
                         {
                             // Without a base tag, a new one is put right after the opening head
-                            // tag; if neither tag is found, the builder stays empty and the
-                            // response body is empty.
+                            // tag; if neither tag is found, the page is sent unchanged.
                             sb.Append(content, 0, end + 1);
                             AppendBaseTag();
-                            // Skips the one character right after the head tag's '>' (usually the
-                            // line break), since AppendBaseTag ends with its own new line; any
-                            // other character there is dropped.
-                            sb.Append(content, end + 2, content.Length - end - 2);
+                            // Copies the rest of the page, starting right after the head tag's
+                            // '>', so no character of the page is dropped.
+                            sb.Append(content, end + 1, content.Length - end - 1);
                         }
                     }
+                }
+                if (sb.Length == 0)
+                {
+                    sb.Append(content);
                 }
                 await response.WriteAsync(sb.ToString(), Encoding.UTF8, context.HttpContext.RequestAborted);
             }
