@@ -199,9 +199,9 @@ public class BestShotEvaluator
                 var elapsed = (props.LastUpdated - _firstSampleTime.Value).TotalSeconds;
                 if (elapsed >= _config.ForceInitialBestShotSampleAfterSeconds)
                 {
-                    // This promotes the current sample's properties but records the highest
-                    // quality seen so far, which can belong to an earlier sample.
-                    Promote(props, _maxQualitySinceBaseline);
+                    // This promotes the current sample's properties together with its own
+                    // quality.
+                    Promote(props, q);
                     return true;
                 }
             }
