@@ -82,11 +82,12 @@ public class ColorDeltECalculator
         double deltaH = Math.Abs(lch2.H - lch1.H);
         // Hue wraps around, so 350° and 10° are 20° apart, not 340°.
         if (deltaH > 180) deltaH = 360 - deltaH;
+        deltaH = 2.0 * Math.Sqrt(lch1.C * lch2.C) * Math.Sin(deltaH * Math.PI / 360.0);
 
         double wL = 0.6;
         double wC = 0.6;
-        // The hue difference is in degrees while L and C are in Lab units, so hue dominates. A 10°
-        // hue gap alone gives √250 ≈ 15.8.
+        // The hue difference is scaled by chroma into Lab units, so near-neutral colours carry little
+        // hue weight. A 10° hue gap at chroma 50 alone gives about 13.8.
         double wH = 2.5;  // hue high priority
 
         return Math.Sqrt(wL * deltaL * deltaL + wC * deltaC * deltaC + wH * deltaH * deltaH);
