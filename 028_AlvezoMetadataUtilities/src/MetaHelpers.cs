@@ -62,8 +62,8 @@ namespace Alvezo.Metadata.Utilities
         }
 
         /// <summary>
-        /// Edges that would fall outside 0..1 are left at 0 rather than clamped, so a box near the
-        /// right or bottom edge gets Right or Bottom of 0.
+        /// Edges are kept inside 0..1: a negative left or top stays 0, and a right or bottom past 1
+        /// is clamped to 1.
         /// </summary>
         public TRect_f(System.Numerics.Vector2 center, System.Numerics.Vector2 size)
         {
@@ -72,7 +72,7 @@ namespace Alvezo.Metadata.Utilities
             {
                 Left = _left;
             }
-            _left = center.X + (size.X / 2);
+            _left = Math.Min(center.X + (size.X / 2), 1.0f);
             if (_left <= 1.0f)
             {
                 Right = _left;
@@ -82,7 +82,7 @@ namespace Alvezo.Metadata.Utilities
             {
                 Top = _left;
             }
-            _left = center.Y + (size.Y / 2);
+            _left = Math.Min(center.Y + (size.Y / 2), 1.0f);
             if (_left <= 1.0f)
             {
                 Bottom = _left;
@@ -96,7 +96,7 @@ namespace Alvezo.Metadata.Utilities
             {
                 Left = _left;
             }
-            _left = center.X + (size.X / 2);
+            _left = Math.Min(center.X + (size.X / 2), 1.0f);
             if (_left <= 1.0f)
             {
                 Right = _left;
@@ -106,7 +106,7 @@ namespace Alvezo.Metadata.Utilities
             {
                 Top = _left;
             }
-            _left = center.Y + (size.Y / 2);
+            _left = Math.Min(center.Y + (size.Y / 2), 1.0f);
             if (_left <= 1.0f)
             {
                 Bottom = _left;
