@@ -93,7 +93,7 @@ public static class MotionAnalyzer
             return 0.0f;
         }
 
-        if (history.Items.Count <= itemCount)
+        if (history.Items.Count - 1 <= itemCount)
         {
             return 0.0f;
         }
@@ -101,16 +101,16 @@ public static class MotionAnalyzer
         float adjustedMotion = 0.0f;
 
 
-        int countFrames = 1;
+        int countFrames = 0;
         // The first index reads frameIdx - 1, so itemCount must be at least two less than the
         // count to stay in range.
         for (int frameIdx = (history.Items.Count - itemCount) - 1; frameIdx < history.Items.Count; frameIdx++)
         {
             float speed = CalculateAdjustedMotion(history.Items.ElementAt(frameIdx - 1).Value, history.Items.ElementAt(frameIdx).Value);
             adjustedMotion += speed;
-            countFrames = frameIdx;
+            countFrames++;
         }
-        return adjustedMotion / countFrames;
+        return countFrames > 0 ? adjustedMotion / countFrames : 0.0f;
     }
 
     public static float GetAbsoluteMotion(TimedFixedSizeQueue<TRect_f> history, int itemCount)
