@@ -175,8 +175,7 @@ namespace Alvezo.Metadata.Utilities
                 return bestClassName;
             }
 
-            // Every label overwrites the previous one, so the result is the last label in the
-            // list, not the one with the highest likelihood.
+            // The label with the highest likelihood is kept; on a tie the earlier label wins.
             if (objNode.TryGet(NodeNames.classnode.NodeName, out DataNode.Group? classNode)
                 && classNode.TryGet(NodeNames.labels.NodeName, out DataNode.List? list))
             {
@@ -186,12 +185,17 @@ namespace Alvezo.Metadata.Utilities
                     {
                         if (measurementGroup.TryGet(NodeNames.type.NodeName, out DataNode.String? nodeType) && nodeType != null)
                         {
-                            bestClassName = nodeType.Value;
-                        }
+                            float labelLikelihood = 0.0f;
+                            if (measurementGroup.TryGet(NodeNames.likelihood.NodeName, out DataNode.Float? nodeLikelihood) && nodeLikelihood != null)
+                            {
+                                labelLikelihood = nodeLikelihood.Value;
+                            }
 
-                        if (measurementGroup.TryGet(NodeNames.likelihood.NodeName, out DataNode.Float? nodeLikelihood) && nodeLikelihood != null)
-                        {
-                            probability = nodeLikelihood.Value;
+                            if (bestClassName.Length == 0 || labelLikelihood > probability)
+                            {
+                                bestClassName = nodeType.Value;
+                                probability = labelLikelihood;
+                            }
                         }
                     }
                 }
