@@ -75,26 +75,37 @@ namespace Alvezo.Metadata.Utilities
                 float angle_deg = 0.0f;
                 double length = 0.0f;
                 double angle_rad = 0.0;
-                // Uses the 8 steps between the last 9 samples. Angles are averaged arithmetically,
-                // so headings around 0°/360° average wrongly, and zero-length steps still count in
-                // the divisor.
+                double sumSin = 0.0;
+                double sumCos = 0.0;
+                bool anyNegative = false;
+                // Uses the 8 steps between the last 9 samples. Angles are averaged as unit vectors,
+                // and zero-length steps are skipped.
                 for (int idx = (_rectHistory.Items.Count - (countMeasurements + 1)); idx < (_rectHistory.Items.Count - 1); idx++)
                 {
-                    numEntries++;
                     TPoint_f centerP1 = MetaDataUtilFunctions.CalcCenter(_rectHistory.Items.ElementAt(idx).Value);
                     TPoint_f centerP2 = MetaDataUtilFunctions.CalcCenter(_rectHistory.Items.ElementAt(idx + 1).Value);
                     MetaDataUtilFunctions.CalcVector(centerP1, centerP2, out length, out angle_rad);
                     if (length > 0.0f)
                     {
-                        angle_deg = (float)(angle_rad * 180.0 / Math.PI);
-                        direction += angle_deg;
+                        numEntries++;
+                        sumSin += Math.Sin(angle_rad);
+                        sumCos += Math.Cos(angle_rad);
+                        if (angle_rad < 0.0)
+                        {
+                            anyNegative = true;
+                        }
                     }
 
                 }
 
                 if (numEntries > 0)
                 {
-                    direction /= numEntries;
+                    angle_deg = (float)(Math.Atan2(sumSin, sumCos) * 180.0 / Math.PI);
+                    if (angle_deg < 0.0f && !anyNegative)
+                    {
+                        angle_deg += 360.0f;
+                    }
+                    direction = angle_deg;
                 }
             }
 
