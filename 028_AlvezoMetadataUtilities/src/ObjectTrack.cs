@@ -171,7 +171,7 @@ public class ObjectTrack : IObjectTrack, IDisposable {
             _timeSinceLastUpdate.Restart();
 
             _objectStatus.Update(props.BoundingBox, props.LastUpdated);
-            props.Center = MetaDataUtilFunctions.CalcCenter(props.BoundingBox);
+            _internalObjectProperties.Center = MetaDataUtilFunctions.CalcCenter(props.BoundingBox);
             _internalObjectProperties.Direction = _objectStatus.Direction;
             _internalObjectProperties.CurrentSpeed = _objectStatus.CurrentSpeed;
             _internalObjectProperties.MotionStatus = _objectStatus.Status;
