@@ -30,7 +30,7 @@ public class ObjectTrackerConfig {
     /// Over a typical gop, 15 frames can be stored (0.5sec).
     /// A higher value increases RAM memory usage slightly. 
     /// </summary>
-    public int TrackHistoryDepth { get; init; } = 15000;
+    public int TrackHistoryDepth { get; init; } = 15;
 
     /// <summary>
     /// Val indicating a specific track (id) is moving. This will used for choosing the BestShot.
