@@ -228,6 +228,7 @@ namespace Alvezo.Metadata.Utilities
           // Other exceptions are logged and the loop continues, so one failing batch does not stop
           // tracking.
           _logger.LogError(ex, "Error in TrackStatusLoopAsync: " + ex.ToString());
+          metaDataList.Clear();
         }
       }
 
