@@ -65,7 +65,7 @@ public class TimedFixedSizeQueue<T>
         
         // Evicts before adding, so the count stays at most maxSize; with maxSize of 0 or less one
         // item is still kept after each enqueue.
-        if (_queue.Count >= _maxSize)
+        if (_queue.Count >= _maxSize && _queue.Count > 0)
         {
             _queue.Dequeue();
         }
