@@ -177,6 +177,8 @@ namespace Alvezo.Video
 		Mp4FragmentData _fragment = new Mp4FragmentData();
 		MP4FrameInfo _frameInfo;
 		int _modificationDatePatchPos;
+		bool _moovInBuffer;
+		long _lastTimestampMS;
 		DateTimeOffset _lastFrameDataTime;
 		HEVC.Sequence_parameter_set _hevs_sps = new HEVC.Sequence_parameter_set();
 		byte[] _lastHash = new byte[] {
@@ -471,13 +473,14 @@ namespace Alvezo.Video
 		{
 			var timeStampMS = (uint)(datetime - _lastFrameDataTime).Milliseconds;
 			_lastFrameDataTime = datetime;
-			uint timestamp = (uint)datetime.Millisecond;
+			long timestamp = _firstFragment ? datetime.Millisecond : _lastTimestampMS;
 			if (_firstFragment == false)
 			{
 				if (timeStampMS < 0 || timeStampMS > 1000)
 					timeStampMS = (uint)40;
 				timestamp += timeStampMS;
 			}
+			_lastTimestampMS = timestamp;
 
 			return BuildFragment(frame, datetime, timestamp, duration, json, append);
 		}
@@ -486,6 +489,7 @@ namespace Alvezo.Video
 		{
 			_frameInfo.Update(frame, timeStampMS, duration);
 			_fragment.CheckCapacity(frame.Length + 4096, append);
+			_moovInBuffer &= append;
 
 			if (_firstFragment)
 			{
@@ -495,16 +499,19 @@ namespace Alvezo.Video
 					return new ReadOnlySpan<byte>();
 				}
 
-				BuildMoovHeader(_frameInfo, _lastFrameDataTime);
+				if (false == BuildMoovHeader(_frameInfo, _lastFrameDataTime))
+					return new ReadOnlySpan<byte>();
+				_moovInBuffer = true;
 				_firstFragment = false;
 			}
 
-			MP4Box.W32(_fragment.Buffer.AsSpan(),
-				Codecs.MP4.Seconds(_lastFrameDataTime),
-				_modificationDatePatchPos);
+			if (_moovInBuffer)
+				MP4Box.W32(_fragment.Buffer.AsSpan(),
+					Codecs.MP4.Seconds(_lastFrameDataTime),
+					_modificationDatePatchPos);
 
 			const int bitsSet = 0b00000000_00000000_00000011_00000101;
-			var bitCount = (int)System.Runtime.Intrinsics.X86.Popcnt.PopCount(bitsSet);
+			var bitCount = System.Numerics.BitOperations.PopCount((uint)bitsSet);
 			int nalHeadersLength = bitCount * 4;
 
 			//  H264.AUD  /   H265.AUD 
@@ -512,6 +519,8 @@ namespace Alvezo.Video
 			var audLen = _frameInfo._insertAud ? (4 + AUD.Length) : 0;
 
 			var bytestoSkip = audLen;
+			if (_frameInfo._insertSpsPps)
+				bytestoSkip += (_codec == H26xCodec.H265 ? _frameInfo._vps.Length + 4 : 0) + _frameInfo._sps.Length + 4 + _frameInfo._pps.Length + 4;
 			foreach(var nal in _frameInfo._nals)
 			{
 				var size = nal.Size;
