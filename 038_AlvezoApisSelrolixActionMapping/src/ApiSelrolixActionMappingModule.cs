@@ -174,8 +174,12 @@ public class ApiSelrolixActionMappingModule : MicroUiModuleBase
                         sb.Append("<base href=\"");
                         sb.Append(context.ModuleUrlBasePath);
                         sb.AppendLine("/\"/>");
-                        sb.Append(original, headTagCloseIndex + 2, original.Length - headTagCloseIndex - 2);
+                        sb.Append(original, headTagCloseIndex + 1, original.Length - headTagCloseIndex - 1);
                     }
+                }
+                if (sb.Length == 0)
+                {
+                    sb.Append(original);
                 }
             }
             // Passing RequestAborted stops the write when the client disconnects, so an abandoned
