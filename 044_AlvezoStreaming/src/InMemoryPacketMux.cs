@@ -132,12 +132,14 @@ public class InMemoryPacketMux : IServerPacketTransport, IClientPacketTransport,
     private bool _isServer;
 
     private readonly CancellationTokenSource _closed;
+    private readonly CancellationToken _closedToken;
     public InMemoryMuxChannelWriter(InMemoryPacketMux mux, uint id, bool isServer)
     {
       _mux = mux;
       _id = id;
       _isServer = isServer;
       _closed = new CancellationTokenSource();
+      _closedToken = _closed.Token;
     }
     public IPacketChannelHandler? Consumer { get; set; }
 
@@ -162,7 +164,7 @@ public class InMemoryPacketMux : IServerPacketTransport, IClientPacketTransport,
       }
     }
 
-    public CancellationToken ChannelClosed => _closed.Token;
+    public CancellationToken ChannelClosed => _closedToken;
 
     public uint Id => _id;
     
@@ -206,6 +208,7 @@ public class InMemoryPacketMux : IServerPacketTransport, IClientPacketTransport,
     public void Dispose()
     {
       _mux.DropChannel(_id);
+      if (!_closed.IsCancellationRequested) _closed.Cancel();
       _closed.Dispose();
 
     }
