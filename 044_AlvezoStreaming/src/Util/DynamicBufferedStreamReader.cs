@@ -68,7 +68,7 @@ public class DynamicBufferedStreamReader
         {
             // Space is made before every read, so the free tail is never empty when a read is
             // issued.
-            ShiftOrGrow(minBytes);
+            ShiftOrGrow(minBytes - _length);
             
             if (cancel.IsCancellationRequested || !await ReadInternalAsync(cancel))
             {
@@ -125,6 +125,12 @@ public class DynamicBufferedStreamReader
         if (DoesFit(expectedReadCount))
         {
             // no need to grow, there is enough space in the buffer
+            return;
+        }
+
+        if (_buffer.Length == _maxBufferSize && _position != 0)
+        {
+            Shift();
             return;
         }
 
