@@ -33,6 +33,8 @@ namespace GrpcSelroLixMapper.Mapping
             ActionCode.Code.CodePlcRecordActionToggleLock,
             ActionCode.Code.CodePlcRecordActionToggleWiper,
             ActionCode.Code.CodePlcRecordActionJumpToPreset,
+            ActionCode.Code.CodePlcRecordActionTourStart,
+            ActionCode.Code.CodePlcRecordActionTourStop,
             ActionCode.Code.CodePlcRecordActionGetCameraPosition,
             ActionCode.Code.CodePlcRecordActionMoveCameraTo,
             ActionCode.Code.CodePlcRecordActionSetRelativeIrisPosition,
