@@ -84,7 +84,7 @@ namespace GrpcSelroLixMapper.Mapping
             {
                 OnHttpCommandParams = new PluginLoader.Modules.OnHTTPCommandParams
                 {
-                    Path = new Uri(url).AbsolutePath,
+                    Path = new Uri(url).PathAndQuery,
                     Body = Convert.ToBase64String(Encoding.UTF8.GetBytes(body)),
                     Method = RequestMethodFromString(method),
                     Options = ""
