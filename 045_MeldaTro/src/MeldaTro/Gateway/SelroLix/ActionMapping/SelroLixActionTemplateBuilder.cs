@@ -80,6 +80,8 @@ public class SelroLixActionTemplateBuilder
             return false;
 
         messages = parsed.Messages;
+        if (parsed.HasErrors)
+            return false;
 
         var paramResult = new SelroLixActionParameterTemplate(parsed);
         if (reference.EnumValues.Count > 0)
