@@ -100,14 +100,19 @@ namespace MeldaTro.Gateway.SelroLix.ActionMapping
         {
             var ret = new ScriptObject();
 
-            // Every public readable property is included, indexers too. A property whose getter
+            // Every public readable property is included, except indexers. A property whose getter
             // throws makes the whole conversion throw.
             foreach (var propertyInfo in EnumerateProperties(o.GetType()))
             {
                 var value = propertyInfo.GetValue(o);
+                if (ReferenceEquals(value, o))
+                {
+                    continue;
+                }
 
                 // Values are converted recursively and stored read-only, so templates cannot
-                // overwrite event data. Unlike model creation, there is no cycle guard here.
+                // overwrite event data. Unlike model creation, only a property returning its own
+                // owner is skipped; there is no wider cycle guard here.
                 ret.SetValue(propertyInfo.Name, TemplateModelConverter.ConvertValue(value), readOnly: true);
             }
 
@@ -116,7 +121,7 @@ namespace MeldaTro.Gateway.SelroLix.ActionMapping
 
         private static IEnumerable<PropertyInfo> EnumerateProperties(Type t)
         {
-            return t.GetProperties().Where(e => e.CanRead);
+            return t.GetProperties().Where(e => e.CanRead && e.GetIndexParameters().Length == 0);
         }
     }
 
