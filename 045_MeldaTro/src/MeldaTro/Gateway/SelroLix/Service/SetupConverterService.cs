@@ -135,7 +135,13 @@ namespace MeldaTro.Gateway.SelroLix.Service
                     Description = mediaChannel.Description ?? string.Empty,
                     Active = mediaChannel.Active,
                     ModuleId = mediaChannel.ModuleId ?? Guid.Empty,
-                    GlobalId = (uint)mediaChannel.GlobalId
+                    GlobalId = (uint)mediaChannel.GlobalId,
+                    Fps = mediaChannel.Fps switch
+                    {
+                        DbFps._25 => FpsType._25,
+                        DbFps._30 => FpsType._30,
+                        _ => default(FpsType),
+                    }
                 });
             }
              
