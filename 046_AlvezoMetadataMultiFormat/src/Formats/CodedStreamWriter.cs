@@ -58,7 +58,7 @@ public class CodedStreamWriter
             string str;
             if (s.Value is null || s.Value.Length == 0)
             {
-                str = "empty";
+                str = string.Empty;
                 var span = this._target.GetSpan(1 + Encoding.UTF8.GetMaxByteCount(str.Length) + 1);
                 span[0] = (byte)CodedStream.TypeId.String;
                 var n = Encoding.UTF8.GetBytes(str.AsSpan(), span[1..]); // These null bytes should not matter
