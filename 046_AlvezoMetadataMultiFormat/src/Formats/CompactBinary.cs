@@ -18,7 +18,7 @@ public class CompactBinary : IDataSerializer, IDataDeserializer
 
     public bool TryReadNode(ReadOnlySpan<byte> data, [NotNullWhen(true)] out DataNode? node)
     {
-        return this.ReadNode(data, out node) == data.Length;
+        return this.ReadNode(data, out node) == data.Length && node is not null;
     }
 
 
