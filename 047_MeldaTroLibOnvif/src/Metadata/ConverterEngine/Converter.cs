@@ -27,7 +27,7 @@ public class Converter
             {
                 if (xml.NamespaceURI == "http://www.w3.org/2000/xmlns/")
                 {
-                    namespaceManager.AddNamespace(xml.LocalName, xml.Value);
+                    namespaceManager.AddNamespace(xml.Prefix == "xmlns" ? xml.LocalName : string.Empty, xml.Value);
                 }
             } while (xml.MoveToNextAttribute());
 
@@ -58,6 +58,7 @@ public class Converter
         try
         {
             var subtree = xml.ReadSubtree();
+            ctx = ctx with { Xml = subtree };
 
             while (subtree.Read())
             {
