@@ -12,7 +12,7 @@ namespace MeldaTro.Lib.Onvif.Metadata;
 public class EventStateCache : IDisposable
 {
     private readonly ConcurrentDictionary<byte[], byte[]> _cache = new ConcurrentDictionary<byte[], byte[]>(new ByteArrayComparer());
-    private readonly Queue<(byte[], DateTime)> _queue = new Queue<(byte[], DateTime)>();
+    private readonly ConcurrentQueue<(byte[], DateTime)> _queue = new ConcurrentQueue<(byte[], DateTime)>();
     private readonly TimeSpan _expiryTime;
     private readonly Timer _timer;
 
@@ -32,9 +32,8 @@ public class EventStateCache : IDisposable
     public EventStateCache(TimeSpan expiryTime)
     {
         _expiryTime = expiryTime;
-        // The timer fires once after expiryTime and is never rescheduled, so Cleanup runs a single
-        // time.
-        _timer = new Timer(Cleanup, null, expiryTime, Timeout.InfiniteTimeSpan);
+        // The timer fires after expiryTime and then every expiryTime, so Cleanup runs periodically.
+        _timer = new Timer(Cleanup, null, expiryTime, expiryTime);
     }
 
     public void AppendToKey(string parameter)
@@ -50,8 +49,8 @@ public class EventStateCache : IDisposable
     public void AddToCache(byte[] key, byte[] value)
     {
         _cache[key] = value;
-        // The queue records insertion order for expiry; CacheKeyValue does not enqueue, so its
-        // entries are never expired by Cleanup.
+        // The queue records insertion order for expiry; CacheKeyValue stores through here, so its
+        // entries are expired by Cleanup.
         _queue.Enqueue((key, DateTime.UtcNow));
     }
 
@@ -65,10 +64,10 @@ public class EventStateCache : IDisposable
     {
         var cutoff = DateTime.UtcNow - _expiryTime;
         // Entries are in time order, so scanning stops at the first one still inside the window.
-        while (_queue.Count > 0 && _queue.Peek().Item2 < cutoff)
+        while (_queue.TryPeek(out var next) && next.Item2 < cutoff)
         {
-            var key = _queue.Dequeue().Item1;
-            _cache.Remove(key, out _);
+            _queue.TryDequeue(out next);
+            _cache.Remove(next.Item1, out _);
         }
     }
 
@@ -95,7 +94,7 @@ public class EventStateCache : IDisposable
         }
         else
         {
-            _cache[keyBytes] = valueBytes;
+            AddToCache(keyBytes, valueBytes);
             return false;
         }
     }
