@@ -22,9 +22,8 @@ public class TopicPredicate : ElementContentPredicate
         var start = 0;
         var index = 0;
         var next = 0;
-        // Empty segments from "a//b" are still compared, and a trailing '/' adds no segment. More
-        // segments than _topic entries throws IndexOutOfRangeException, while fewer segments still
-        // match.
+        // Empty segments from "a//b" are still compared, and a trailing '/' adds no segment. The
+        // number of segments must equal the number of _topic entries.
         while (start < content.Length && (next = content.IndexOf('/', start)) != -1)
         {
             if (!SegmentMatches(ref ctx, index, remaining[start..next])) return false;
@@ -36,9 +35,10 @@ public class TopicPredicate : ElementContentPredicate
         {
             // compare the last segment if one is left
             if (!SegmentMatches(ref ctx, index, remaining[start..])) return false;
+            index++;
         }
 
-        return true;
+        return index == _topic.Length;
     }
 
     private bool SegmentMatches(ref ConvertContext ctx, int i, ReadOnlySpan<char> segment)
@@ -55,6 +55,7 @@ public class TopicPredicate : ElementContentPredicate
             ns = ctx.GlobalNamespaceManager.LookupNamespace(prefix.ToString());
         }
 
+        if (i >= _topic.Length) return false;
         var (expectedNamespace, expectedValue) = _topic[i];
         return expectedNamespace == ns && txt.SequenceCompareTo(expectedValue.AsSpan()) == 0;
     }

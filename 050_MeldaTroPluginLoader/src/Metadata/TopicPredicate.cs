@@ -31,12 +31,15 @@ public class TopicPredicate : ElementContentPredicate
             start = j + 1;
         }
 
-        // Fewer segments than expected still match; for example, "a/b" matches an expected topic
-        // of a/b/c.
-        if (start < span.Length && !SegmentMatches(ref ctx, i, span.Slice(start)))
-            return false;
+        // The number of segments must equal the number of expected segments.
+        if (start < span.Length)
+        {
+            if (!SegmentMatches(ref ctx, i, span.Slice(start)))
+                return false;
+            i++;
+        }
 
-        return true;
+        return i == _topicSegments.Length;
     }
 
     private bool SegmentMatches(ref ConvertContext ctx, int i, ReadOnlySpan<char> segment)
