@@ -263,7 +263,7 @@ namespace MeldaTro.Lib.Onvif
 
                 foreach (var notification in resp.NotificationMessage)
                 {
-                    XmlNodeList items = notification.Message.GetElementsByTagName("tt:SimpleItem");
+                    XmlNodeList items = notification.Message.GetElementsByTagName("SimpleItem", "http://www.onvif.org/ver10/schema");
                     bool initialized = notification.Message.GetAttribute("PropertyOperation").ToLowerInvariant().Equals("initialized");
 
                     int inputId = -1;
