@@ -41,7 +41,14 @@ namespace MeldaTro.Lib.Onvif
             // working against the camera.
             foreach (var fetchCancelToken in _cancellationTokenSource.Keys)
             {
-                await fetchCancelToken.CancelAsync();
+                try
+                {
+                    await fetchCancelToken.CancelAsync();
+                }
+                catch (ObjectDisposedException)
+                {
+                    // That lookup already finished and released its source.
+                }
             }
             // Registered after the others are cancelled so this call does not cancel its own
             // token.
