@@ -220,7 +220,12 @@ namespace MeldaTro.Lib.Onvif
 
             // Captured now so the queued request sends the state chosen here, not a later one.
             var localToken = _relayOutputs[outputId].token;
-            var localProperties = _relayOutputs[outputId].Properties;
+            var localProperties = new RelayOutputSettings
+            {
+                Mode      = _relayOutputs[outputId].Properties.Mode,
+                DelayTime = _relayOutputs[outputId].Properties.DelayTime,
+                IdleState = _relayOutputs[outputId].Properties.IdleState
+            };
 
             if (RuntimeData != null)
             {
