@@ -59,9 +59,9 @@ namespace MeldaTro.Lib.Onvif
 
         public IStreamSettings GetStreamSettings()
         {
-            if (StreamSettings != null)
+            if (_streamSettings != null)
             {
-                return StreamSettings;
+                return _streamSettings;
             }
             return new StreamSettings();
         }
