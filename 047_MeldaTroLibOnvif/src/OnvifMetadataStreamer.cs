@@ -279,13 +279,9 @@ public class OnvifMetadataStreamer : IDisposable
             {
                 var connectionParameters = _metadataModule.GetConnectionSettings();
 
-                // The new token source is installed before the old one is cancelled, so code
-                // reading _cancelStream never sees the cancelled one.
-                var previousCancelStream = _cancelStream;
-                _cancelStream = new CancellationTokenSource();
-                var cancellationToken = _cancelStream.Token;
-                previousCancelStream?.Cancel();
-                previousCancelStream?.Dispose();
+                // The token source is installed by StartMetaDataStream. If it is already gone,
+                // the stream was stopped before this routine ran.
+                var cancellationToken = _cancelStream?.Token ?? new CancellationToken(true);
 
                 var onvifHelper = (_metadataModule as IOnvifModule)?.RuntimeData?.Helper
                                       ?? new OnvifHelper(connectionParameters, Logger);
@@ -527,6 +523,8 @@ public class OnvifMetadataStreamer : IDisposable
         {
             return;
         }
+
+        _cancelStream ??= new CancellationTokenSource();
 
         // Fire and forget. The task is not stored or awaited, so exceptions escaping
         // StartStreamInternal are not observed here.
