@@ -549,6 +549,7 @@ namespace MeldaTro.Lib.Onvif
                 var ptz = await RuntimeData.Helper.GetRequiredCachedClientAsync<ServiceReference1.PTZClient>();
 
                 await ptz.RemovePresetAsync(ProfileToken, _presetTokenMap[position]);
+                _presetTokenMap.TryRemove(position, out _);
             }, _cancellationTokenSource.Token);
         }
 
@@ -560,6 +561,23 @@ namespace MeldaTro.Lib.Onvif
             _ = Task.Run(async () =>
             {
                 var ptz = await RuntimeData.Helper.GetRequiredCachedClientAsync<ServiceReference1.PTZClient>();
+
+                var previousTourToken = _activePresetTourToken;
+                if (!string.IsNullOrEmpty(previousTourToken))
+                {
+                    try
+                    {
+                        await ptz.OperatePresetTourAsync(ProfileToken,
+                            previousTourToken,
+                            ServiceReference1.PTZPresetTourOperation.Stop);
+                        await ptz.RemovePresetTourAsync(ProfileToken, previousTourToken);
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger?.LogWarning(ex, "Could not stop previous camera tour {token}", previousTourToken);
+                    }
+                    _activePresetTourToken = null;
+                }
 
                 string token = await ptz.CreatePresetTourAsync(ProfileToken);
                 _activePresetTourToken = token;
