@@ -67,10 +67,15 @@ namespace MeldaTro.Lib.Onvif
                         Name = "DRAVOVIA-MetaDataConfig"
                     };
 
+                    // Use a metadata configuration that exists on the device and suits the profile.
+                    var compatibleConfigs = (await media2Client.GetMetadataConfigurationsAsync(null, _mediaProfile.token)).Configurations;
+                    metadataConfiguration.token = compatibleConfigs?.FirstOrDefault()?.token!;
+
                     await media2Client.AddConfigurationAsync(_mediaProfile.token, _mediaProfile.Name, new[]
                     {
                         new ServiceReference1.ConfigurationRef
                         {
+                            Type = "Metadata",
                             Token = metadataConfiguration.token
                         }
 
