@@ -274,6 +274,8 @@ namespace Alvezo.Modules.Feature.OpenTelemetry.Client
 
                         metrics.SetResourceBuilder(ResourceBuilder.CreateDefault().AddService(serviceName: OtlpServiceName));
 
+                        metrics.AddMeter(ex.ToArray());
+
                         ConfigureOtlpExporters<MeterProviderBuilder>(metrics, OtlpExporterType.Metric, otlpExporterConfigurationsInitOut, (b, o) => b.AddOtlpExporter(o));
 
                     });
