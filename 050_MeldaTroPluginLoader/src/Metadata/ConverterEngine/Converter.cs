@@ -80,7 +80,7 @@ namespace MeldaTro.PluginLoader.Metadata.ConverterEngine
                 {
                     if (xml.NamespaceURI == XmlnsNamespace)
                     {
-                        namespaceManager.AddNamespace(xml.LocalName, xml.Value);
+                        namespaceManager.AddNamespace(xml.Prefix.Length == 0 ? string.Empty : xml.LocalName, xml.Value);
                     }
                 }
                 while (xml.MoveToNextAttribute());
@@ -109,6 +109,7 @@ namespace MeldaTro.PluginLoader.Metadata.ConverterEngine
             }
 
             using XmlReader subtree = xml.ReadSubtree();
+            rootContext = rootContext with { Xml = subtree };
             // A failure is logged and whatever data was merged before the exception is still
             // returned.
             if (!ProcessXmlSubtree(subtree, ref rootContext))
