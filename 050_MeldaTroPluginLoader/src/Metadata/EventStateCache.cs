@@ -29,7 +29,7 @@ public class EventStateCache : IDisposable
     public EventStateCache(TimeSpan expiryTime)
     {
         _expiryTime = expiryTime;
-        _timer = new Timer(Cleanup, null, expiryTime, System.Threading.Timeout.InfiniteTimeSpan);
+        _timer = new Timer(Cleanup, null, expiryTime, expiryTime);
     }
 
     private class ByteArrayComparer : IEqualityComparer<byte[]>
@@ -136,6 +136,7 @@ public class EventStateCache : IDisposable
 
         _cache.AddOrUpdate(keyHash, valueHash, (k, v) => valueHash);
         _cache.TryAdd(keyHash, valueHash);
+        _queue.Enqueue((keyHash, DateTimeOffset.UtcNow));
         return false;
     }
 
