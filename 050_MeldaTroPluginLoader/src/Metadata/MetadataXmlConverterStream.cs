@@ -230,8 +230,9 @@ public class MetadataXmlConverterStream : IOnvifXmlMetadataConverter, IDisposabl
         {
             try
             {
-                // Completing the writer on every exit path unblocks producers that are waiting on
+                // Completing the reader on every exit path unblocks producers that are waiting on
                 // backpressure after parsing has stopped.
+                _pipe.Reader.Complete();
                 Writer.Complete();
             }
             catch (Exception ex)
