@@ -17,12 +17,12 @@ public class StringNormalizer : IStringNormalizer
         get
         {
             // This lazy start has no lock, so two threads calling it at once can each build and
-            // load their own instance.
+            // load their own instance; only the first fully loaded one is published.
             if (_default is not null) return _default;
-            _default = new StringNormalizer();
+            var instance = new StringNormalizer();
             var assemblyDir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
-            _default.ImportYamlFile(Path.Join(assemblyDir, "MetadataTemplates/StringNormalization.yml"));
-            return _default;
+            instance.ImportYamlFile(Path.Join(assemblyDir, "MetadataTemplates/StringNormalization.yml"));
+            return Interlocked.CompareExchange(ref _default, instance, null) ?? instance;
         }
     }
 

@@ -19,17 +19,17 @@ public class StringNormalizer : IStringNormalizer
     public static StringNormalizer Default
     {
         // The lazy initialization has no lock, so concurrent first calls can each build and load a
-        // separate instance.
+        // separate instance; only the first fully loaded one is published.
         get
         {
             if (_default != null)
                 return _default;
             
-            _default = new StringNormalizer();
+            var instance = new StringNormalizer();
             // Throws FileNotFoundException if the mapping file is not next to the executing
             // assembly.
-            _default.ImportYamlFile(Path.Join(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location),"MetadataTemplates/StringNormalization.yml"));
-            return _default;
+            instance.ImportYamlFile(Path.Join(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location),"MetadataTemplates/StringNormalization.yml"));
+            return System.Threading.Interlocked.CompareExchange(ref _default, instance, null) ?? instance;
            
         }
     }
