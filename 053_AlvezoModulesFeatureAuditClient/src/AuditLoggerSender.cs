@@ -98,12 +98,12 @@ public class AuditLoggerSender
             // convert to transport format for external systems
             var baseRequest = new AuditLogEntryBaseRequests { AuditLogEntries = collection.Select(e => e.ToAuditLogEntry()).ToArray() };
             var content = new StringContent(JsonSerializer.Serialize(baseRequest, _defaultOptions), Encoding.UTF8, "application/json");
-            await policyWrap.ExecuteAsync(async () =>
+            await policyWrap.ExecuteAsync(async ct =>
             {
                 var response = await httpClient.PostAsync(url, content, token);
                 response.EnsureSuccessStatusCode();
                 _logger.LogInformation($"Audit log entry sent to {url} with status code {response.StatusCode}");
-            });
+            }, token);
         }
         catch (Exception ex)
         {
