@@ -113,6 +113,11 @@ public class HttpsClientDefaultHandler
         // Parameterized version
         return (message, cert, chain, sslPolicyErrors) =>
         {
+            if (!useValidation)
+            {
+                logger.LogTrace("SSL certificate validation is disabled - accepting any certificate (including self-signed)");
+                return true;
+            }
             logger.LogTrace("Https server certificate validation is enabled - validating against configured certificates");
             if ((certsForValidation == null) || (!certsForValidation.Any()))
             {
