@@ -28,7 +28,7 @@ public class AutoCheckCertificateSettings
             var settingsResult = CheckDetailed();
             var defaultConfig = settingsResult.DefaultConfig;
 
-            var sslResult = settingsResult.CertificateResultList.Where(s => s.CertType == CertType.AuthClientToServer)
+            var sslResult = settingsResult.CertificateResultList.Where(s => s.CertType == CertType.Ssl)
                 .FirstOrDefault();
             var authServerCertResult = settingsResult.CertificateResultList
                 .Where(s => s.CertType == CertType.ValidateServerSsl).FirstOrDefault();
