@@ -50,10 +50,10 @@ internal static class CertificateWriter
     /// <param name="name">The certificate store name (e.g. My, Root).</param>
     /// <param name="fileName">The path to the certificate file (.pfx/.cer).</param>
     /// <param name="password">The password for the certificate file (if needed).</param>
-    /// <param name="flags">Key storage flags for certificate loading (default: MachineKeySet).</param>
+    /// <param name="flags">Key storage flags for certificate loading (default: MachineKeySet | PersistKeySet).</param>
     /// <param name="logger">Optional logger for detailed operation logging.</param>
     /// <returns>True if certificate was written successfully, false otherwise.</returns>
-    public static bool WriteCertificate(WriteMode writeMode, SearchMode searchMode, StoreLocation location, StoreName name, string fileName, string password, X509KeyStorageFlags flags = X509KeyStorageFlags.MachineKeySet, ILogger? logger = null)
+    public static bool WriteCertificate(WriteMode writeMode, SearchMode searchMode, StoreLocation location, StoreName name, string fileName, string password, X509KeyStorageFlags flags = X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.PersistKeySet, ILogger? logger = null)
     {
         CertStore.CheckCertificateNeedsAdminRights(location, logger);
         // The store is disposed once the write returns.
@@ -83,10 +83,10 @@ internal static class CertificateWriter
     /// <param name="fileName">The path to the certificate file (.pfx/.cer).</param>
     /// <param name="password">The password for the certificate file (if needed).</param>
     /// <param name="store">The certificate store to write to.</param>
-    /// <param name="flags">Key storage flags for certificate loading (default: MachineKeySet).</param>
+    /// <param name="flags">Key storage flags for certificate loading (default: MachineKeySet | PersistKeySet).</param>
     /// <param name="logger">Optional logger for detailed operation logging.</param>
     /// <returns>True if certificate was written successfully, false otherwise.</returns>
-    public static bool WriteCertificate(WriteMode writeMode, SearchMode searchMode, string fileName, string password, IX509CertStore store, X509KeyStorageFlags flags = X509KeyStorageFlags.MachineKeySet, ILogger? logger = null)
+    public static bool WriteCertificate(WriteMode writeMode, SearchMode searchMode, string fileName, string password, IX509CertStore store, X509KeyStorageFlags flags = X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.PersistKeySet, ILogger? logger = null)
     {
         logger?.LogInformation("Loading certificate from {fileName}", fileName);
         logger?.LogInformation("Using flags to load and write certificate: {flags}", flags);

@@ -220,9 +220,9 @@ public partial class HttpsCommands
         var passwordInputFile = _httpsCommandsHelpers.ReadPassword(commandLineParams.PasswordInputFileName, "new certificate", false, logger);
 
         // MachineKeySet puts the private key in the machine key container rather than the user
-        // profile; Exportable is added only on request so the key can be exported from the store
-        // later.
-        var keyStorageFlags = X509KeyStorageFlags.MachineKeySet;
+        // profile, and PersistKeySet keeps it after the loaded object is freed; Exportable is
+        // added only on request so the key can be exported from the store later.
+        var keyStorageFlags = X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.PersistKeySet;
         if (commandLineParams.WriteCertExportable)
             keyStorageFlags |= X509KeyStorageFlags.Exportable;
 
