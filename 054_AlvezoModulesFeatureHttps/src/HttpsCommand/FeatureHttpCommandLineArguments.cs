@@ -87,7 +87,7 @@ public class FeatureHttpCommandLineArguments
             var s = f.ToLower(CultureInfo.InvariantCulture);
             if (s.Contains('='))
             {
-                var res = s.Split('=', StringSplitOptions.None);
+                var res = s.Split('=', 2, StringSplitOptions.None);
                 list.Add(new Command(res[0].Trim(), res[1].Trim()));
             }
             else
