@@ -31,7 +31,7 @@ namespace Alvezo.Modules.Feature.Https.HttpsCommand
 
         public void WriteAllBytes(string path, Span<byte> data)
         {
-            using var stream = File.OpenWrite(path);
+            using var stream = File.Create(path);
             stream.Write(data);
         }
 
