@@ -464,14 +464,14 @@ public partial class HttpsCommands
         else
         {
             var config2 = authConfig.Certificate;
-            using X509Store tempStore = CertStore.OpenStoreBasedOnConfiguration(config2, logger);
             var json = JsonSerializer.Serialize(config2);
             logger?.LogInformation("\r\nReading current root from store: {jsonConfig}", json);
 
-            // An existing root is found by subject only, unlike the thumbprint-first check above;
-            // if the subject search finds nothing, an exception is thrown.
+            // An existing root is found by thumbprint first and then by subject, like the check
+            // above; if neither lookup finds it, an exception is thrown.
+            var (storeRoot, _) = CertStore.GetCertificateFromStoreByThumbOrSubject(config2, logger);
             rootCertificate =
-                CertStore.GetCertificateFromStoreBySubject(tempStore, config2.Subject) ??
+                storeRoot ??
                 throw new ArgumentNullException("Couldn't read root certificate from " + json);
         }
 
