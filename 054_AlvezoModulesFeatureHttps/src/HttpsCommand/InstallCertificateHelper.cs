@@ -17,7 +17,7 @@ public class InstallCertificateHelper : IInstallCertificate
         // newline becomes part of it.
         var password = fileSystem.ReadAllText(passwordFilePath);
         // security: always generate private keys protected for current user only
-        var x509KeyStorageFlags = X509KeyStorageFlags.UserKeySet;
+        var x509KeyStorageFlags = X509KeyStorageFlags.UserKeySet | X509KeyStorageFlags.PersistKeySet;
         var storeName = StoreName.My;
 
         try
