@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Dynamic;
 using System.Text.Json;
 using System.Text.Json.Serialization;
+using System.Text.Json.Nodes;
 
 namespace Alvezo.Shared.Modules.Feature.Audit.Common
 {
@@ -50,12 +51,8 @@ namespace Alvezo.Shared.Modules.Feature.Audit.Common
 
         private string SerializeParametersToJson(params (string key, object? value)[] parameters)
         {
-            // Empty or null parameters give "{}" with no metadata, so a reader falls back to the
-            // outer fields.
-            if (parameters == null || parameters.Length == 0)
-            {
-                return "{}";
-            }
+            // Empty or null parameters still get the metadata, since Severity travels only here.
+            parameters ??= [];
             IDictionary<string, object?> dynamicObject = new ExpandoObject();
             foreach (var (key, value) in parameters)
             {
@@ -86,9 +83,16 @@ namespace Alvezo.Shared.Modules.Feature.Audit.Common
             _severity = severity;
             _timestamp = DateTimeOffset.UtcNow;           
             _id = _timestamp.CreateVersionUUIDv7();
-            // The object is serialized as is; no metadata is added, unlike the key/value
+            // When the object serializes to a JSON object, metadata is added as in the key/value
             // constructor.
             _jsonMessage = JsonSerializer.Serialize(jsonSerializableObject, defaultOptions);
+            if (JsonNode.Parse(_jsonMessage) is JsonObject obj)
+            {
+                obj["ClientTimestamp"] = JsonSerializer.SerializeToNode(_timestamp, defaultOptions);
+                obj["ClientInstanceId"] = JsonSerializer.SerializeToNode(_id, defaultOptions);
+                obj["Severity"] = JsonSerializer.SerializeToNode(_severity, defaultOptions);
+                _jsonMessage = obj.ToJsonString(defaultOptions);
+            }
         }
     }
 }
