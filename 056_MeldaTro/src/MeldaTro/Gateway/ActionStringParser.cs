@@ -16,7 +16,7 @@ public class ActionStringParser
     /// end with the closing parenthesis.
     /// </summary>
     private static readonly Regex ActionStringRegex = new(
-        @"^(?<name>[^\s\(]+)\s*\((?<properties>(?:[A-Za-z]+\:\s*.+,?\s*)*)\)$",
+        @"^(?<name>[^\s\(]+)\s*\((?<properties>(?:[A-Za-z0-9]+\:\s*.+,?\s*)*)\)$",
         RegexOptions.Compiled | RegexOptions.CultureInvariant);
     /// <summary>
     /// A value is numeric, quoted (non-greedy) or braced (non-greedy); a comma only ends a value
@@ -147,7 +147,7 @@ public class ActionStringParser
         if (value.StartsWith('"') && value.EndsWith('"'))
         {
             var str = value[1..^1];
-            if (DateTimeOffset.TryParseExact(str, DateTimeFormat, null, DateTimeStyles.None, out var dto))
+            if (DateTimeOffset.TryParseExact(str, DateTimeFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out var dto))
             {
                 return dto;
             }
@@ -208,7 +208,7 @@ public class ActionStringParser
                 if (value.StartsWith('"') && value.EndsWith('"'))
                 {
                     var dateValue = value[1..^1];
-                    if (DateTimeOffset.TryParseExact(dateValue, DateTimeFormat, null, DateTimeStyles.None, out var dto))
+                    if (DateTimeOffset.TryParseExact(dateValue, DateTimeFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out var dto))
                     {
                         return dto;
                     }
