@@ -42,9 +42,9 @@ public class GlobalDataRepository : BaseRepository<DbGlobalData, string>, IGloba
     // leaveOpen keeps bufferStream usable after the gzip stream is done with it.
     using var gzs = new GZipStream(bufferStream, System.IO.Compression.CompressionLevel.Fastest, true);
     JsonSerializer.Serialize(gzs, model, _jsonOptions);
-    // The gzip footer is written only when gzs is disposed, so this buffer may lack it; ToArray
-    // runs before disposal.
-    gzs.Flush();
+    // The gzip footer is written only when gzs is disposed, so it is disposed before ToArray
+    // runs.
+    gzs.Dispose();
     bufferStream.Flush();
     var globalData = new DbGlobalData
     {
