@@ -68,9 +68,10 @@ internal class MetaDataAppender : IDisposable
 
         var gDrawString = _gDrawFromMeta.GenerateGDrawString(objects);
         byte[] data;
-        // Any codec other than H264 is treated as H.265. The result of TryInsert is ignored, so
-        // data is used as is.
-        H26xSEI.TryInsert(image.Image.Codec == ImageCodecType.H264 ? H26xCodec.H264 : H26xCodec.H265, image.Image.Image.Memory.Span, gDrawString, out data, _gDrawUserDataIdBytes);
+        // Any codec other than H264 is treated as H.265. If TryInsert fails, the original
+        // image payload is kept.
+        if(!H26xSEI.TryInsert(image.Image.Codec == ImageCodecType.H264 ? H26xCodec.H264 : H26xCodec.H265, image.Image.Image.Memory.Span, gDrawString, out data, _gDrawUserDataIdBytes))
+        { return; }
         image.Image.Image = ByteString.CopyFrom(data.AsSpan());
     }
 
