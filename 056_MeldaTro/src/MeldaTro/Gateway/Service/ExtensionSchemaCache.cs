@@ -29,12 +29,12 @@ public class ExtensionSchemaCache : IExtensionSchemaCache
     {
         get
         {
-            // The read-only wrapper is taken under the lock but shares the live list, so a later
-            // fetch changes what a caller already holds; GetExtensionSchemasAsync copies first for
-            // that reason.
+            // A copy is taken under the lock, so a later fetch does not change what a caller
+            // already holds, as in GetExtensionSchemasAsync.
             lock (_schemasLock)
             {
                 return _extensionSchemas
+                    .ToList()
                     .AsReadOnly();
             }
         }
