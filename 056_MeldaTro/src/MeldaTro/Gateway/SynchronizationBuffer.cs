@@ -118,8 +118,9 @@ namespace MeldaTro.Gateway
 		}
 
 		/// <summary>
-		/// Returns images ready to release, each paired with the shared objects cache; the list is
-		/// reused by later calls, so callers read it before polling again.
+		/// Returns images ready to release, each paired with the shared objects cache or, for images
+		/// released ahead of the last one, a copy of it; the shared list is reused by later calls,
+		/// so callers read it before polling again.
 		/// </summary>
 		public List<(CachedImage? Image, List<DataNode>? MetadataFrame)> Poll()
 		{
@@ -162,7 +163,7 @@ namespace MeldaTro.Gateway
 					while (_imageQueue.Count > MaxCachedImagesCount
 						|| (_imageQueue.Count > 0 && lastTimestamp - image.Timestamp > MaxRetentionTime))
 					{
-						returnValue.Add((image, _objectsCache));
+						returnValue.Add((image, new List<DataNode>(_objectsCache)));
 						image = _imageQueue.Dequeue();
 					}
 				}
