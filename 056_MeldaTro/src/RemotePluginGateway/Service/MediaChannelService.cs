@@ -153,7 +153,7 @@ public class MediaChannelService : IMediaChannelService
 
         return Task.FromResult<OneOf<MediaChannelDto, Unknown, NotFound>>(_dataService.MediaChannelRepository.Update(updatedDbMediaChannel)
             ? updatedDbMediaChannel.ToApiMediaChannel()
-            : dbMediaChannel.ToApiMediaChannel());
+            : new Unknown());
     }
 
     public Task<OneOf<All, Some<int>, None>> DeleteMediaChannel(IList<int> globalNumbers)
