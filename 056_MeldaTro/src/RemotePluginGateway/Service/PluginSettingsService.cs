@@ -48,7 +48,10 @@ public class PluginSettingsService : IPluginSettingsService
 
             // A module with no matching entry in ChannelSettings is reset to an empty name, with
             // PTZ and metadata off.
-            x.DisplayName = channelSettings?.Name ?? string.Empty;
+            if (channelSettings is null)
+            {
+                x.DisplayName = string.Empty;
+            }
             x.UsePTZ = channelSettings?.PtzControl ?? false;
             x.SendMetaData = channelSettings?.SendMetaData ?? false;
         });
