@@ -71,7 +71,7 @@ public class GRPCClient
 
 	private async Task CheckForOpenTcpPort(Uri serverUrl, CancellationToken token)
 	{
-		while (!token.IsCancellationRequested)
+		while (!token.IsCancellationRequested && _state != ClientState.Stopped)
 		{
 			_logger.LogInformation("Checking connection to {url}", serverUrl);
 			var isPortOpen = await IsPortOpenAsync(serverUrl, TimeSpan.FromSeconds(30), token);
@@ -98,9 +98,11 @@ public class GRPCClient
 		// Disconnected, so a second call after it has run throws.
 		if (_state != ClientState.Disconnected)
 			throw new InvalidOperationException($"Client state is {_state}");
-		while (!cancellationToken.IsCancellationRequested)
+		while (!cancellationToken.IsCancellationRequested && _state != ClientState.Stopped)
 		{
 			await CheckForOpenTcpPort(serverUri, cancellationToken).ConfigureAwait(false);
+			if (_state == ClientState.Stopped)
+				break;
 
 			_state = ClientState.Connecting;
 			// A fresh handle is created for every attempt, and its task is captured before
@@ -571,6 +573,7 @@ public class GRPCClient
 			catch (Exception ex)
 			{
 				_context.Logger.LogError(ex, "Error while writing command return value");
+				if (!token.IsCancellationRequested) await EndSessionAsync();
 			}
 		}
 
