@@ -72,9 +72,17 @@ public class PluginLoaderAuthenticationInterceptor : Interceptor
     private ClientInterceptorContext<TRequest, TResponse> GetPatchedContext<TRequest, TResponse>(
         ClientInterceptorContext<TRequest, TResponse> ctx) where TRequest : class where TResponse : class
     {
-        // WithHeaders replaces any headers the caller set on this call rather than merging with
-        // them, so caller metadata is dropped.
-        var options = ctx.Options.WithHeaders(GetHeaders());
+        // WithHeaders replaces any headers the caller set on this call, so the caller's entries
+        // are copied into the new collection first.
+        var headers = GetHeaders();
+        if (ctx.Options.Headers != null)
+        {
+            foreach (var entry in ctx.Options.Headers)
+            {
+                headers.Add(entry);
+            }
+        }
+        var options = ctx.Options.WithHeaders(headers);
         return new ClientInterceptorContext<TRequest, TResponse>(ctx.Method, ctx.Host, options);
     }
 }
