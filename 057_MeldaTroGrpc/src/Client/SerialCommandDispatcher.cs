@@ -94,9 +94,9 @@ internal sealed class SerialCommandDispatcher : IDisposable
                 {
                     await _commandHandler(command, token);
                 }
-                catch (OperationCanceledException)
+                catch (OperationCanceledException) when (token.IsCancellationRequested)
                 {
-                    // Cancellation inside the handler ends this device's loop; other errors are
+                    // Dispatcher cancellation inside the handler ends this device's loop; other errors are
                     // logged and the next command still runs.
                     break;
                 }
@@ -149,8 +149,8 @@ internal sealed class SerialCommandDispatcher : IDisposable
             return;
         }
 
-        _disposed = true;
         Stop();
+        _disposed = true;
         _dispatcherLifetime.Dispose();
     }
 
