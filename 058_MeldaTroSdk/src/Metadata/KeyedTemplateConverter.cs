@@ -8,7 +8,7 @@ namespace MeldaTro.Sdk.Metadata;
 public static class KeyedTemplateConverter
 {
     /// <summary>
-    /// The tt, wsnt and instruct prefixes are always declared here, so entries for them in the
+    /// The tt, wsnt, wsa5 and instruct prefixes are always declared here, so entries for them in the
     /// caller's namespace map are skipped below.
     /// </summary>
     private static readonly XNamespace tt = "http://www.onvif.org/ver10/schema";
@@ -41,7 +41,7 @@ public static class KeyedTemplateConverter
         {
             "ObjectId", _ => "#OnvifObjectId[object.id]"
         },
-        { "State", ext => $"#EventState[{ext}.detected]" }
+        { "State", ext => $"#EventState[{FirstCharToLower(ext)}.detected]" }
     };
 
     public static XElement ConvertFromXml(XElement messageDescription, out string extensionName,
@@ -89,10 +89,10 @@ public static class KeyedTemplateConverter
             // An empty prefix is declared as "default" so an unprefixed namespace still gets a
             // valid xmlns attribute.
             var prefix = string.IsNullOrWhiteSpace(kvp.Key) ? "default" : kvp.Key;
-            if (prefix != "tt" && prefix != "wsnt" && prefix != "instruct")
+            if (prefix != "tt" && prefix != "wsnt" && prefix != "wsa5" && prefix != "instruct")
             {
-                // "wsa5" is not in the skip list, so a caller entry with that prefix adds a second
-                // declaration of it.
+                // "wsa5" is in the skip list, so a caller entry with that prefix does not add a
+                // second declaration of it.
                 keyedTemplate.Add(new XAttribute(XNamespace.Xmlns + prefix, kvp.Value));
             }
         }
