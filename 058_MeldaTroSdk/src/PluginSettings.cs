@@ -65,9 +65,11 @@ public class PluginSettings : IBasePluginSettings
             // create all head settings
             for (int headCounter = 0; headCounter < maxImageModules; headCounter++)
             {
-                // Every channel shares this one individual-settings instance, so a change made
-                // through one channel is seen by all of them.
-                ChannelSettings[headCounter].IndividualSettings = individualChannelSettings;
+                // Each channel gets its own individual-settings instance of the same type, so a
+                // change made through one channel is not seen by the others.
+                ChannelSettings[headCounter].IndividualSettings = headCounter == 0
+                    ? individualChannelSettings
+                    : (IndividualChannelSettingsBase?)Activator.CreateInstance(this._individualChannelSettingsType);
             }
         }
     }
