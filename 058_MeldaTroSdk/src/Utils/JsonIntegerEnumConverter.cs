@@ -29,7 +29,7 @@ public sealed class JsonIntegerEnumConverter : JsonConverterFactory
             {
                 // Numbers are read as Int32 and cast without checking, so a value with no named
                 // member is still accepted.
-                return (T)(object)reader.GetInt32();
+                return (T)Enum.ToObject(typeof(T), reader.GetInt32());
             }
 
             if (reader.TokenType == JsonTokenType.String)
