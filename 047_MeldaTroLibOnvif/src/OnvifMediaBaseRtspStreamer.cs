@@ -304,11 +304,9 @@ public abstract class OnvifMediaBaseRtspStreamer : IOnvifImageStreamer, IDisposa
 
             try
             {
-                // Any token left from an earlier run is cancelled first, so the client registered
-                // on it is disposed before a new client is created.
-                _cancelStream?.Cancel();
-                _cancelStream = new();
-                var cts = _cancelStream.Token;
+                // The token source is installed by StartStream. If it is already gone, the stream
+                // was stopped before this routine ran.
+                var cts = _cancelStream?.Token ?? new CancellationToken(true);
 
                 var settings = (_imageModule.PluginSettings as PluginSettings)?.DeviceSettings
                                    .ConnectionSettings ??
@@ -500,6 +498,10 @@ public abstract class OnvifMediaBaseRtspStreamer : IOnvifImageStreamer, IDisposa
             if (StreamActive() || !currentTask.IsCompleted)
                 return;
             
+            // Any token left from an earlier run is cancelled first, so the client registered on
+            // it is disposed before a new client is created.
+            _cancelStream?.Cancel();
+            _cancelStream = new();
             currentTask = Task.Run(() => StartStreamInternal());
         }
         finally
