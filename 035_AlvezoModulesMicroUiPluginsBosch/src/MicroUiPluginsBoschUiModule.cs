@@ -131,6 +131,10 @@ public class MicroUiPluginsBoschUiModule: MicroUiModuleBase
                     }
                 }
             }
+            if (sb.Length == 0)
+            {
+                sb.Append(file);
+            }
 
             await response.WriteAsync(sb.ToString(), Encoding.UTF8, context.HttpContext.RequestAborted);
 
