@@ -197,6 +197,10 @@ namespace Alvezo.Apis.MicroUiConfig
                         }
                     }
                 }
+                if (sb.Length == 0)
+                {
+                    sb.Append(html);
+                }
                 
                 await response.WriteAsync(sb.ToString(), System.Text.Encoding.UTF8, context.HttpContext.RequestAborted);
 
