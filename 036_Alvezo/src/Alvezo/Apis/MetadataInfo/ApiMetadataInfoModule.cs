@@ -121,21 +121,24 @@ namespace Alvezo.Apis.MetadataInfo
         }
         else
         {
-          // With no base tag, the new one goes right after the head tag's '>'. The character after
-          // that is skipped, as with a single newline.
+          // With no base tag, the new one goes right after the head tag's '>', and the rest of the
+          // page follows from the next character.
           var headTagIndex = filecontent.IndexOf("<head", StringComparison.OrdinalIgnoreCase);
           if (headTagIndex != -1)
           {
             var headEndTagIndex = filecontent.IndexOf(">", headTagIndex, StringComparison.OrdinalIgnoreCase);
-            // Without a closing '>' on head, nothing is appended, so the response body is empty
-            // even though the status is already 200.
+            // Without a closing '>' on head, the page is sent unchanged.
             if (headEndTagIndex != -1)
             {
               sb.Append(filecontent, 0, headEndTagIndex + 1);
               appendHeaderElements();
-              sb.Append(filecontent, headEndTagIndex + 2, filecontent.Length - headEndTagIndex - 2);
+              sb.Append(filecontent, headEndTagIndex + 1, filecontent.Length - headEndTagIndex - 1);
             }
           }
+        }
+        if (sb.Length == 0)
+        {
+          sb.Append(filecontent);
         }
 
         await response.WriteAsync(sb.ToString(), Encoding.UTF8, context.HttpContext.RequestAborted);
