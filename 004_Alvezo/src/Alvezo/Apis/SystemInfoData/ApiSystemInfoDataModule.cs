@@ -170,10 +170,8 @@ public class ApiSystemInfoDataModule : MicroUiModuleBase
                     sb.Append(@"<base href=""");
                     sb.Append(context.ModuleUrlBasePath);
                     sb.AppendLine(@"/""/>");
-                    // Skips one character after the head tag's ">", expected to be a line break,
-                    // since AppendLine already ends the base line; Min and Max keep the range
-                    // valid when ">" is the last character.
-                    sb.Append(index, Math.Min(nHeadEnd + 2, index.Length), Math.Max(index.Length - nHeadEnd - 2, 0));
+                    // The rest of the page follows from the character right after the head tag's ">".
+                    sb.Append(index, nHeadEnd + 1, index.Length - nHeadEnd - 1);
                 }
                 else
                 {
