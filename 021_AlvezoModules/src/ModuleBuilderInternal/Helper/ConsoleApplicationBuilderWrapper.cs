@@ -48,7 +48,7 @@ internal class ConsoleApplicationBuilderWrapper : IWebApplicationBuilder
 
     public (IHost, IApplicationBuilder) Build()
     {
-        _builder.ConfigureDefaults(System.Environment.GetCommandLineArgs());
+        _builder.ConfigureDefaults(System.Environment.GetCommandLineArgs().Skip(1).ToArray());
         _builder.ConfigureLogging(l => { });
         // Services registered on the wrapper are copied into the host only at build time, in their
         // registration order.
