@@ -16,7 +16,7 @@ namespace Alvezo.Modules.Feature.OpenTelemetry.Client
         /// yields "a" and "b".
         /// </summary>
         public RegisterMeterAttribute(string meterNames) 
-            => MeterNames = meterNames.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(x => x.Trim()).ToArray();
+            => MeterNames = meterNames.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
     }
 
     /// <summary>
@@ -29,6 +29,6 @@ namespace Alvezo.Modules.Feature.OpenTelemetry.Client
         public string[] MeterNames { get; }
 
         public RegisterTraceAttribute(string meterNames) 
-            => MeterNames = meterNames.Split(',', StringSplitOptions.RemoveEmptyEntries).Select(x => x.Trim()).ToArray();
+            => MeterNames = meterNames.Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries);
     }
 }
