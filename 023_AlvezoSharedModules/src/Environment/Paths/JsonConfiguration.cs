@@ -400,10 +400,16 @@ namespace Alvezo.Shared.Modules.Environment.Paths
         /// </summary>
         private static string GetInstallationBasePath()
         {
-            // Try process location first (most reliable in production)
+            // The application base directory is the app's own folder, also when started through
+            // the dotnet host.
+            var baseDirectory = AppContext.BaseDirectory;
+            if (!string.IsNullOrEmpty(baseDirectory))
+            {
+                return Path.TrimEndingDirectorySeparator(baseDirectory);
+            }
+
+            // Then the process location
             var fullPath = Process.GetCurrentProcess().MainModule?.FileName;
-            // The process main module comes first. When the app is started through the dotnet
-            // host, this is the host's folder, not the application folder.
             if (!string.IsNullOrEmpty(fullPath))
             {
                 return Path.GetDirectoryName(fullPath) ?? Directory.GetCurrentDirectory();
