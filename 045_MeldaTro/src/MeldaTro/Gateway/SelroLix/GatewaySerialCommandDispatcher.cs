@@ -108,7 +108,7 @@ public sealed class GatewaySerialCommandDispatcher : IDisposable
                     // one device in strict order.
                     await _gateway.SendCommandAsync(command);
                 }
-                catch (OperationCanceledException)
+                catch (OperationCanceledException) when (token.IsCancellationRequested)
                 {
                     break;
                 }
@@ -157,8 +157,8 @@ public sealed class GatewaySerialCommandDispatcher : IDisposable
             return;
         }
 
-        _disposed = true;
         Stop();
+        _disposed = true;
         _dispatcherLifetime.Dispose();
     }
 }
