@@ -32,7 +32,7 @@ class CertImporter
                 // A wrong password throws here, which stops the import before the store is
                 // changed.
                 var newCert = X509CertificateLoader.LoadPkcs12FromFile(certFile, File.ReadAllText(passwordFile),
-                    X509KeyStorageFlags.DefaultKeySet);
+                    X509KeyStorageFlags.DefaultKeySet | X509KeyStorageFlags.PersistKeySet);
                 imported.Add(newCert);
             }
 
