@@ -61,7 +61,7 @@ public class FeatureSystemService : IMainEntry
         // Only the first "servicebinpath=" argument is used. The prefix match ignores case.
         var binaryName = args.FirstOrDefault(s => s.StartsWith("servicebinpath=", StringComparison.InvariantCultureIgnoreCase));
         if (binaryName is not null)
-            binaryName = binaryName.Split("=")[1];
+            binaryName = binaryName.Split('=', 2)[1];
         
         // Always true when this is reached from ParseCommandLine, because that method checks the
         // same switches first.
