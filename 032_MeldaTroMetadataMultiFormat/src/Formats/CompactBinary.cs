@@ -36,7 +36,7 @@ namespace MeldaTro.Metadata.MultiFormat.Formats
         {
             // Succeeds only if the whole input is one node with no trailing bytes; a zero return
             // (failure) never equals a non-empty length.
-            return this.ReadNode(data, out node) == data.Length;
+            return this.ReadNode(data, out node) == data.Length && node is not null;
         }
 
         /// <summary>
