@@ -88,8 +88,8 @@ public class PluginSettingsService : IPluginSettingsService
             var channelSettings = content.ChannelSettings.Find(e => e.ImageModuleId == mod.Id);
             if (channelSettings is not null && mod is not null)
             {
-                // Find the media channel by the module's current display name before line 91
-                // overwrites it; after the rename this lookup would no longer match.
+                // Find the media channel by the module's current display name before the rename below
+                // overwrites it; afterwards this lookup would no longer match.
                 // SingleOrDefault throws if two channels of the module share that name.
                 var mediaChannel = _dataService.MediaChannelRepository.All().SingleOrDefault(mc => mc.ModuleId == mod.Id && mc.DisplayName == mod.DisplayName);
                 if (mediaChannel is not null)
