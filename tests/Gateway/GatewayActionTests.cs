@@ -70,6 +70,30 @@ public class GatewayActionTests
     }
 
     [Fact]
+    public async Task TourStartAndRawHttpCommandOnAMappedCameraGoToItsPtzModule()
+    {
+        var ptzId = System.Guid.NewGuid();
+        async Task<PluginLoader.Modules.PTZModuleCommandParam> Sent(ActionInfo info, string action)
+        {
+            var handler = Handler(out var gateway, info);
+            var pluginId = System.Guid.NewGuid();
+            handler.Handle(new GatewayCommand { UpdatePluginMapping = new() { PluginId = pluginId, Modules = { Module(System.Guid.NewGuid(), PluginModuleType.Imaging, 0), Module(ptzId, PluginModuleType.Ptz, 3) } } });
+            Assert.Equal(GatewayCommandResult.ArgsOneofCase.ReceiveAction, handler.Handle(new GatewayCommand { ReceiveAction = new ReceiveActionCommand { PluginId = pluginId, ActionData = action } }).ArgsCase);
+            var sent = await ((SentCommands)(object)gateway).Sent.Task.WaitAsync(TimeSpan.FromSeconds(5));
+            Assert.Equal(ptzId, (System.Guid)sent.ModuleCommandParams.ModuleId);
+            return sent.ModuleCommandParams.PtzModuleCommandParam;
+        }
+
+        var tour = (await Sent(new ActionInfo { Name = "CodePlcRecordActionTourStart", Parameters = { Parameter("Camera", ActionParameterType.Mediachannel), Parameter("TourID", ActionParameterType.Int), Parameter("TourName", ActionParameterType.Text) } },
+            "CodePlcRecordActionTourStart (Camera: {7, 1, Cam}, TourID: 2, TourName: \"round\")")).OnCameraTourStartParams;
+        Assert.Equal((2, "round"), (tour.TourID, tour.TourName));
+        // the raw command's query string is part of the path the camera gets
+        var http = (await Sent(new ActionInfo { Name = "IPCameraRawCommand", Parameters = { Parameter("Camera", ActionParameterType.Mediachannel), Parameter("URL", ActionParameterType.Text), Parameter("POST", ActionParameterType.Text) } },
+            "IPCameraRawCommand (Camera: {7, 1, Cam}, URL: \"http://cam/cgi-bin/ptz.cgi?move=left&speed=3\", POST: \"\")")).OnHttpCommandParams;
+        Assert.Equal("/cgi-bin/ptz.cgi?move=left&speed=3", http.Path);
+    }
+
+    [Fact]
     public async Task RelayActionOnAMappedOutputGoesToTheIoModuleAsItsOutputNumber_AnInputIsRefused()
     {
         var handler = Handler(out var gateway, new ActionInfo { Name = "CodePlcRecordActionSetOutput", Parameters = { Parameter("Contact", ActionParameterType.Mediachannel), Parameter("State", ActionParameterType.Int) } });

@@ -216,6 +216,8 @@ public class RestRoutesTests : IDisposable
         var put = await _media.UpdateMediaChannelAsync(1, new MediaChannelInfoDto { Name = "door", Source = ModuleId, Fps = FpsDto.Eia, Active = true });
         Assert.Equal(UpdateMediaChannelResult.ResultType.Updated, put.Type);
         Assert.Equal(Guid.Empty, Body<MediaChannelDto>((await _media.GetMediaChannelAsync(101)).ActualResult).Source);
+        // its frame rate goes with it into the setup pushed to the core
+        Assert.Equal(MeldaTro.Gateway.Protobuf.Internal.FpsType._30, _setup.ExportToSelroLixSetup().hardwareSetup.MediaChannels.Single(c => c.GlobalId == 1).Fps);
         Assert.Equal(UpdateMediaChannelResult.ResultType.MediaChannelNotFound, (await _media.UpdateMediaChannelAsync(999, new MediaChannelInfoDto { Name = "x" })).Type);
         var bulkPut = await _media.UpdateMediaChannelBulkAsync([new() { Globalnumber = 2, Name = "b2" }, new() { Globalnumber = 998, Name = "x" }]);
         Assert.Equal(UpdateMediaChannelBulkResult.ResultType.NotAllMediaChannelsUpdated, bulkPut.Type);
