@@ -1,9 +1,11 @@
 using System.IO.Compression;
+using System.Reflection;
 using Alvezo.Metadata;
 using GInsights.MessageBroker.Protos;
 using Google.Protobuf;
 using Grpc.Core;
 using Infrastructure.InMemory;
+using MeldaTro.Gateway.Api.SelroLix;
 using MeldaTro.Gateway.Metadata;
 using MeldaTro.Gateway.Metadata.Logging;
 using MeldaTro.Gateway.Metadata.Publish;
@@ -129,5 +131,37 @@ public class GatewayMetadataTests
         Assert.Equal(imageModule, (Guid)frame.ImageModuleId);
         Assert.True(MultiFormatIo.Instance.TryReadNode(frame.Data.Span, out var node));
         Assert.Equal(7, At<DataNode.Int>(At<DataNode.Group>((DataNode.Group)node!, "gcoremediasource"), "mcglobalno").Value);
+    }
+
+    // The core: collects the pushed images.
+    public class Core : DispatchProxy
+    {
+        public readonly List<MeldaTro.Gateway.Protobuf.Internal.PushImageCommand> Images = [];
+        protected override object? Invoke(MethodInfo? m, object?[]? a)
+        {
+            Images.Add((MeldaTro.Gateway.Protobuf.Internal.PushImageCommand)a![0]!);
+            return ValueTask.CompletedTask;
+        }
+    }
+
+    [Fact]
+    public async Task ImageMetadataAppender_PushesJpegImagesToTheCoreUnchanged()
+    {
+        var core = DispatchProxy.Create<IGCoreApi, Core>();
+        var appender = ActivatorUtilities.CreateInstance<ImageMetadataAppenderService>(new ServiceCollection().AddOptions().BuildServiceProvider(), new PluginToModuleMap(), core);
+        var (plugin, module, stream) = (Guid.NewGuid(), Guid.NewGuid(), Guid.NewGuid());
+        byte[] jpeg = [0xFF, 0xD8, 0xFF, 0xE0, 0x10, 0x20, 0x30, 0xFF, 0xD9];
+        var start = DateTimeOffset.UtcNow;
+
+        for (var i = 0; i < 10; i++)
+            await appender.NotifyImage(new PluginLoader.Modules.NewImageCommandParams
+            {
+                StreamId = stream, Codec = PluginLoader.Enums.ImageCodecType.Jpeg, Image = ByteString.CopyFrom(jpeg),
+                PicDateTime = Google.Protobuf.WellKnownTypes.Timestamp.FromDateTimeOffset(start.AddMilliseconds(40 * i))
+            }, plugin, module);
+
+        var pushed = ((Core)(object)core).Images;
+        Assert.NotEmpty(pushed);
+        Assert.All(pushed, image => Assert.Equal(jpeg, image.Image.ToByteArray()));
     }
 }

@@ -1,10 +1,12 @@
 using System.Xml;
+using System.Xml.Linq;
 using Alvezo.Metadata;
 using Alvezo.Metadata.MultiFormat;
 using BackEnd.Tests.Loader;
 using MeldaTro.Api.Interfaces;
 using MeldaTro.Lib.Onvif;
 using MeldaTro.PluginLoader.Metadata;
+using MeldaTro.Sdk.Metadata;
 using Microsoft.Extensions.Logging.Abstractions;
 
 namespace BackEnd.Tests.Metadata;
@@ -81,5 +83,26 @@ public class OnvifEventTemplateTests
         Assert.True(MultiFormatIo.Instance.TryReadNode(first.Data.Span, out var node));
         Assert.True(((DataNode.Group)node!).TryGet<DataNode.Group>("digitalInput", out _));
         Assert.Equal(new DateTimeOffset(2024, 1, 1, 10, 0, 1, TimeSpan.Zero), first.UtcTime.ToDateTimeOffset());
+    }
+
+    [Fact]
+    public void ACameraDeclaringWsa5GetsAMotionAlarmTemplateBoundToTheLowerCasedExtension()
+    {
+        XNamespace tt = "http://www.onvif.org/ver10/schema";
+        var topics = XElement.Parse("""
+            <tns1:VideoSource xmlns:tns1="http://www.onvif.org/ver10/topics" xmlns:tt="http://www.onvif.org/ver10/schema"><MotionAlarm>
+              <tt:MessageDescription IsProperty="true">
+                <tt:Source><tt:SimpleItemDescription Name="Source" Type="tt:ReferenceToken"/></tt:Source>
+                <tt:Data><tt:SimpleItemDescription Name="State" Type="xs:boolean"/></tt:Data>
+              </tt:MessageDescription>
+            </MotionAlarm></tns1:VideoSource>
+            """);
+
+        var template = KeyedTemplateConverter.ConvertFromXml(topics.Descendants(tt + "MessageDescription").Single(), out var extension,
+            new() { ["tns1"] = "http://www.onvif.org/ver10/topics", ["wsa5"] = "http://www.w3.org/2005/08/addressing" });
+
+        Assert.Equal("MotionAlarm", extension);
+        var state = template.Descendants(tt + "SimpleItem").Single(e => (string?)e.Attribute("Name") == "State");
+        Assert.Equal("#EventState[motionAlarm.detected]", (string?)state.Attribute("Value"));
     }
 }

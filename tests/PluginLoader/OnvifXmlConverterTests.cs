@@ -54,6 +54,30 @@ public class OnvifXmlConverterTests
         Assert.True(motion.At<DataNode.Group>("motion").At<DataNode.Bool>("detected").Value);
         Assert.Equal(video, motion.At<DataNode.Group>("source").At<DataNode.Uuid>("video").Value);
     }
+
+    [Fact]
+    public void A_frame_whose_element_declares_a_default_namespace_converts()
+    {
+        var factory = new OnvifXmlMetadataConverterFactory(Path.Combine(AppContext.BaseDirectory, "MetadataTemplates"));
+        using var converter = factory.Create(new Dictionary<string, Guid>(), NullLogger.Instance);
+        var frames = new List<(DataNode.Group Frame, bool IsEvent)>();
+        converter.MetadataFrameConverted += (frame, isEvent) => frames.Add((frame, isEvent));
+
+        converter.ConvertOnvifXml("""
+            <tt:MetadataStream xmlns:tt="http://www.onvif.org/ver10/schema">
+              <VideoAnalytics xmlns="http://www.onvif.org/ver10/schema">
+                <Frame UtcTime="2024-01-01T10:00:00Z">
+                  <Object ObjectId="7"><Appearance><Shape><BoundingBox left="-0.5" top="0.5" right="0.25" bottom="-0.25"/></Shape></Appearance></Object>
+                </Frame>
+              </VideoAnalytics>
+            </tt:MetadataStream>
+            """);
+
+        var (analytics, isEvent) = Assert.Single(frames);
+        Assert.False(isEvent);
+        var obj = (DataNode.Group)analytics.At<DataNode.List>("objects").Elements.Single();
+        Assert.Equal(-0.5f, obj.At<DataNode.Group>("imagePos").At<DataNode.Group>("bounding").At<DataNode.Float>("x0").Value);
+    }
 }
 
 internal static class DataNodeTestExtensions
