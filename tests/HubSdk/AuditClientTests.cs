@@ -50,4 +50,24 @@ public class AuditClientTests
         Assert.Equal(AuditLogSeverity.Critical, new AuditLogEntryBase(sent).Severity);
         Assert.Contains("login", sent.AuditJsonMessage);
     }
+
+    [Fact]
+    public async Task Dispose_does_not_wait_out_the_retry_delays_when_the_server_is_down()
+    {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+
+        var destination = new AuditDestination { ExporterName = "Main", Endpoint = $"http://127.0.0.1:{port}" };
+        var destinations = Options.Create(new AuditDestinationServersConfig { AuditDestinations = [destination] });
+        var factory = new AuditClientFactory(null!, new PlainHandlers(), destinations);
+        var instance = new AuditLogInstance(NullLogger<AuditLogInstance>.Instance, new AuditClientConfig(), factory,
+            Options.Create(new AuditPollySettingsConfig()), destination);
+
+        ((IAuditLogger)instance).LogAuditCritical(("action", "login"));
+        await Task.Delay(TimeSpan.FromSeconds(1)); // the first post fails and the 5 s retry delay starts
+
+        await Task.Run(instance.Dispose).WaitAsync(TimeSpan.FromSeconds(3));
+    }
 }

@@ -15,6 +15,10 @@ public class AuditEntryTests
         Assert.Equal(sent.ClientInstanceId, received.ClientInstanceId);
         Assert.Equal(sent.ClientTimestamp.ToUnixTimeMilliseconds(), received.ClientTimestamp.ToUnixTimeMilliseconds());
         Assert.Contains("\"user\":\"admin\"", received.AuditJsonMessage);
+
+        // An entry built from an object, or with no parameters, carries its severity too.
+        foreach (var other in new[] { new AuditLogEntryBase(AuditLogSeverity.Critical, new { user = "admin" }), new AuditLogEntryBase(AuditLogSeverity.Critical) })
+            Assert.Equal(AuditLogSeverity.Critical, new AuditLogEntryBase(other.ToAuditLogEntry()).Severity);
     }
 
     [Fact]

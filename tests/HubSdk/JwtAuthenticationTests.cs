@@ -5,6 +5,7 @@ using System.Security.Cryptography;
 using Alvezo.Modules;
 using Alvezo.Modules.Enumerations;
 using Alvezo.Modules.Feature.Authentication;
+using Alvezo.Modules.Feature.Authentication.Config;
 using Alvezo.Modules.Feature.Https.Adapters;
 using Alvezo.Modules.Feature.Https.Constants;
 using Alvezo.Modules.Feature.Https.Ports;
@@ -18,6 +19,7 @@ using Microsoft.AspNetCore.Hosting.Server.Features;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Hosting;
+using Microsoft.Extensions.Options;
 using Microsoft.IdentityModel.JsonWebTokens;
 using Microsoft.IdentityModel.Tokens;
 
@@ -87,6 +89,13 @@ public class JwtAuthenticationTests
             Assert.Equal(HttpStatusCode.OK, ok.StatusCode);
             Assert.Equal("user-1", await ok.Content.ReadAsStringAsync());
             Assert.Equal(HttpStatusCode.OK, (await Get(valid, asCookie: true)).StatusCode);
+
+            // A configured key stays trusted next to the hub's fetched keys.
+            var localKey = JsonWebKeyConverter.ConvertFromRSASecurityKey(new RsaSecurityKey(RSA.Create(2048)) { KeyId = "local" });
+            var options = Options.Create(new SiginingKeyProviderOptions { Authority = hubUrl, SigningKeys = [localKey] });
+            var keys = await new SigningKeyProvider(services.GetRequiredService<IGetHttpClient>(), options, services.GetRequiredService<ICertificateList>(), new ServerDiscovery(options)).GetSigningKeysAsync();
+            Assert.Contains(localKey, keys);
+            Assert.Contains(keys, k => k.KeyId == Hub.SigningKey.KeyId);
 
             var otherKey = new RsaSecurityKey(RSA.Create(2048)) { KeyId = Hub.SigningKey.KeyId };
             var forged = new JsonWebTokenHandler().CreateToken(new SecurityTokenDescriptor

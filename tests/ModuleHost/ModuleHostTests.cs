@@ -61,6 +61,8 @@ public class ModuleHostTests
         var lines = output.Split('\n').Select(l => l.Trim()).Where(l => l.StartsWith("lifecycle:") || l.StartsWith("started:") || l.StartsWith("ended:")).ToArray();
         Assert.Equal(new[] { "lifecycle: init", "lifecycle: parse", "lifecycle: main Demo:Value=base", "started: Running", "lifecycle: stopped", "ended: Completed" }, lines);
         Assert.Equal(0, exitCode);
+        // A setting given as the first argument reaches the modules' configuration.
+        Assert.Contains("lifecycle: main Demo:Value=cli", RunApp("--Demo:Value=cli").Output);
 
         // SIGTERM stops the modules as a process exit does.
         var terminated = RunApp("--app-wait").Output;
