@@ -29,6 +29,15 @@ public class NalAndSpsTests
 
         Assert.Equal(((ushort)1920, (ushort)1080), H264SPS.Parse(sps));
         Assert.Equal((1920, 1080), H264SpsDecoder.Parse(sps).Dimension());
+
+        // Interlaced: map units are field macroblock pairs and the vertical crop unit is 4.
+        data.frame_mbs_only_flag = false;
+        data.frame_height_in_map_units_minus1 = 33;
+        data.frame_crop_bottom_offset = 2;
+        sps = new H264SpsEncoder().Encode(data);
+
+        Assert.Equal(((ushort)1920, (ushort)1080), H264SPS.Parse(sps));
+        Assert.Equal((1920, 1080), H264SpsDecoder.Parse(sps).Dimension());
     }
 
     [Fact]
@@ -38,6 +47,20 @@ public class NalAndSpsTests
         Assert.Equal(5, NalUtils.NalOffsets(H265Frames, H26xCodec.H265).Count);
         byte[] h264 = [0, 0, 0, 1, 0x09, 0xF0, 0, 0, 0, 1, 0x65, 0x88, 0, 0, 0, 1, 0x41, 0x9A];
         Assert.Equal(2, NalUtils.NalOffsets(h264, H26xCodec.H264).Count);
+    }
+
+    [Fact]
+    public void H265FrameMayEndWithANalShorterThanSixBytes()
+    {
+        // AUD, then end of bitstream (5 bytes with its 3-byte start code)
+        byte[] frame = [0, 0, 1, 0x46, 0x01, 0x50, 0, 0, 1, 0x4A, 0x01];
+
+        var nals = H26x.TryGetFrameNalOffsets(frame, H26xCodec.H265, out var nutIdx, out var keyframe);
+
+        Assert.Equal(2, nals.Count);
+        Assert.Equal([0], nutIdx.Aud);
+        Assert.Empty(nutIdx.Slice);
+        Assert.False(keyframe);
     }
 
     [Fact]

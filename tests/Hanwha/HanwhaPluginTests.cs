@@ -224,6 +224,40 @@ public class HanwhaPluginTests
     }
 
     [Fact]
+    public async Task ImageStreamStoppedRightAfterItsStreamTaskStartedItStopsAtOnce()
+    {
+        await using var camera = new Camera("admin", "secret");
+        await camera.StartAsync();
+        var imageId = Guid.NewGuid();
+        var sent = new System.Collections.Concurrent.ConcurrentQueue<PluginCommandWrapper>();
+        var (plugin, _) = CreatePlugin(camera, imageId, c => { sent.Enqueue(c); return Task.FromResult(new PluginCommandReturnValue()); });
+        await plugin.UpdatePluginSettings(new UpdatePluginSettingsParams { UpdatedSettings = Settings(camera, imageId) });
+        Models.Uuid? StreamId() => sent.Select(c => c.ModuleCommandParams?.ImageModuleCommandParam?.StreamTaskResponseParams)
+            .LastOrDefault(r => r?.StreamTag == "live" && r.StreamId?.GetValue() != Guid.Empty)?.StreamId;
+
+        // The stream task starts the stream; the stop follows within the streamer's 1.2 s start-up delay.
+        for (var i = 0; i < 50 && StreamId() == null; i++)
+        {
+            plugin.HandleGenericCommand(new ModuleCommandParams
+            {
+                ModuleId = imageId,
+                ImageModuleCommandParam = new ImageModuleCommandParam
+                {
+                    HandleStreamTaskParams = new HandleStreamTaskParams { ImageResolution = new ImageResolution { Width = 64, Height = 48 }, StreamTask = new StreamTask { StreamTag = "live" } }
+                }
+            });
+            await Task.Delay(100);
+        }
+        var stop = Task.Run(() => plugin.HandleGenericCommand(new ModuleCommandParams
+        {
+            ModuleId = imageId,
+            ImageModuleCommandParam = new ImageModuleCommandParam { StopImageStreamParams = new StopImageStreamParams { StreamId = StreamId() } }
+        }));
+        await stop.WaitAsync(TimeSpan.FromSeconds(5));
+        ((IDisposable)plugin).Dispose();
+    }
+
+    [Fact]
     public async Task LoaderValidatesConnectionSettingsWithTheHanwhaFeedbackChannel()
     {
         await using var camera = new Camera("admin", "secret");

@@ -41,7 +41,11 @@ public class OnvifMetadataStreamerTests
             text += Encoding.UTF8.GetString(read.Buffer);
             pipe.Reader.AdvanceTo(read.Buffer.End);
         }
+        // A start while the stream runs waits for it; the stop right after that start ends both.
+        streamer.StartMetaDataStream();
         streamer.StopStream();
+        using var quiet = new CancellationTokenSource(TimeSpan.FromSeconds(3));
+        await Assert.ThrowsAnyAsync<OperationCanceledException>(async () => await pipe.Reader.ReadAsync(quiet.Token));
 
         Assert.StartsWith("<tt:MetadataStream", text);
         Assert.Contains("Name=\"InputToken\" Value=\"DigitalInput_1\"", text);
