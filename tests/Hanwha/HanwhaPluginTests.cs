@@ -28,7 +28,7 @@ public class HanwhaPluginTests
         var dir = new DirectoryInfo(AppContext.BaseDirectory);
         var configuration = dir.Parent!.Name;
         while (!File.Exists(Path.Combine(dir.FullName, "BackEnd.slnx"))) dir = dir.Parent!;
-        return Path.Combine(dir.FullName, "043_Utils", "bin", configuration, "net10.0", "plugins");
+        return Path.Combine(dir.FullName, "MeldaTro.PluginLoader.Service", "bin", configuration, "net10.0", "plugins");
     }
 
     private static async Task<string> WaitForRequest(Camera camera, string part)
