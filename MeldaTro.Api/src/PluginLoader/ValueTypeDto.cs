@@ -27,7 +27,7 @@ public enum ValueTypeDto
     [Google.Protobuf.Reflection.OriginalNameAttribute("UUID")]
     Uuid = 4,
 
-    // The value type 047 ExtensionSchemaExtensions maps Alvezo.Metadata.ValueType.Variant to.
+    // The value type MeldaTro.Lib.Onvif's ExtensionSchemaExtensions maps Alvezo.Metadata.ValueType.Variant to.
     [Google.Protobuf.Reflection.OriginalNameAttribute("VARIANT")]
     Variant = 5
 }

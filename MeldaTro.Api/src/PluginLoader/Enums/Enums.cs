@@ -41,7 +41,7 @@ public enum DigitalInputState
     /// <summary>See protobuf enum value UNKNOWN_INPUT_STATE for more documentation</summary>
     [Google.Protobuf.Reflection.OriginalNameAttribute("UNKNOWN_INPUT_STATE")]
     UnknownInputState = 1023,
-    // Names the gateway (056) uses; aliases are left out of JSON (PreferredAlias = false).
+    // Names the gateway (RemotePluginGateway) uses; aliases are left out of JSON (PreferredAlias = false).
     [Google.Protobuf.Reflection.OriginalNameAttribute("INACTIVE", PreferredAlias = false)] Inactive = 0,
     [Google.Protobuf.Reflection.OriginalNameAttribute("NOSIGNAL", PreferredAlias = false)] NoSignal = 1,
     [Google.Protobuf.Reflection.OriginalNameAttribute("ACTIVE", PreferredAlias = false)] Active = 2,
@@ -146,7 +146,7 @@ public enum FunctionKeyType
     /// <summary>See protobuf enum value UNKNOWN_KEY_TYPE for more documentation</summary>
     [Google.Protobuf.Reflection.OriginalNameAttribute("UNKNOWN_KEY_TYPE")]
     UnknownKeyType = 1023,
-    // Names the gateway (045) uses; aliases are left out of JSON (PreferredAlias = false).
+    // Names the gateway (MeldaTro.Gateway.SelroLix) uses; aliases are left out of JSON (PreferredAlias = false).
     [Google.Protobuf.Reflection.OriginalNameAttribute("CAMERA_LIGHT", PreferredAlias = false)] CameraLight = LightOnOff,
     [Google.Protobuf.Reflection.OriginalNameAttribute("CAMERA_WASH", PreferredAlias = false)] CameraWash = WashOnOff,
     [Google.Protobuf.Reflection.OriginalNameAttribute("CAMERA_PUMP", PreferredAlias = false)] CameraPump = PumpOnOff,
@@ -178,7 +178,7 @@ public enum ImageCodecType
     /// <summary>See protobuf enum value RAW for more documentation</summary>
     [Google.Protobuf.Reflection.OriginalNameAttribute("RAW")]
     Raw = 1023,
-    // Names the gateway (056) uses; aliases are left out of JSON (PreferredAlias = false).
+    // Names the gateway (RemotePluginGateway) uses; aliases are left out of JSON (PreferredAlias = false).
     [Google.Protobuf.Reflection.OriginalNameAttribute("JPEG", PreferredAlias = false)] Jpeg = 0,
     [Google.Protobuf.Reflection.OriginalNameAttribute("MPEG4")] Mpeg4 = 3,
     [Google.Protobuf.Reflection.OriginalNameAttribute("ICT_COPY")] IctCopy = 4,
@@ -292,9 +292,9 @@ public enum StreamSelectionBehaviour
     [Google.Protobuf.Reflection.OriginalNameAttribute("NEAREST_RESOLUTION")]
     NearestResolution = 4,
 
-    // Names the SDK's stream selection (058 ImageModuleBase) uses.
+    // Names the SDK's stream selection (ImageModuleBase) uses.
     Default = 5, MatchingOrSmaller = 6, MatchingOrSmallerOrDefault = 7, SmallerOrMatching = 8, SmallerOrMatchingOrDefault = 9,
-    // Name the bridge (045) uses.
+    // Name the bridge (MeldaTro.Gateway.SelroLix) uses.
     [Google.Protobuf.Reflection.OriginalNameAttribute("BY_SOCKET_DELEGATED_IP")] BySocketDelegatedIp = 10,
 }
 
@@ -315,7 +315,7 @@ public enum SyncState
     /// <summary>See protobuf enum value FAILED for more documentation</summary>
     [Google.Protobuf.Reflection.OriginalNameAttribute("FAILED")]
     Failed = 2,
-    // Names the gateway (056) uses; aliases are left out of JSON (PreferredAlias = false).
+    // Names the gateway (RemotePluginGateway) uses; aliases are left out of JSON (PreferredAlias = false).
     [Google.Protobuf.Reflection.OriginalNameAttribute("UNKNOWN", PreferredAlias = false)] Unknown = 0,
     [Google.Protobuf.Reflection.OriginalNameAttribute("IN_SYNC", PreferredAlias = false)] InSync = 1,
     [Google.Protobuf.Reflection.OriginalNameAttribute("ERROR_SYNC", PreferredAlias = false)] ErrorSync = 2,
@@ -339,7 +339,7 @@ public enum ZoomDirection
     /// <summary>See protobuf enum value ZOOM_NONE for more documentation</summary>
     [Google.Protobuf.Reflection.OriginalNameAttribute("ZOOM_NONE")]
     ZoomNone = 2,
-    // Names the gateway (045) uses; aliases are left out of JSON (PreferredAlias = false).
+    // Names the gateway (MeldaTro.Gateway.SelroLix) uses; aliases are left out of JSON (PreferredAlias = false).
     [Google.Protobuf.Reflection.OriginalNameAttribute("OUT", PreferredAlias = false)] Out = ZoomOut,
     [Google.Protobuf.Reflection.OriginalNameAttribute("IN", PreferredAlias = false)] In = ZoomIn,
     [Google.Protobuf.Reflection.OriginalNameAttribute("STOP", PreferredAlias = false)] Stop = ZoomNone,

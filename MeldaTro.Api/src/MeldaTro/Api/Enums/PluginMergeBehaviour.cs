@@ -15,6 +15,6 @@ public enum PluginMergeBehaviour
     QualityOfStorageWinsButHighestFramerate,
     Undefined,
 
-    // Names the SDK's image module (058 ImageModuleBase) uses.
+    // Names the SDK's image module (ImageModuleBase) uses.
     IgnoreStorage, IgnoreAndDowngrade, MergeBothStreams, MergeBothStreamsWithDistance, MergeBothStreamIgnoreStorageSettings
 }

@@ -23,6 +23,6 @@ public enum PluginStreamingBehaviour
     /// </summary>
     DSS,
 
-    // Names the SDK (058) and the ONVIF library (047) use.
+    // Names the SDK (MeldaTro.Sdk) and the ONVIF library (MeldaTro.Lib.Onvif) use.
     Individually, MergedStreams, DynamicStreamSelection, PluginSteeringRequestedStreams, LowLatency, HighQuality, DualStream
 }
