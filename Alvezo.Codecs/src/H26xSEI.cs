@@ -26,9 +26,9 @@ public class H26xSEI (H26xCodec codec)
     /// </summary>
     public ReadOnlySpan<byte> Build(byte[] data)
     {
-        var enocdedSPIdata = Encode(_codec, data);
-        enocdedSPIdata.CopyTo(_seiBuffer, 0);
-        return _seiBuffer.AsSpan(0, enocdedSPIdata.Count);
+        var encodedSeiData = Encode(_codec, data);
+        encodedSeiData.CopyTo(_seiBuffer, 0);
+        return _seiBuffer.AsSpan(0, encodedSeiData.Count);
     }
 
     public static bool IsSEI(H26xCodec codec, byte b)

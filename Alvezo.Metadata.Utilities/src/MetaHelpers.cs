@@ -67,49 +67,49 @@ namespace Alvezo.Metadata.Utilities
         /// </summary>
         public TRect_f(System.Numerics.Vector2 center, System.Numerics.Vector2 size)
         {
-            float _left = center.X - (size.X / 2);
-            if (_left >= 0.0f)
+            float edge = center.X - (size.X / 2);
+            if (edge >= 0.0f)
             {
-                Left = _left;
+                Left = edge;
             }
-            _left = Math.Min(center.X + (size.X / 2), 1.0f);
-            if (_left <= 1.0f)
+            edge = Math.Min(center.X + (size.X / 2), 1.0f);
+            if (edge <= 1.0f)
             {
-                Right = _left;
+                Right = edge;
             }
-            _left = center.Y - (size.Y / 2);
-            if (_left >= 0.0f)
+            edge = center.Y - (size.Y / 2);
+            if (edge >= 0.0f)
             {
-                Top = _left;
+                Top = edge;
             }
-            _left = Math.Min(center.Y + (size.Y / 2), 1.0f);
-            if (_left <= 1.0f)
+            edge = Math.Min(center.Y + (size.Y / 2), 1.0f);
+            if (edge <= 1.0f)
             {
-                Bottom = _left;
+                Bottom = edge;
             }
         }
 
         public TRect_f(TPoint_f center, TPoint_f size)
         {
-            float _left = center.X - (size.X / 2);
-            if (_left >= 0.0f)
+            float edge = center.X - (size.X / 2);
+            if (edge >= 0.0f)
             {
-                Left = _left;
+                Left = edge;
             }
-            _left = Math.Min(center.X + (size.X / 2), 1.0f);
-            if (_left <= 1.0f)
+            edge = Math.Min(center.X + (size.X / 2), 1.0f);
+            if (edge <= 1.0f)
             {
-                Right = _left;
+                Right = edge;
             }
-            _left = center.Y - (size.Y / 2);
-            if (_left >= 0.0f)
+            edge = center.Y - (size.Y / 2);
+            if (edge >= 0.0f)
             {
-                Top = _left;
+                Top = edge;
             }
-            _left = Math.Min(center.Y + (size.Y / 2), 1.0f);
-            if (_left <= 1.0f)
+            edge = Math.Min(center.Y + (size.Y / 2), 1.0f);
+            if (edge <= 1.0f)
             {
-                Bottom = _left;
+                Bottom = edge;
             }
         }
 

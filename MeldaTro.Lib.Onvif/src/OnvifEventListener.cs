@@ -20,13 +20,13 @@ namespace MeldaTro.Lib.Onvif
 
         private readonly OnvifRuntimeData _runtimeData;
         private readonly MeldaTro.Sdk.BaseConnectionSettings _connectionSettings;
-        private readonly OnvifIoModule _onvifIoModuleModule;
+        private readonly OnvifIoModule _onvifIoModule;
         private readonly CancellationTokenSource _cancellationTokenSource;
         private bool _disposed;
 
         public Func<OnvifDigitalInputEvent, Task> Callback { get; set; }
 
-        private Microsoft.Extensions.Logging.ILogger Logger => _onvifIoModuleModule.GetLogger();
+        private Microsoft.Extensions.Logging.ILogger Logger => _onvifIoModule.GetLogger();
         
         public enum OnvifDigitalEventType
         {
@@ -48,11 +48,11 @@ namespace MeldaTro.Lib.Onvif
             public OnvifDigitalEventType EventType;
         }
 
-        public OnvifEventListener(OnvifRuntimeData runtimeData, MeldaTro.Sdk.BaseConnectionSettings connectionSettings, OnvifIoModule onvifIoModuleModule)
+        public OnvifEventListener(OnvifRuntimeData runtimeData, MeldaTro.Sdk.BaseConnectionSettings connectionSettings, OnvifIoModule onvifIoModule)
         {
             _runtimeData = runtimeData;
             _connectionSettings = connectionSettings;
-            _onvifIoModuleModule = onvifIoModuleModule;
+            _onvifIoModule = onvifIoModule;
             _cancellationTokenSource = new();
         }
 

@@ -312,7 +312,7 @@ public abstract class OnvifMediaBaseRtspStreamer : IOnvifImageStreamer, IDisposa
                                    .ConnectionSettings ??
                                throw new Exception($"Could not get or cast {typeof(BaseConnectionSettings)}.");
 
-                OnvifHelper? onvifManager = GetOnvifHelper();
+                OnvifHelper? onvifHelper = GetOnvifHelper();
 
                 var uri = await GetStreamUri();
 
