@@ -54,7 +54,7 @@ public class Av1Frame
                     // buffer goes away.
                     data.Slice(start, sz).CopyTo(spsData);
 
-                    int payloadOffset = (int)o.PayloadOffset;
+                    int payloadOffset = o.PayloadOffset;
                     int payloadSize = (int)o.ObuSize;
 
                     // The parser gets the payload only, without the OBU header.

@@ -103,8 +103,7 @@ namespace Alvezo.Codecs
 
             }
 
-            var retVal = (1 << nZeros) + GetBits(nZeros) - 1;
-            return retVal;
+            return (1 << nZeros) + GetBits(nZeros) - 1;
         }
 
         public void skip(int nBits)

@@ -464,10 +464,10 @@ public class MP4
 				var frameOffset = (firstFrame && wasSeqNoZero ? 0 : position);
 				firstFrame = false;
 
-				tmpFrames.Add(new FrameEntry(mp4, (int)frameOffset, 0, (int)frameDurationMs, MP4.TicksToMillis(mp4Timestamp), t));
+				tmpFrames.Add(new FrameEntry(mp4, frameOffset, 0, (int)frameDurationMs, MP4.TicksToMillis(mp4Timestamp), t));
 
 				t = t.AddMilliseconds(frameDurationMs);
-				mp4Timestamp += (long)durationTicks;
+				mp4Timestamp += durationTicks;
 			}
 			if (size <= 0)
 				break;
@@ -546,23 +546,21 @@ public class MP4
 		var mvhdEnd = MP4Box.U32(tkhd, 16);
 		var startMillis = MP4Box.U32(tkhd, 20);
 		var width = (int)MP4Box.U32(tkhd, 84) >> 16;
-		var heigh = (int)MP4Box.U32(tkhd, 88) >> 16;
-		return (width, heigh);
+		var height = (int)MP4Box.U32(tkhd, 88) >> 16;
+		return (width, height);
 	}
 
 
 	public static uint Seconds(DateTimeOffset datetime)
 	{
 		var mp4secs = datetime.ToUnixTimeSeconds() + Unix2Mp4Epoch;
-		var ret = (uint)mp4secs;
-		return ret;
+		return (uint)mp4secs;
 	}
 
 	public static DateTimeOffset FromSeconds(uint mp4Seconds)
 	{
 		var mp4secs = mp4Seconds - Unix2Mp4Epoch;
-		var ret = DateTimeOffset.FromUnixTimeSeconds((long)mp4secs);
-		return ret;
+		return DateTimeOffset.FromUnixTimeSeconds(mp4secs);
 	}
 
 	public static long TicksToMillis(long timestamp, long scale = 90000) => timestamp / (scale / 1000);

@@ -42,7 +42,7 @@ namespace Alvezo.Metadata.Utilities
         private bool CheckStatusChanged(ref MotionStatus motionStatus, ref float currentObjectSpeed)
         {
             bool valuesChanged = false;
-            int minMeasurements = (int)  _historySize / 2;
+            int minMeasurements = _historySize / 2;
             // Age limit covers one spacing more than the history holds, e.g. 125 ms with 10 items
             // gives 1375 ms.
             TimeSpan timeOffsetMilliseconds = TimeSpan.FromMilliseconds((int)(_rectHistory.EntryDistance * (_rectHistory.Items.Count + 1)));

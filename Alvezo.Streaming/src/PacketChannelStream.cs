@@ -38,7 +38,7 @@ public class PacketChannelStream:IDisposable, IAsyncDisposable
     // Drops the previous payload from the buffer, which makes the previous Payload and Packet
     // invalid after this call.
     _bufferStream.Advance(Payload.Count);
-    var readHeaderTask = _bufferStream.FillBufferAsync(8, cancel);
+    var readHeaderTask = _bufferStream.FillBufferAsync((int)HeaderSize, cancel);
     return new ValueTask<bool>(ReadOneAsyncInternal(readHeaderTask, cancel));
   }
   private async Task<bool> ReadOneAsyncInternal(ValueTask<bool> readHeaderTask, CancellationToken cancel)
@@ -46,7 +46,7 @@ public class PacketChannelStream:IDisposable, IAsyncDisposable
     if (!await readHeaderTask) return false;
     if (!TryParseHeader(out var packetLength, out var channel)) return false;
     // This cannot go negative, because TryParseHeader rejects lengths below the header size.
-    var payloadLength = packetLength - 8;
+    var payloadLength = packetLength - (int)HeaderSize;
     if (!await _bufferStream.FillBufferAsync(payloadLength, cancel)) return false;
     Channel = channel;
     Payload = _bufferStream.Buffer.Slice(0, payloadLength);
@@ -62,7 +62,7 @@ public class PacketChannelStream:IDisposable, IAsyncDisposable
     if (totalLength < HeaderSize) throw new InvalidDataException("packet length is smaller than the header size");
     length = (int)totalLength;
     channel = System.Buffers.Binary.BinaryPrimitives.ReadUInt32BigEndian(_bufferStream.Buffer.Slice(4, _bufferStream.Buffer.Count - 4));
-    _bufferStream.Advance(8);
+    _bufferStream.Advance((int)HeaderSize);
     return true;
   }
 
@@ -75,7 +75,7 @@ public class PacketChannelStream:IDisposable, IAsyncDisposable
 
   private void WriteHeaderToBuffer(Span<byte> buffer, uint channel, int payloadLength)
   {
-    System.Buffers.Binary.BinaryPrimitives.WriteUInt32BigEndian(buffer, (uint)(payloadLength + 8));
+    System.Buffers.Binary.BinaryPrimitives.WriteUInt32BigEndian(buffer, (uint)(payloadLength + (int)HeaderSize));
     System.Buffers.Binary.BinaryPrimitives.WriteUInt32BigEndian(buffer.Slice(4), channel);
   }
 

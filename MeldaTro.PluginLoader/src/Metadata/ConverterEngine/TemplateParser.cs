@@ -202,8 +202,7 @@ public class TemplateParser
                 case "Include":
                 {
                     var path = template.Attribute("path") ?? throw new Exception("the path attribute is required");
-                    var res = BuildNodeConverter(instructionContainer, path.Value);
-                    return res;
+                    return BuildNodeConverter(instructionContainer, path.Value);
                 }
 
                 case "IncludeMany":
