@@ -206,7 +206,7 @@ internal sealed class PluginLoaderClient : IPluginLoaderClient
                 // Wait for response with timeout
                 TimeSpan timeSpan = TimeSpan.FromSeconds(10);
 
-                // Hack: ticket #22558 reload always times out since there is no response
+                // Hack: reload always times out since there is no response
                 if (command.GenericParameterCase == PluginCommandWrapper.GenericParameterOneofCase.UserParams)
                 {
                     // UserParams commands get a one-minute wait instead of ten seconds.
@@ -456,7 +456,7 @@ internal sealed class PluginLoaderClient : IPluginLoaderClient
                 }, _clientDisconnected.Token)
                     .WaitAsync(TimeConstants.ServerConnectionCheckInterval); //if a previous request is stuck, this one will timeout too.
 
-                //If GW is unable to send commands to PL, we enter waiting for reconnect state. safety measure for #24195
+                //If GW is unable to send commands to PL, we enter waiting for reconnect state.
                 if (rv is null || rv.Status != PluginCommandReturnValue.Types.PluginCommandStatus.Succeeded)
                 {
                     // A failed or unsuccessful ping does not disconnect right away. It starts the

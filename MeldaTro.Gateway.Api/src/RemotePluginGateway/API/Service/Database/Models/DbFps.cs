@@ -9,7 +9,7 @@ public enum DbFps
     Eia,
     Free,
 
-    // Names the setup import (045) uses: CCIR is 25 fps, EIA 30 fps.
+    // Names the setup import (MeldaTro.Gateway.SelroLix) uses: CCIR is 25 fps, EIA 30 fps.
     _25 = Ccir,
     _30 = Eia,
     _Default = Free
