@@ -38,7 +38,7 @@ public class EventMappingsApiController : IEventMappingsController
         
         // True when every parameter is named Channel, ignoring case, and also when the action has
         // no parameters at all, since All is true on an empty list.
-        var mappingsHasParameters = action.Parameters.All(p => p.Name.Equals("Channel", StringComparison.InvariantCultureIgnoreCase));
+        var onlyChannelParameters = action.Parameters.All(p => p.Name.Equals("Channel", StringComparison.InvariantCultureIgnoreCase));
 
         var config = new TemplatedSelroLixActionMappingConfig
         {
@@ -50,13 +50,13 @@ public class EventMappingsApiController : IEventMappingsController
             Condition = null,
             ParameterTemplates = new()
         };
-        if (mappingsHasParameters)
+        if (onlyChannelParameters)
         {
             // The channel is always templated from the event source for these actions, so the rule
             // needs no user-supplied parameters.
             // (under the action's own parameter name, from the event as the predefined mappings read it)
-            foreach (var channel in action.Parameters)
-                config.ParameterTemplates[channel.Name] = "data.source.channel";
+            foreach (var parameter in action.Parameters)
+                config.ParameterTemplates[parameter.Name] = "data.source.channel";
         }
         var result = _mappingManager.CreateMapping(config);
 

@@ -69,7 +69,7 @@ public class Main : IDisposable, IAsyncDisposable
 			Directory.SetCurrentDirectory(currentDir);
 		}
 
-		var metatataHub = new InMemoryMetadataHub();
+		var metadataHub = new InMemoryMetadataHub();
 		// appsettings.json is looked up next to the assembly and is optional. Environment
 		// variables override it, and the file is reloaded on change.
 		var dynamicConfig = new ConfigurationBuilder()
@@ -96,8 +96,8 @@ public class Main : IDisposable, IAsyncDisposable
 				{
 					// The same hub instance is registered as both sink and source so that
 					// published metadata reaches subscribers.
-					s.Services.AddSingleton<IMetadataSink>(metatataHub)
-						.AddSingleton<IMetadataSource>(metatataHub)
+					s.Services.AddSingleton<IMetadataSink>(metadataHub)
+						.AddSingleton<IMetadataSource>(metadataHub)
 						.AddSingleton<IMessageBus, InMemoryMessageBus>()
 						.AddSingleton<IPluginMessageHandler, PluginMessageHandler>()
 						.AddSingleton<IModuleToMediaChannelMap, ModuleToMediaChannelMap>()

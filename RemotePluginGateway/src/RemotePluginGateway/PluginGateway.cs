@@ -85,12 +85,10 @@ public class PluginGateway : IPluginGateway
                 // through the plugin-to-client map.
                 case null when instanceId.HasValue:
                 {
-                    var resultValue = await _pluginCommandDispatcher.DispatchAsync(
+                    return await _pluginCommandDispatcher.DispatchAsync(
                         instanceId.Value,
                         command,
                         timeoutCts.Token);
-
-                    return resultValue;
                 }
                 // An explicit client id takes precedence over any instance id. The command goes
                 // straight to that client through the supplied send delegate.

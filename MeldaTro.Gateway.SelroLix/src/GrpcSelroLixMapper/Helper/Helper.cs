@@ -123,10 +123,10 @@ namespace GrpcSelroLixMapper.Helper
 
         public ModuleSettings? FindImageModuleByGlobalNumber(int globalNumber)
         {
-            // Type 0 is fixed here instead of being passed in, so this only finds what is stored
-            // with MappedRessourceType 0.
+            // The video type is fixed here instead of being passed in, so this only finds what is
+            // stored with MappedRessourceType rtVideo (0).
             return ImageModules?.Where(x => 
-                x.AssignedRessources?.Any(y => y.GlobalNumber == globalNumber && y.MappedRessourceType == 0) == true
+                x.AssignedRessources?.Any(y => y.GlobalNumber == globalNumber && y.MappedRessourceType == (int)RessourceType.rtVideo) == true
             ).FirstOrDefault();
         }
         public ModuleSettings? FindIOModuleByGlobalNumber(int globalNumber, RessourceType ressourceType)

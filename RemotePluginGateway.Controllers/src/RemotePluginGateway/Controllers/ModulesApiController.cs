@@ -123,7 +123,7 @@ public class ModulesApiController : IModulesController
         var errors = new List<ErrorResponseDto>();
         // One limit error per plugin, carrying that plugin's id in AdditionalProperties so callers
         // can tell them apart.
-        foreach (var (plugininId, maxCount) in pluginsWithExceededModuleLimit)
+        foreach (var (pluginId, maxCount) in pluginsWithExceededModuleLimit)
         {
             errors.Add(
                 ErrorStatusDto.ModuleLimitExceededError.ToErrorResponse(new ErrorBodyDto()
@@ -131,7 +131,7 @@ public class ModulesApiController : IModulesController
                     MaxCount = maxCount,
                     AdditionalProperties =
                     {
-                        ["PluginId"] = plugininId,
+                        ["PluginId"] = pluginId,
                     },
                 }));
         }

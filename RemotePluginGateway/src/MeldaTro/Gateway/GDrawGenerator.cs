@@ -18,8 +18,7 @@ internal class GDrawGenerator
 
     public string Create()
     {
-        var result = GenerateGDrawString();
-        return result;
+        return GenerateGDrawString();
     }
 
     public void Reset()

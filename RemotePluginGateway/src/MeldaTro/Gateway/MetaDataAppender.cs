@@ -115,10 +115,10 @@ internal class MetaDataAppender : IDisposable
     {
         if(_disposed) { return; }
 
-        foreach (var saleStream in _streams.Where(e => e.Value.Sync.IsSale).Select(e => e.Key))
+        foreach (var staleStream in _streams.Where(e => e.Value.Sync.IsSale).Select(e => e.Key))
         {
             // Removed entries are not disposed here.
-            _streams.TryRemove(saleStream, out _);
+            _streams.TryRemove(staleStream, out _);
         }
 
         foreach (var item in _streams.Values)

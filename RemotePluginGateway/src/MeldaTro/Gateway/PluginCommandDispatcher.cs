@@ -67,10 +67,8 @@ public sealed class PluginCommandDispatcher
         // One completion source per plugin is shared by every caller and by the mapping event,
         // whichever arrives first creates it. The wait ends when the plugin is mapped, the entry is
         // cancelled or the caller's token fires.
-        var pluginClientBaseAddress = await _pluginBlockers.GetOrAdd(pluginId, _ => new TaskCompletionSource<IPluginLoaderClient>()).Task.WaitAsync(cancel);
+        var pluginLoaderClient = await _pluginBlockers.GetOrAdd(pluginId, _ => new TaskCompletionSource<IPluginLoaderClient>()).Task.WaitAsync(cancel);
 
-        var result = await pluginClientBaseAddress.SendCommandAsync(command, cancel);
-
-        return result;
+        return await pluginLoaderClient.SendCommandAsync(command, cancel);
     }
 }

@@ -12,13 +12,13 @@ namespace MeldaTro.Gateway
     /// </summary>
     internal sealed class PluginLoaderClientManager : IPluginLoaderClientManager
     {
-        IServiceProvider fs;
+        IServiceProvider _services;
 		private readonly ConcurrentDictionary<Guid, IPluginLoaderClient> _clients;
 		private readonly ILogger _logger;
 
 		public PluginLoaderClientManager(ILogger<PluginLoaderClientManager> logger, IServiceProvider services)
 		{
-            fs = services;
+            _services = services;
 			_clients = new ConcurrentDictionary<Guid, IPluginLoaderClient>();
 			_logger = logger;
 		}
@@ -53,7 +53,7 @@ namespace MeldaTro.Gateway
 				id,
 				_ =>
 				{
-                    client = ActivatorUtilities.CreateInstance<PluginLoaderClient>(fs, id, parameters);
+                    client = ActivatorUtilities.CreateInstance<PluginLoaderClient>(_services, id, parameters);
 					client.Disconnected += ClientDisconnected;
 					isReconnect = client.OnConnect();
 

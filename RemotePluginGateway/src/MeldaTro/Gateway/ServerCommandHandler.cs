@@ -97,9 +97,9 @@ namespace MeldaTro.Gateway
         /// </summary>
         private async Task<PluginLoader.PluginCommandReturnValue> HandleIoModuleCommandAsync(PluginLoader.PluginCommandWrapper command, CancellationToken cancellationToken)
         {
-            var command_params = command.ModuleCommandParams.IoModuleCommandParam.CommandParamsCase;
+            var commandParamsCase = command.ModuleCommandParams.IoModuleCommandParam.CommandParamsCase;
 
-            switch (command_params)
+            switch (commandParamsCase)
             {
                 case PluginLoader.Modules.IOModuleCommandParam.CommandParamsOneofCase.OnDigitalInputChangedParams:
                     try
@@ -148,7 +148,7 @@ namespace MeldaTro.Gateway
                     return new PluginLoader.PluginCommandReturnValue
                     {
                         Status = PluginLoader.PluginCommandReturnValue.Types.PluginCommandStatus.ExecutionError,
-                        InfoMessage = $"Invalid command type in HandleIoModuleCommandAsync: [{command_params}]"
+                        InfoMessage = $"Invalid command type in HandleIoModuleCommandAsync: [{commandParamsCase}]"
                     };
             }
 

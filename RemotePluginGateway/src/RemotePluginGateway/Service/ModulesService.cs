@@ -94,8 +94,7 @@ public class ModulesService : IModulesService
         await pluginLock.WaitAsync();
         try
         {
-            var result = await AddModuleInternal(pluginId, moduleType);
-            return result;
+            return await AddModuleInternal(pluginId, moduleType);
         }
         finally
         {
@@ -184,8 +183,7 @@ public class ModulesService : IModulesService
         await pluginLock.WaitAsync();
         try
         {
-            var result = await AddModulesBulkInternal(pluginId, moduleTypes);
-            return result;
+            return await AddModulesBulkInternal(pluginId, moduleTypes);
         }
         finally
         {

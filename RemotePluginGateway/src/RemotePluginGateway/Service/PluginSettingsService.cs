@@ -41,8 +41,8 @@ public class PluginSettingsService : IPluginSettingsService
         var dbPluginSettings = content.ToDbPluginSettings(pluginId);
 
         //update modules/media channels
-        var moduleSettings = _dataService.ModulesRepository.FindByPluginId(pluginId).ToList();
-        moduleSettings.ForEach(x =>
+        var modules = _dataService.ModulesRepository.FindByPluginId(pluginId).ToList();
+        modules.ForEach(x =>
         {
             var channelSettings = content.ChannelSettings.Find(e => e.ImageModuleId == x.Id);
 
@@ -55,7 +55,7 @@ public class PluginSettingsService : IPluginSettingsService
             x.UsePTZ = channelSettings?.PtzControl ?? false;
             x.SendMetaData = channelSettings?.SendMetaData ?? false;
         });
-        _dataService.ModulesRepository.UpdateMany(moduleSettings);
+        _dataService.ModulesRepository.UpdateMany(modules);
 
         var pluginSettingsCreated = _dataService.SettingsRepository.Create(dbPluginSettings) is not null;
         // The incoming plugin name is passed as the old name too, so display names are derived as
@@ -289,9 +289,9 @@ public class PluginSettingsService : IPluginSettingsService
         // Only null is treated this way; an empty string replaces the stored password.
         if (content.DeviceSettings.ConnectionSettings.Password is null)
         {
-            var oldConnectionSettings = _dataService.SettingsRepository.FindById(id);
+            var oldPluginSettings = _dataService.SettingsRepository.FindById(id);
 
-            var oldPassword = oldConnectionSettings?.DeviceSettings.ConnectionSettings.Password;
+            var oldPassword = oldPluginSettings?.DeviceSettings.ConnectionSettings.Password;
 
             if (oldPassword is not null)
             {

@@ -70,9 +70,9 @@ public sealed class GatewaySerialCommandDispatcher : IDisposable
         var queue = _deviceQueues.GetOrAdd(deviceId, id => CreateDeviceQueue(id));
         // Writing to an unbounded channel fails only once the writer has been completed, for
         // example after Stop.
-        var _ = queue.Writer.TryWrite(command);
+        var enqueued = queue.Writer.TryWrite(command);
         
-        if (!_)
+        if (!enqueued)
         {
             _logger.LogWarning("Failed to enqueue serial command for device {DeviceId}", deviceId);
         }

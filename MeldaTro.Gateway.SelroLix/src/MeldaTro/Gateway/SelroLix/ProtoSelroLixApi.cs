@@ -22,9 +22,9 @@ namespace MeldaTro.Gateway.SelroLix
         /// <summary>
         /// Executor that runs every command; set once in the constructor.
         /// </summary>
-        private IGCoreCommandExecutor ca;
+        private IGCoreCommandExecutor _executor;
         public ProtoSelroLixApi(IGCoreCommandExecutor executor) {
-            ca= executor;
+            _executor= executor;
         }
 
         public ValueTask<OneOf.OneOf<IEnumerable<GetHardwareInfoResultItem>, Unavailable>> EnumerateHardwareInfosAsync(Guid pluginLoaderId)
@@ -35,7 +35,7 @@ namespace MeldaTro.Gateway.SelroLix
             var cmd= new SelroLixCommand {
                 GetHardwareInfo= responseCmd
             };
-            var res= ca.ExecuteSelroLixCommand(cmd);
+            var res= _executor.ExecuteSelroLixCommand(cmd);
             var result=res.GetHardwareInfo;
             // All three checks are needed: a success status with no hardware payload or a null
             // list still yields Unavailable rather than null items.
@@ -57,7 +57,7 @@ namespace MeldaTro.Gateway.SelroLix
         /// </summary>
         public ValueTask<bool> LockSelroLixSetupAsync(string user, string userIP)
         {
-            return ValueTask.FromResult(ca.ExecuteSelroLixCommand(new SelroLixCommand {
+            return ValueTask.FromResult(_executor.ExecuteSelroLixCommand(new SelroLixCommand {
                 LockSetup = new LockSetupCommand {
                     Host= userIP,
                     User= user,
@@ -67,7 +67,7 @@ namespace MeldaTro.Gateway.SelroLix
 
         public ValueTask<OneOf.OneOf<HardwareSetup, Unavailable>> ReadConfigurationAsync()
         {
-            var res= ca.ExecuteSelroLixCommand(new SelroLixCommand() {
+            var res= _executor.ExecuteSelroLixCommand(new SelroLixCommand() {
                 GetConfiguration = new GetConfigurationCommand(),
             });
             var configCmd = res.GetConfiguration;
@@ -83,7 +83,7 @@ namespace MeldaTro.Gateway.SelroLix
 
         public ValueTask<bool> UnlockSelroLixSetupAsync()
         {
-            return ValueTask.FromResult(ca.ExecuteSelroLixCommand(new SelroLixCommand {
+            return ValueTask.FromResult(_executor.ExecuteSelroLixCommand(new SelroLixCommand {
                 UnlockSetup = new UnlockSetupCommand {}
             }).Status == Status.Success);
         }
@@ -93,7 +93,7 @@ namespace MeldaTro.Gateway.SelroLix
         /// a new one.
         /// </summary>
         public ValueTask ClientConnectedAsync(ClientInfo client, bool isReconnect) {
-            ca.ExecuteSelroLixCommand(new SelroLixCommand {
+            _executor.ExecuteSelroLixCommand(new SelroLixCommand {
                 ClientConenctionChanged = new ClientConnectionChangedCommand {
                     State = (isReconnect? State.Reconnected : State.Connected),
                     ClientInfo = client
@@ -107,7 +107,7 @@ namespace MeldaTro.Gateway.SelroLix
         /// </summary>
         public ValueTask ClientDisconnectedAsync(Guid clientId)
         {
-            ca.ExecuteSelroLixCommand(new SelroLixCommand {
+            _executor.ExecuteSelroLixCommand(new SelroLixCommand {
                 ClientConenctionChanged = new ClientConnectionChangedCommand {
                     State = State.Disconnected,
                     ClientInfo= new ClientInfo() {
@@ -119,7 +119,7 @@ namespace MeldaTro.Gateway.SelroLix
         }
 
         public ValueTask<bool> ApplyConfigurationAsync(HardwareSetup setup) {
-            return ValueTask.FromResult(ca.ExecuteSelroLixCommand(new SelroLixCommand {
+            return ValueTask.FromResult(_executor.ExecuteSelroLixCommand(new SelroLixCommand {
                 PushConfiguration= new PushConfigurationCommand {
                     HardwareSetup= setup,
                 }
@@ -131,7 +131,7 @@ namespace MeldaTro.Gateway.SelroLix
         /// the caller.
         /// </summary>
         public ValueTask PushImageAsync(PushImageCommand image) {
-            ca.ExecuteSelroLixCommand(new SelroLixCommand {
+            _executor.ExecuteSelroLixCommand(new SelroLixCommand {
                 PushImage = image,
             });
             return ValueTask.CompletedTask;
@@ -139,7 +139,7 @@ namespace MeldaTro.Gateway.SelroLix
 
         public ValueTask StreamTaskResponseAsync(Guid pluginId, Guid moduleId, Guid streamId, string streamTag)
         {
-            ca.ExecuteSelroLixCommand(new SelroLixCommand {
+            _executor.ExecuteSelroLixCommand(new SelroLixCommand {
                 StreamTaskResponse= new StreamTaskResponseCommand {
                     PluginId= pluginId,
                     ModuleId= moduleId,
@@ -164,7 +164,7 @@ namespace MeldaTro.Gateway.SelroLix
                     cmd.StreamIds.Add(imageStream);
                 }
             );
-            ca.ExecuteSelroLixCommand(new SelroLixCommand()
+            _executor.ExecuteSelroLixCommand(new SelroLixCommand()
             {
                 PublishImageStreams = cmd
             });
@@ -176,7 +176,7 @@ namespace MeldaTro.Gateway.SelroLix
         /// the module.
         /// </summary>
         public ValueTask ModuleCreatedAsync(Guid pluginId, PluginModuleInfo module) {
-            ca.ExecuteSelroLixCommand(new SelroLixCommand {
+            _executor.ExecuteSelroLixCommand(new SelroLixCommand {
                 NotifyModuleCreated = new NotifyModuleCreatedCommand {
                     PluginId = pluginId,
                     Module = module
@@ -190,7 +190,7 @@ namespace MeldaTro.Gateway.SelroLix
         /// the core's message, so awaiting callers see an exception.
         /// </summary>
         public ValueTask StoreGlobalData(string key, byte[] value) {
-            var res= ca.ExecuteSelroLixCommand(new SelroLixCommand {
+            var res= _executor.ExecuteSelroLixCommand(new SelroLixCommand {
                 StoreGlobalData= new StoreGlobalDataCommand{
                     Key = key,
                     Bytes= Google.Protobuf.ByteString.CopyFrom(value),
@@ -210,7 +210,7 @@ namespace MeldaTro.Gateway.SelroLix
         /// instead of null.
         /// </summary>
         public ValueTask<byte[]> ReadGlobalData(string key) {
-            var res= ca.ExecuteSelroLixCommand(new SelroLixCommand {
+            var res= _executor.ExecuteSelroLixCommand(new SelroLixCommand {
                 ReadGlobalData = new ReadGlobalDataCommand {
                     Key= key,
                 }
@@ -231,7 +231,7 @@ namespace MeldaTro.Gateway.SelroLix
         /// own byte array.
         /// </summary>
         public ValueTask<KeyValuePair<string, byte[]>[]> ReadAllGlobalData() {
-            var res= ca.ExecuteSelroLixCommand(new SelroLixCommand {
+            var res= _executor.ExecuteSelroLixCommand(new SelroLixCommand {
                 GetAllGlobalData= new GetAllGlobalDataCommand {}
             });
             if(res.Status!=Status.Success)
@@ -244,7 +244,7 @@ namespace MeldaTro.Gateway.SelroLix
         }
 
         public ValueTask<bool> ClearGlobalData() {
-            return ValueTask.FromResult(ca.ExecuteSelroLixCommand(new SelroLixCommand {
+            return ValueTask.FromResult(_executor.ExecuteSelroLixCommand(new SelroLixCommand {
                 ClearGlobalData = new ClearGlobalDataCommand {}
             }).Status == Status.Success);
         }
@@ -254,7 +254,7 @@ namespace MeldaTro.Gateway.SelroLix
         /// callers cannot tell "no actions" from "core unavailable".
         /// </summary>
         public ValueTask<ActionInfosWrapper> GetActionInfos() {
-            var res= ca.ExecuteSelroLixCommand(new SelroLixCommand {
+            var res= _executor.ExecuteSelroLixCommand(new SelroLixCommand {
                 GetActionInfos = new GetActionInfosCommand{}
             });
             if(res.Status != Status.Success || res.GetActionInfos?.Infos is null)
@@ -267,7 +267,7 @@ namespace MeldaTro.Gateway.SelroLix
         }
 
         public ValueTask<bool> PushAction(string action) {
-            return ValueTask.FromResult(ca.ExecuteSelroLixCommand(new SelroLixCommand {
+            return ValueTask.FromResult(_executor.ExecuteSelroLixCommand(new SelroLixCommand {
                 PushAction = new PushActionCommand {
                     ActionData = action,
                 }
@@ -278,7 +278,7 @@ namespace MeldaTro.Gateway.SelroLix
         /// Status is ignored; the sync state is sent once and not confirmed.
         /// </summary>
         public ValueTask ReportSyncState(Guid pluginId, Guid moduleChannelId, ReportSyncStateCommand.Types.SyncState state) {
-            ca.ExecuteSelroLixCommand(new SelroLixCommand {
+            _executor.ExecuteSelroLixCommand(new SelroLixCommand {
                 ReportSyncState = new ReportSyncStateCommand {
                     ModuleChannelId = moduleChannelId,
                     PluginId = pluginId,
@@ -292,7 +292,7 @@ namespace MeldaTro.Gateway.SelroLix
         /// 4294967296 becomes 0 and -1 becomes 4294967295.
         /// </summary>
         public ValueTask DigitalInputStateChanged(Guid pluginId, Guid moduleChannelId, long inputId, InputState state) {
-            ca.ExecuteSelroLixCommand(new SelroLixCommand {
+            _executor.ExecuteSelroLixCommand(new SelroLixCommand {
                 DigitalInputStateChanged = new DigitalInputStateChangedCommand {
                     ModuleChannelId = moduleChannelId,
                     PluginId = pluginId,

@@ -15,8 +15,8 @@ internal class RequireSetupAccessOperationFeature : IRequireSetupAccessOperation
 
     public void OnActionExecuting(ActionExecutingContext context)
     {
-        var stockService = context.HttpContext.RequestServices.GetRequiredService<ISetupLockService>();
-        if (!stockService.IsSetupLockedByUs)
+        var setupLockService = context.HttpContext.RequestServices.GetRequiredService<ISetupLockService>();
+        if (!setupLockService.IsSetupLockedByUs)
         {
             context.Result = ErrorStatusDto.SetupIsInUse.ToActionResult(HttpStatusCode.ServiceUnavailable);
             return;

@@ -153,9 +153,8 @@ namespace MeldaTro.Gateway.SelroLix.ActionMapping
 
                         foreach (var enumValue in param.EnumValues)
                         {
-                            // Enum values are exposed as "__" + name, the same prefix as
-                            // TemplateModelConverter.EnumConstantPrefix.
-                            builtin.SetValue("__" + enumValue.Name, enumValue.Value, true);
+                            // Enum values are exposed as "__" + name.
+                            builtin.SetValue(TemplateModelConverter.EnumConstantPrefix + enumValue.Name, enumValue.Value, true);
                         }
 
                         var renamer = new MemberRenamerDelegate(mi =>
