@@ -370,7 +370,7 @@ namespace Alvezo.Modules.Feature.Https
             // Every name passed here gets the certificate-aware primary handler and is recorded in
             // RegisteredClientNames.
             RegisterHttpClient(services, HttpsConstants.HttpClientAuth);
-            RegisterHttpClient(services, "CoreFrameworkDefaultHttpsClient");
+            RegisterHttpClient(services, CoreFrameworkHttpsClientFactory.DefaultHttpClientName);
 
             s.ConfigurationHelper.Configure<HttpsDefaultConfig>(HttpsDefaultConfig.DefaultRootKey);
             s.ConfigurationHelper.Configure<HttpsStoreCertConfig>(HttpsStoreCertConfig.DefaultRootKey);
@@ -419,8 +419,7 @@ namespace Alvezo.Modules.Feature.Https
 
             // The null argument means no client certificate collection is passed when building
             // only the validation callback.
-            var fac = HttpsClientDefaultHandler.GenerateServerCertificateValidationCallback(defaultConfig, logger, clientCertList, null);
-            return fac;
+            return HttpsClientDefaultHandler.GenerateServerCertificateValidationCallback(defaultConfig, logger, clientCertList, null);
         }
 
         /// <summary>

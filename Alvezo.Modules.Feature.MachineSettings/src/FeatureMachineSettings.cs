@@ -207,7 +207,7 @@ namespace Alvezo.Modules.Feature.MachineSettings
 
             // Bind options from configuration (appsettings.json [MachineSettings] section)
             services.Configure<MachineSettingsOptions>(
-                configuration.GetSection("MachineSettings"));
+                configuration.GetSection(MachineSettingsOptions.SectionKey));
             
             // Override with constructor-provided options if available
             if (_constructorOptions != null)

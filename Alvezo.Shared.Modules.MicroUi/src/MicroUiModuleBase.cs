@@ -53,7 +53,7 @@ namespace Alvezo.Shared.Modules.MicroUi
                 // Settings come from "MicroUiModules:{module.Name}"; the type argument keeps each
                 // module's options instance separate.
                 r.Services.AddOptions<MicroUiModuleOptions<T>>()
-                    .Bind(r.Configuration.GetSection("MicroUiModules").GetSection(module.Name))
+                    .Bind(r.Configuration.GetSection(MicroUiModuleGlobalOptions.SectionName).GetSection(module.Name))
                     .ValidateOnStart();
 
                 // MVC is only added when the module has controllers, so UI-only modules do not
@@ -158,7 +158,7 @@ namespace Alvezo.Shared.Modules.MicroUi
         {
             // An empty per-module value counts as unset, the same as null.
             string apiBasePath = string.IsNullOrEmpty(context.Options.ApiBasePath)
-                ? context.DefaultGlobalOptions.ApiBasePath ?? "/api"
+                ? context.DefaultGlobalOptions.ApiBasePath ?? FallbackApiBasePath
                 : context.Options.ApiBasePath;
 
             if (context.Module.ApiControllers.Any())

@@ -128,7 +128,7 @@ public class CodedStreamWriter
         }
         public override void VisitList(DataNode.List list)
         {
-            var span = this._target.GetSpan(1 + 5);
+            var span = this._target.GetSpan(1 + CodedStream.MaxVlqUInt32Bytes);
 
             span[0] = (byte)CodedStream.TypeId.List;
             var count = CodedStream.WriteVlqUInt32BigEndian(span[1..], (uint)list.Elements.Count);
@@ -139,7 +139,7 @@ public class CodedStreamWriter
 
         public override void VisitGroup(DataNode.Group group)
         {
-            var span = this._target.GetSpan(1 + 5);
+            var span = this._target.GetSpan(1 + CodedStream.MaxVlqUInt32Bytes);
             
             span[0] = (byte)CodedStream.TypeId.Group;
             var count = CodedStream.WriteVlqUInt32BigEndian(span[1..], (uint)group.Properties.Count);

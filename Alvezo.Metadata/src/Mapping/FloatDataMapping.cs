@@ -18,7 +18,7 @@ public class FloatDataMapping<TOutput> : IDataMapping
         float value = node switch
         {
             DataNode.Int i => (float)i.Value,
-            DataNode.Float f => (float)f.Value,
+            DataNode.Float f => f.Value,
             _ => 0f
         };
         // Passing through float limits precision, so a double result keeps only float accuracy.

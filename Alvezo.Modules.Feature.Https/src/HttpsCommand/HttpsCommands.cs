@@ -273,10 +273,9 @@ public partial class HttpsCommands
         var outputFileName = commandLineParams.OutputFileName;
         var export = commandLineParams.ExportFlag;
         // Only AutoInstallChildLocally or Default is chosen here; no other flags are combined.
-        var childFlags = (ChildCertCreationFlags)((commandLineParams.CommandAutoClientCertInstall)
-            ? (int)ChildCertCreationFlags.AutoInstallChildLocally
-            : (int)ChildCertCreationFlags.Default
-        );
+        var childFlags = commandLineParams.CommandAutoClientCertInstall
+            ? ChildCertCreationFlags.AutoInstallChildLocally
+            : ChildCertCreationFlags.Default;
         var outputChildCert = new ChildCertConfig(outputFileName, childFlags);
 
         return CreateDefaultCertificateConfigCommand(dnsAndIp, config, passwordSslAndRoot, passwordNewChild,

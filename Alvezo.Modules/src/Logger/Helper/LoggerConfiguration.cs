@@ -34,6 +34,6 @@ public class DefaultLoggerConfiguration
         l.AddConsoleFormatter<ConsoleReadable.ConsoleReadableFormatter, DebugView.ConsoleReadableLoggerOptions>();
         // The name must match the name ConsoleReadableFormatter registers under, or the console
         // logger uses its built-in formatter instead.
-        l.AddConsole(c => c.FormatterName = "readable");
+        l.AddConsole(c => c.FormatterName = ConsoleReadable.ConsoleReadableFormatter.FormatterName);
     }
 }

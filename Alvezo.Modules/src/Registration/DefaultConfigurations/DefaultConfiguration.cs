@@ -24,7 +24,7 @@ public class DefaultConfiguration : IModuleService, IModuleServiceConfiguration,
     public ProductVersionInfo ProductVersionInfo { get; set; } = Alvezo.Modules.ProductVersionInfo.Invalid;
 
     private static void RegisterApiConfig(IServiceRegistration serviceRegistration, IServiceCollection services) {
-        var configSection = serviceRegistration.Configuration.GetSection("Api");
+        var configSection = serviceRegistration.Configuration.GetSection(ApiConfig.RootKey);
         services.Configure<ApiConfig>(configSection);
     }
 
@@ -104,11 +104,11 @@ public class DefaultConfiguration : IModuleService, IModuleServiceConfiguration,
             // Map API Controllers
             var controllersBuilder = endpoints.MapControllers();
 
-            if (app.IsPolicyConfigured("Controllers")) {
-                controllersBuilder.RequireCors("Controllers");
+            if (app.IsPolicyConfigured(CorsConfigurator.PolicyControllers)) {
+                controllersBuilder.RequireCors(CorsConfigurator.PolicyControllers);
             }
-            else if (app.IsPolicyConfigured("Default")) {
-                controllersBuilder.RequireCors("Default");
+            else if (app.IsPolicyConfigured(CorsConfigurator.PolicyDefault)) {
+                controllersBuilder.RequireCors(CorsConfigurator.PolicyDefault);
             }
         }));
     }

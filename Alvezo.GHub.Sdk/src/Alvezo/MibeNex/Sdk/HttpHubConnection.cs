@@ -99,8 +99,8 @@ public class HttpHubConnection : IHubConnection
         _client = new HttpClient(httpClientHandler) { BaseAddress = Host, Timeout = Timeout.InfiniteTimeSpan };
         // Identity and token go as cookies scoped to the base address, so they are sent with every
         // request through this handler, including from the clients created below.
-        _cookieContainer.Add(_client.BaseAddress, new Cookie("service-id", registrationOptions.Id.ToString()));
-        _cookieContainer.Add(_client.BaseAddress, new Cookie("Authorization", registrationOptions.Token));
+        _cookieContainer.Add(_client.BaseAddress, new Cookie(Utils.HubConstants.Cookie.ServiceId, registrationOptions.Id.ToString()));
+        _cookieContainer.Add(_client.BaseAddress, new Cookie(Utils.HubConstants.Cookie.Authorization, registrationOptions.Token));
 
         _hubHttpClient = new HubHttpClient(_client, _logger);
         _resourceClient = new ResourceClient(_hubHttpClient, loggerFactory.CreateLogger<ResourceClient>());
