@@ -172,7 +172,7 @@ namespace Alvezo.GHub.Sdk
 
             // The storage is created even in standalone mode, but it is only read when NoHub is
             // false.
-            var configServive = CreateGHubServiceConfigStorage(init);
+            var configStorage = CreateGHubServiceConfigStorage(init);
             GHubServiceRegistrationOptions? cfg = null;
             // This text replaces a missing token or ID in the output: the standalone notice, the
             // exception message when the read fails, or "unknown" when the read returns null.
@@ -185,7 +185,7 @@ namespace Alvezo.GHub.Sdk
             {
                 try
                 {
-                    cfg = configServive.GetConfigAsync().Result;  // Not very nice to wait for the result at this position
+                    cfg = configStorage.GetConfigAsync().Result;  // Not very nice to wait for the result at this position
                 }
                 catch (Exception ex)
                 {

@@ -192,12 +192,12 @@ namespace Alvezo.Modules.Feature.OpenTelemetry.Client
             {
                 logger?.LogTrace("Replace OTL exporter endpoints with environment variable: {exporterEndpoint}", exporterEndpoint);
 
-                foreach (var dfg in otlpExporterConfigurations)
+                foreach (var exporterConfig in otlpExporterConfigurations)
                 {
-                    if (string.IsNullOrEmpty(dfg.Endpoint))
+                    if (string.IsNullOrEmpty(exporterConfig.Endpoint))
                     {
-                        logger?.LogTrace("Replace OTL exporter endpoints with environment variable: {exporterEndpoint} in entry: {exporterName}", exporterEndpoint, dfg.ExporterName);
-                        dfg.Endpoint = exporterEndpoint;
+                        logger?.LogTrace("Replace OTL exporter endpoints with environment variable: {exporterEndpoint} in entry: {exporterName}", exporterEndpoint, exporterConfig.ExporterName);
+                        exporterConfig.Endpoint = exporterEndpoint;
                     }
                 }
             }
@@ -245,7 +245,7 @@ namespace Alvezo.Modules.Feature.OpenTelemetry.Client
                     .AddOpenTelemetry()
                     .WithTracing(traces =>
                     {
-                        var ex = GetTraceNames(init);
+                        var traceNames = GetTraceNames(init);
 
                         var builder = traces.SetResourceBuilder(ResourceBuilder.CreateDefault().AddService(serviceName: OtlpServiceName));
 
@@ -260,9 +260,9 @@ namespace Alvezo.Modules.Feature.OpenTelemetry.Client
 
                         // Trace sources come from RegisterTrace attributes on the enumerated
                         // module classes.
-                        foreach (var tex in ex)
+                        foreach (var traceName in traceNames)
                         {
-                            builder.AddSource(tex);
+                            builder.AddSource(traceName);
                         }
 
                         ConfigureOtlpExporters<TracerProviderBuilder>(builder, OtlpExporterType.Trace, otlpExporterConfigurationsInitOut, (b, o) => b.AddOtlpExporter(o));
@@ -270,11 +270,11 @@ namespace Alvezo.Modules.Feature.OpenTelemetry.Client
                     })
                     .WithMetrics(metrics =>
                     {
-                        var ex = GetMeterNames(init);
+                        var meterNames = GetMeterNames(init);
 
                         metrics.SetResourceBuilder(ResourceBuilder.CreateDefault().AddService(serviceName: OtlpServiceName));
 
-                        metrics.AddMeter(ex.ToArray());
+                        metrics.AddMeter(meterNames.ToArray());
 
                         ConfigureOtlpExporters<MeterProviderBuilder>(metrics, OtlpExporterType.Metric, otlpExporterConfigurationsInitOut, (b, o) => b.AddOtlpExporter(o));
 
@@ -350,9 +350,9 @@ namespace Alvezo.Modules.Feature.OpenTelemetry.Client
                             {
                                 // Every signal type uses the "OtlpDefaultExporter" client, not the
                                 // per-signal named clients.
-                                var service = _serviceProvider.GetRequiredService<IHttpClientFactory>().CreateClient("OtlpDefaultExporter");
-                                if (service != null)
-                                    return service;
+                                var client = _serviceProvider.GetRequiredService<IHttpClientFactory>().CreateClient("OtlpDefaultExporter");
+                                if (client != null)
+                                    return client;
                             }
                             catch
                             {

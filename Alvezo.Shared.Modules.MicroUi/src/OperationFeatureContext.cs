@@ -88,9 +88,9 @@ public readonly ref struct OperationFeatureContext
 		}
 	}
 
-	internal static async Task ExecuteResultFiltersImplAsync(IResultFilter[] actionFilters, ResultExecutingContext context, ResultExecutionDelegate next)
+	internal static async Task ExecuteResultFiltersImplAsync(IResultFilter[] resultFilters, ResultExecutingContext context, ResultExecutionDelegate next)
 	{
-		foreach (IResultFilter filter in actionFilters)
+		foreach (IResultFilter filter in resultFilters)
 		{
 			filter.OnResultExecuting(context);
 			if (context.Cancel is true)
@@ -98,7 +98,7 @@ public readonly ref struct OperationFeatureContext
 		}
 
 		ResultExecutedContext executedContext = await next();
-		foreach (IResultFilter filter in actionFilters)
+		foreach (IResultFilter filter in resultFilters)
 		{
 			filter.OnResultExecuted(executedContext);
 			if (executedContext.Canceled)

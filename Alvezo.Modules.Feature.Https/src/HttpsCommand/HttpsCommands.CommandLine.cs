@@ -103,17 +103,16 @@ public partial class HttpsCommands
                 HttpsCommandLineParams commandLineParams = ParseCommandLineParams.Parse(environmentArgs);
 
                bool onlyCertTextOutput = commandLineParams.OnlyCertTextOutput;
-               // This local variable hides the _logger field for the rest of the block.
-               var _logger = GetLogger(false);
+               var logger = GetLogger(false);
 
                 if (FeatureHttpCommandLineArguments.HasStoreCommands(environmentArgs))
                 {
-                    return HandleStoreCommands(commandLineParams, _logger);
+                    return HandleStoreCommands(commandLineParams, logger);
                 }
 
                 if (FeatureHttpCommandLineArguments.HasCreateDefaultCertificateConfig(environmentArgs))
                 {
-                    return CreateDefaultCertificateConfigCommand(commandLineParams, _logger);
+                    return CreateDefaultCertificateConfigCommand(commandLineParams, logger);
                 }
 
                 if (commandLineParams.Help)
@@ -124,26 +123,26 @@ public partial class HttpsCommands
 
                 if (commandLineParams.CreateChildFromCurrentRoot)
                 {
-                    return CreateFromCurrentRoot(commandLineParams, _logger);
+                    return CreateFromCurrentRoot(commandLineParams, logger);
                 }
 
                 if (!string.IsNullOrWhiteSpace(commandLineParams.DumpCertificate))
                 {
-                    return _httpsCommandsHelpers.DumpCertificate(commandLineParams, false, _logger);
+                    return _httpsCommandsHelpers.DumpCertificate(commandLineParams, false, logger);
                 }
 
                 if (!string.IsNullOrWhiteSpace(commandLineParams.CreateChildFrom))
                 {
-                    return CreateChildFromFile(commandLineParams, _logger);
+                    return CreateChildFromFile(commandLineParams, logger);
                 }
 
                 if (string.IsNullOrEmpty(commandLineParams.CertificateName))
                 {
-                    _logger?.LogError("Createcertificate - invalid or missing cert name");
+                    logger?.LogError("Createcertificate - invalid or missing cert name");
                     return HttpsCommandsResult.ErrorOccurred;
                 }
 
-                return CreateNewCertificate(commandLineParams, _logger);
+                return CreateNewCertificate(commandLineParams, logger);
             }
 
             return HttpsCommandsResult.NoCommands;

@@ -77,13 +77,13 @@ internal class HttpsCommandsHelpers
     public string AutoConfigureAppsettingsForSsl(HttpsCommandLineParams p)
     {
         var config = CommandLineHelper.GetCertificateProperties(p);
-        var defaultConfig = CommandLineHelper.GetDefaultSettings(p);
+        var dnsAndIp = CommandLineHelper.GetDefaultSettings(p);
         var willGenerateTextOutput = p.OnlyCertTextOutput;
         var logger = OutputLogger.GetLogger("", false);
         // Password source rules are those of ReadPassword: "console", "auto", a file path, or the
         // default password when the path is empty.
         var password = this.ReadPassword(p.PasswordInputFileName, "new certificate password", false, logger);
-        var cert = CertificateBuilder.Create(config, password, defaultConfig, null, logger);
+        var cert = CertificateBuilder.Create(config, password, dnsAndIp, null, logger);
         // The URL is left empty, and the store is fixed to CurrentUser/My whatever the parameters
         // say.
         var output = AutoConfigureAppsettingsForSsl(cert, "", StoreLocation.CurrentUser, StoreName.My);

@@ -379,8 +379,8 @@ namespace Alvezo.Modules.ModuleBuilderInternal
 			var a = typeof(T).CustomAttributes.Where(a => a.AttributeType.Equals(typeof(ModulePriorityAttribute))).FirstOrDefault();
 			if (a == null) return;
 			if (a.ConstructorArguments.Count != 2) return;
-			if (a.ConstructorArguments[0].Value is int val21) priority = val21;
-			if (a.ConstructorArguments[1].Value is int val22) priorityRegConfig = val22;
+			if (a.ConstructorArguments[0].Value is int initPriority) priority = initPriority;
+			if (a.ConstructorArguments[1].Value is int registerConfigPriority) priorityRegConfig = registerConfigPriority;
 		}
 
 		public InternalModuleBuilder RegisterServices(Type? moduleType, Action<IServiceRegistration> registration, PriorityModuleRegisterConfig prio = PriorityModuleRegisterConfig.Normal)
@@ -882,13 +882,13 @@ namespace Alvezo.Modules.ModuleBuilderInternal
                         var result = methodFound.Invoke(null, finalArgs);
                         if (result is Task wait) await wait;
                     }
-                    catch (TargetInvocationException tip)
+                    catch (TargetInvocationException invocationException)
                     {
                         // Reflection wraps exceptions thrown by the method in
                         // TargetInvocationException, so the inner exception is what gets stored as
                         // the module's error.
-                        info.InitializationError = tip.InnerException;
-                        logger.LogError(tip, "Exception in {type}.InitializeModule", info.Type);
+                        info.InitializationError = invocationException.InnerException;
+                        logger.LogError(invocationException, "Exception in {type}.InitializeModule", info.Type);
                     }
                 }
                 catch (Exception ex)

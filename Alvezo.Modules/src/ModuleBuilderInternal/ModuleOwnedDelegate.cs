@@ -6,9 +6,9 @@ internal class ModuleOwnedDelegate<TArg>
     public InternalModuleInfo ModuleInfo { get;}
     public Action<TArg> Delegate { get; }
 
-    public ModuleOwnedDelegate(InternalModuleInfo mdouleInfo, Action<TArg> @delegate, int priority)
+    public ModuleOwnedDelegate(InternalModuleInfo moduleInfo, Action<TArg> @delegate, int priority)
     {
-        ModuleInfo = mdouleInfo;
+        ModuleInfo = moduleInfo;
         Delegate = @delegate;
         Priority = priority;
     }

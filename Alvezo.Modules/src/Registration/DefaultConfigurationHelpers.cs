@@ -56,12 +56,12 @@ internal static class DefaultConfigurationHelpers
         logger.LogInformation("ApiVersion found: {latestMajor}.{latestMinor}-{oldestMajor}.{oldestMinor}",
             latestMajor, latestMinor, oldestMajor, oldestMinor);
 
-        var isDefaultInRange = false;
-        // Despite its name, the flag is true when the default lies outside the range; it then
-        // triggers the exception below.
+        var isDefaultOutOfRange = false;
+        // The flag is true when the default lies outside the range; it then triggers the exception
+        // below.
         if (defaultApiVersion.Major > latestMajor || defaultApiVersion.Major < oldestMajor)
         {
-            isDefaultInRange = true;
+            isDefaultOutOfRange = true;
         }
         else
         {
@@ -69,17 +69,17 @@ internal static class DefaultConfigurationHelpers
             if (defaultApiVersion.Major == latestMajor)
             {
                 // Example: found range 2.1-1.0, default 2.3 gives 3 > 1, so it is rejected.
-                if (defaultApiVersion.Minor > latestMinor) isDefaultInRange = true;
+                if (defaultApiVersion.Minor > latestMinor) isDefaultOutOfRange = true;
             }
             // Check if older version has a minor version that is smaller than the minimum found minor version
             if (defaultApiVersion.Major == oldestMajor)
             {
                 // Example: found range 2.1-1.5, default 1.2 gives 2 < 5, so it is rejected.
-                if (defaultApiVersion.Minor < oldestMinor) isDefaultInRange = true;
+                if (defaultApiVersion.Minor < oldestMinor) isDefaultOutOfRange = true;
             }
         }
 
-        if (isDefaultInRange)
+        if (isDefaultOutOfRange)
             throw new ArgumentException($"Invalid default version set: {defaultApiVersion.Major}.{defaultApiVersion.Minor} not in range of {latestMajor}.{latestMinor}-{oldestMajor}.{oldestMinor}");
     }
 }

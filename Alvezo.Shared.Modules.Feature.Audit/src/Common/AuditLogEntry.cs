@@ -21,12 +21,12 @@ namespace Alvezo.Shared.Modules.Feature.Audit.Common
         public InnerAuditMessage GetInnerAuditMessage()
         {
             
-            InnerAuditMessage? str = JsonSerializer.Deserialize<InnerAuditMessage>(AuditJsonMessage, defaultOptions);
-            if (str == null)
+            InnerAuditMessage? innerMessage = JsonSerializer.Deserialize<InnerAuditMessage>(AuditJsonMessage, defaultOptions);
+            if (innerMessage == null)
             {
                 throw new NullReferenceException("AuditLogEntry- failed to deserialize " + AuditJsonMessage);
             }
-            return str;
+            return innerMessage;
         }
     }
 }

@@ -14,13 +14,13 @@ namespace Alvezo.Shared.Modules.Feature.Audit.Common
     public class AuditLogEntryServerBase : IAuditLogEntry
     {
         readonly AuditHashChainEntry _hash;
-        readonly AuditLogEntryBase _auditLogEntryServerBase;
+        readonly AuditLogEntryBase _baseEntry;
 
         public AuditLogEntryServerBase(AuditLogEntryBase baseEntry, 
             AuditHashChainEntry previousHash, 
             AuditLogSeverity severity = AuditLogSeverity.Normal)
         {
-            _auditLogEntryServerBase = baseEntry;
+            _baseEntry = baseEntry;
             // Server timestamp and id are taken at receipt, so they differ from the client's
             // values.
             ServerTimestamp = DateTimeOffset.UtcNow;
@@ -40,15 +40,15 @@ namespace Alvezo.Shared.Modules.Feature.Audit.Common
 
         public AuditHashChainEntry Hash => _hash;
        
-        public DateTimeOffset ClientTimestamp => _auditLogEntryServerBase.ClientTimestamp;
+        public DateTimeOffset ClientTimestamp => _baseEntry.ClientTimestamp;
 
-        public Guid ClientInstanceId => _auditLogEntryServerBase.ClientInstanceId;
+        public Guid ClientInstanceId => _baseEntry.ClientInstanceId;
 
         public Guid ServerInstanceId { get; }
 
         public DateTimeOffset ServerTimestamp { get; }
 
-        public string AuditJsonMessage => _auditLogEntryServerBase.AuditJsonMessage;
+        public string AuditJsonMessage => _baseEntry.AuditJsonMessage;
 
         public static string CalculateHash(string input)
         {

@@ -151,7 +151,7 @@ public class AutoCheckCertificateSettings
 
     public AutoCheckCertificateResult CheckDetailed()
     {
-        var defaultConfig = GetHttpsDefaulfConfig();
+        var defaultConfig = GetHttpsDefaultConfig();
 
         var list = new List<CertificateResult>
         {
@@ -183,7 +183,7 @@ public class AutoCheckCertificateSettings
         return new AutoCheckCertificateResult(defaultRes, list);
     }
 
-    private static HttpsDefaultConfig GetHttpsDefaulfConfig()
+    private static HttpsDefaultConfig GetHttpsDefaultConfig()
     {
         return GetConfig<HttpsDefaultConfig>(HttpsDefaultConfig.DefaultRootKey);
     }

@@ -12,10 +12,10 @@ public class CommandLineHelper
     public static CertConfig GetCertificateProperties(HttpsCommandLineParams commandLineParams)
     {
         
-        var targetCertificate = CertificatePropertiesFromCommandLineParams(commandLineParams);
-        var sslCertificateCreateConfig = CreateCertificateConfig(commandLineParams.CertificateName, targetCertificate, 
+        var certificateProperties = CertificatePropertiesFromCommandLineParams(commandLineParams);
+        var sslCertificateCreateConfig = CreateCertificateConfig(commandLineParams.CertificateName, certificateProperties, 
                                                 commandLineParams.NoDefaultSettings, commandLineParams.ExpiresInDays);
-        return new CertConfig(targetCertificate, sslCertificateCreateConfig);
+        return new CertConfig(certificateProperties, sslCertificateCreateConfig);
     }
 
     private static SslCertificateCreateConfig CreateCertificateConfig(string name, CertificateProperties props, 

@@ -54,9 +54,9 @@ namespace Alvezo.Modules.DefaultControllers.InfoController {
             // Falls back to the calling assembly when there is no entry assembly, for example
             // under some test hosts.
             var exe = Assembly.GetEntryAssembly() ?? Assembly.GetCallingAssembly();
-            var info1 = FileVersionInfo.GetVersionInfo(exe.Location);
+            var fileVersionInfo = FileVersionInfo.GetVersionInfo(exe.Location);
             // A missing file version shows as "Invalid" and a missing assembly name as "Unknown".
-            ExecutableVersionNumber = info1.FileVersion?? "Invalid";
+            ExecutableVersionNumber = fileVersionInfo.FileVersion?? "Invalid";
             ExecutableName = exe.FullName ?? "Unknown";
         }
 
