@@ -4,7 +4,7 @@ using System;
 namespace MeldaTro.Diagnostics
 {
     /// <summary>
-    /// Traffic between the gateway and its plugin loaders (057 CommandServiceDispatcher, 056 PluginLoaderClient and
+    /// Traffic between the gateway and its plugin loaders (MeldaTro.Grpc CommandServiceDispatcher, RemotePluginGateway PluginLoaderClient and
     /// PluginGateway). Event ids passed to WriteEvent match each method's [Event] id and parameter order.
     /// </summary>
     [EventSource(Name = "MeldaTro.ClientIo")]
@@ -30,7 +30,7 @@ namespace MeldaTro.Diagnostics
 
 namespace MeldaTro.Diagnostics.EventSources
 {
-    /// <summary>The loader's metadata queue towards the gateway (057 GRPCClient).</summary>
+    /// <summary>The loader's metadata queue towards the gateway (MeldaTro.Grpc GRPCClient).</summary>
     [EventSource(Name = "MeldaTro.ClientMetadata")]
     public class ClientMetadataEventSource : EventSource
     {

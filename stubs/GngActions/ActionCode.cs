@@ -1,5 +1,5 @@
 // Stands in for the action-code definitions of the core's action library (namespace ALVEZO.Gng.PLC), written from
-// 045's callers: action strings are looked up by name (Enum.TryParse), so only the names matter here (and which
+// MeldaTro.Gateway.SelroLix's callers: action strings are looked up by name (Enum.TryParse), so only the names matter here (and which
 // names share a code).
 namespace ALVEZO.Gng.PLC;
 
@@ -102,7 +102,7 @@ public static class ActionCode
         CodePlcRecordActionZoomInStart,
         CodePlcRecordActionZoomOutStart,
 
-        // Action-string names: 045's ActionToGrpcMapping parses the name into a code of its subscribed list and
+        // Action-string names: MeldaTro.Gateway.SelroLix's ActionToGrpcMapping parses the name into a code of its subscribed list and
         // CameraControlActionAnalyzer then switches on the same name, so each name the analyzer knows is the code
         // that leads to it.
         PanLeft = CodePlcRecordActionPanLeftStart,

@@ -1,4 +1,4 @@
-// Stands in for the action objects of the core's action library (namespace ALVEZO.Gng.Actions), written from 045's
+// Stands in for the action objects of the core's action library (namespace ALVEZO.Gng.Actions), written from MeldaTro.Gateway.SelroLix's
 // callers (the older GngAction overloads of ActionToGrpcMapping and CameraControlActionAnalyzer).
 using ALVEZO.Gng.PLC;
 using MeldaTro.Gateway;

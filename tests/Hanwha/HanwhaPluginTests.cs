@@ -22,7 +22,7 @@ public class HanwhaPluginTests
         public string? GetPluginConfiguration() => json;
     }
 
-    /// <summary>The loader's plugins/ folder that the 025 build copies the plugin into.</summary>
+    /// <summary>The loader's plugins/ folder that the HanwhaPlugin build copies the plugin into.</summary>
     private static string PluginFolder()
     {
         var dir = new DirectoryInfo(AppContext.BaseDirectory);

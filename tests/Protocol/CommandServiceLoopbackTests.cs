@@ -107,7 +107,7 @@ public class CommandServiceLoopbackTests
         public void PushMetadata(MetadataFrame frame) { }
     }
 
-    /// <summary>Stands in for the gateway's client manager (056): one loader per id.</summary>
+    /// <summary>Stands in for the gateway's client manager (RemotePluginGateway): one loader per id.</summary>
     private sealed class LoaderClients : IPluginLoaderClientManager
     {
         private readonly ConcurrentDictionary<Guid, IPluginLoaderClient> _clients = new();
@@ -129,7 +129,7 @@ public class CommandServiceLoopbackTests
             _clients.TryGetValue(id, out pluginLoaderClient);
     }
 
-    /// <summary>Stands in for the gateway's PluginLoaderClient (056): keeps the streams the dispatcher hands over.</summary>
+    /// <summary>Stands in for the gateway's PluginLoaderClient (RemotePluginGateway): keeps the streams the dispatcher hands over.</summary>
     private sealed class ConnectedLoader(Guid id, RegisterParameters parameters, LoaderClients owner) : IPluginLoaderClient
     {
         private readonly CancellationTokenSource _disconnected = new();
