@@ -132,12 +132,23 @@ public class GatewayStartupTests
         Assert.Equal(GuidConstants.ErrorGrpcApiVersion, (Guid)await raw.RegisterAsync(register, new Grpc.Core.Metadata { { "G-Remote-Api", Guid.NewGuid().ToString("D") } }));
 
         var loaderId = Guid.NewGuid();
+        // A reset is answered after 300 ms, or never while unansweredResets is set.
+        var unansweredResets = false;
+        var answeredResets = 0;
         var loader = new GRPCClient(new RegisterParameters
             {
                 ClientId = loaderId, Name = "loader", ClientVersion = new Version(1, 0),
                 PluginTypes = new[] { new Models.PluginLoader.RemotePluginInfo { DisplayName = "Camera", FactoryName = "Camera.Provider", Channels = new() } }.Wrap()
             }, channel,
-            (command, _) => Task.FromResult(new PluginCommandReturnValue { Status = PluginCommandReturnValue.Types.PluginCommandStatus.Success, MessageId = command.MessageId }),
+            async (command, _) =>
+            {
+                if (command.PluginsResetParams != null)
+                {
+                    await Task.Delay(unansweredResets ? Timeout.Infinite : 300);
+                    Interlocked.Increment(ref answeredResets);
+                }
+                return new PluginCommandReturnValue { Status = PluginCommandReturnValue.Types.PluginCommandStatus.Success, MessageId = command.MessageId };
+            },
             NullLogger.Instance);
         Assert.True(await loader.ConnectAsync());
 
@@ -173,7 +184,35 @@ public class GatewayStartupTests
         Assert.Equal(GatewayCommandResult.Types.Status.Success, result.Status);
         var plugins = SelroLixBridge.Instance.AppServices.GetRequiredService<RemotePluginGateway.API.Service.IDataService>().PluginsRepository;
         Assert.Equal("Camera 1", plugins.FindById(pluginId)?.DisplayName);
+
+        // a removed instance is no longer listed
+        var gateway = SelroLixBridge.Instance.AppServices.GetRequiredService<RemotePluginGateway.API.IPluginGateway>();
+        var instance = Guid.NewGuid();
+        Handle(new GatewayCommand { CreatePluginInstance = new() { ClientId = loaderId, PluginName = "Camera", PluginId = instance, PluginConfig = "" } });
+        for (var i = 0; i < 50 && !gateway.PluginInstances.Contains(instance); i++)
+            await Task.Delay(100);
+        Assert.Equal(GatewayCommandResult.Types.Status.Success, Handle(new GatewayCommand { RemovePluginInstance = new() { PluginId = instance } }).Status);
+        Assert.DoesNotContain(instance, gateway.PluginInstances);
+
+        // resets go out in sequence: two at once are both answered and a later command follows them
+        Handle(new GatewayCommand { ResetMeldaTro = new() { ClientId = loaderId } });
+        Handle(new GatewayCommand { ResetMeldaTro = new() { ClientId = loaderId } });
+        var afterResets = Task.Run(ListInstances);
+        Assert.True(afterResets.Wait(TimeSpan.FromSeconds(5)));
+        Assert.Equal(GatewayCommandResult.Types.Status.Success, afterResets.Result.Status);
+        for (var i = 0; i < 50 && answeredResets < 2; i++)
+            await Task.Delay(100);
+        await Task.Delay(200);
+        // a reset the loader never answers times out: the command held behind it fails, the next one goes out
+        unansweredResets = true;
+        Handle(new GatewayCommand { ResetMeldaTro = new() { ClientId = loaderId } });
+        var held = Task.Run(ListInstances);
+        Assert.True(held.Wait(TimeSpan.FromSeconds(15)));
+        Assert.Equal("A required sequenced command failed", held.Result.Message);
+        Assert.Equal(GatewayCommandResult.Types.Status.Success, ListInstances().Status);
         await loader.StopAsync();
+
+        GatewayCommandResult ListInstances() => Handle(new GatewayCommand { GetPluginInstances = new() { ClientId = loaderId } });
     }
 
     static byte[] _result = [];

@@ -244,7 +244,7 @@ public class PluginGateway : IPluginGateway
         _pluginToModule.TryRemovePlugin(pluginId, out _);
         
         // This returns false without a trace event when the plugin has no known client or that
-        // client is not connected. The plugin-to-client mapping is not removed here.
+        // client is not connected. The plugin-to-client mapping goes once the loader removed it.
         if (!_pluginToClient.TryFindClientId(pluginId, out var clientId) ||
             !_pluginLoaderClientManager.TryGetPluginLoaderClient(clientId, out var client))
             return false;
@@ -268,6 +268,7 @@ public class PluginGateway : IPluginGateway
         var result = await client!.SendCommandAsync(command, cts.Token);
         if (result.Status == PluginCommandReturnValue.Types.PluginCommandStatus.Success)
         {
+            _pluginToClient.TryRemovePlugin(pluginId, out _);
             ClientIoEventSource.Log.EndRemovePluginInstance(clientId, pluginId, true);
             return true;
         }

@@ -174,14 +174,14 @@ internal sealed class PluginLoaderClient : IPluginLoaderClient
             }
 
             // Wait for any sequenced commands barrier
-            while (_sequencedCommandsBarrier != null)
+            while (_sequencedCommandsBarrier is { } barrier)
             {
                 if (_clientDisconnected is { IsCancellationRequested: true })
                 {
                     break;
                 }
 
-                bool success = await _sequencedCommandsBarrier.Task;
+                bool success = await barrier.Task;
                 if (!success)
                     throw new TaskCanceledException("A required sequenced command failed");
             }
@@ -234,39 +234,63 @@ internal sealed class PluginLoaderClient : IPluginLoaderClient
     //Technically this method could also only handle wether the command was validated as successful/failure and expose the whole handling itself
     public async Task<PluginCommandReturnValue> SendCommandRequireSequenceAsync(PluginCommandWrapper command, Func<PluginCommandReturnValue, bool> validateResponse, CancellationToken cancellation)
     {
-        // The send is started before the barrier is installed. Its barrier check runs
-        // synchronously, so this command itself is never held by its own barrier.
-        var waitHandle = SendCommandAsync(command, cancellation);
-
+        // An earlier sequenced command is waited out first. The send then starts and the barrier
+        // is installed under one lock, so the send's synchronous barrier check finds none and this
+        // command is never held by its own barrier.
         var barrier = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
-        Interlocked.Exchange(ref _sequencedCommandsBarrier, barrier);
-
-        var response = await waitHandle;
-
-        var success = validateResponse(response);
-
-        if (!success)
+        Task<PluginCommandReturnValue> waitHandle;
+        while (true)
         {
-            // A failed validation drops the whole client. Commands waiting on the barrier then get
-            // false and throw.
-            Disconnect();
-        }
-
-        lock (_syncObjectThis)
-        {
-            // The barrier is cleared only if no later sequenced command has replaced it. Otherwise
-            // the newer barrier would be lost.
-            if (_sequencedCommandsBarrier == barrier)
+            TaskCompletionSource<bool>? pending;
+            lock (_syncObjectThis)
             {
-                _sequencedCommandsBarrier = null;
+                pending = _sequencedCommandsBarrier;
+                if (pending == null)
+                {
+                    waitHandle = SendCommandAsync(command, cancellation);
+                    _sequencedCommandsBarrier = barrier;
+                    break;
+                }
             }
+
+            if (!await pending.Task)
+                throw new TaskCanceledException("A required sequenced command failed");
         }
 
-        // Set after clearing, so woken waiters recheck the loop and find it empty, or find a newer
-        // barrier.
-        barrier.SetResult(success);
+        // A send that times out, is cancelled or fails validation counts as failed, and the
+        // barrier is released either way.
+        var success = false;
+        try
+        {
+            var response = await waitHandle;
 
-        return response;
+            success = validateResponse(response);
+
+            if (!success)
+            {
+                // A failed validation drops the whole client. Commands waiting on the barrier then get
+                // false and throw.
+                Disconnect();
+            }
+
+            return response;
+        }
+        finally
+        {
+            lock (_syncObjectThis)
+            {
+                // The barrier is cleared only if no later sequenced command has replaced it. Otherwise
+                // the newer barrier would be lost.
+                if (_sequencedCommandsBarrier == barrier)
+                {
+                    _sequencedCommandsBarrier = null;
+                }
+            }
+
+            // Set after clearing, so woken waiters recheck the loop and find it empty, or find a newer
+            // barrier.
+            barrier.SetResult(success);
+        }
     }
 
     private async Task WriteCommandLoop(CancellationToken cancellationToken)

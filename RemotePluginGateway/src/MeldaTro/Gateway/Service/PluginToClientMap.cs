@@ -11,7 +11,7 @@ public class PluginToClientMap : IPluginToClientMap
   private readonly ConcurrentDictionary<Guid, ConcurrentBag<Guid>> _clientPluginIds = new();
   private readonly ConcurrentDictionary<Guid, Guid> _pluginToClient = new();
 
-  public IEnumerable<Guid> PluginIds => _clientPluginIds.SelectMany(e => e.Value);
+  public IEnumerable<Guid> PluginIds => _pluginToClient.Keys;
 
   public event PluginMappingHandler? PluginMappedToClient;
   public event PluginMappingHandler? PluginRemoved;
@@ -63,8 +63,8 @@ public class PluginToClientMap : IPluginToClientMap
 
   public bool TryRemovePlugin(Guid pluginId, out Guid clientId)
   {
-    // Only the reverse entry is dropped; the plugin id stays in its client's bag until the client
-    // itself is removed.
+    // Only the reverse entry is dropped; the plugin id stays in its client's bag (GetPluginIdsForClient)
+    // until the client itself is removed.
     if (_pluginToClient.Remove(pluginId, out clientId))
     {
       PluginRemoved?.Invoke(pluginId, clientId);
