@@ -231,9 +231,20 @@ public class HanwhaPluginTests
         var imageId = Guid.NewGuid();
         var sent = new System.Collections.Concurrent.ConcurrentQueue<PluginCommandWrapper>();
         var (plugin, _) = CreatePlugin(camera, imageId, c => { sent.Enqueue(c); return Task.FromResult(new PluginCommandReturnValue()); });
-        await plugin.UpdatePluginSettings(new UpdatePluginSettingsParams { UpdatedSettings = Settings(camera, imageId) });
-        Models.Uuid? StreamId() => sent.Select(c => c.ModuleCommandParams?.ImageModuleCommandParam?.StreamTaskResponseParams)
-            .LastOrDefault(r => r?.StreamTag == "live" && r.StreamId?.GetValue() != Guid.Empty)?.StreamId;
+        // The channel streams individually and ignores storage: its storage task is dropped, its live task served.
+        var settings = Settings(camera, imageId).Replace("\"HeadId\":0", "\"HeadId\":0,"
+            + $"\"StreamingBehaviour\":{(int)MeldaTro.Api.Enums.PluginStreamingBehaviour.Individually},\"MergeBehaviour\":{(int)MeldaTro.Api.Enums.PluginMergeBehaviour.IgnoreStorage}");
+        await plugin.UpdatePluginSettings(new UpdatePluginSettingsParams { UpdatedSettings = settings });
+        Models.Uuid? StreamId(string tag = "live") => sent.Select(c => c.ModuleCommandParams?.ImageModuleCommandParam?.StreamTaskResponseParams)
+            .LastOrDefault(r => r?.StreamTag == tag && r.StreamId?.GetValue() != Guid.Empty)?.StreamId;
+        plugin.HandleGenericCommand(new ModuleCommandParams
+        {
+            ModuleId = imageId,
+            ImageModuleCommandParam = new ImageModuleCommandParam
+            {
+                HandleStreamTaskParams = new HandleStreamTaskParams { ImageResolution = new ImageResolution { Width = 64, Height = 48 }, StreamTask = new StreamTask { StreamTag = "storage" } }
+            }
+        });
 
         // The stream task starts the stream; the stop follows within the streamer's 1.2 s start-up delay.
         for (var i = 0; i < 50 && StreamId() == null; i++)
@@ -248,6 +259,8 @@ public class HanwhaPluginTests
             });
             await Task.Delay(100);
         }
+        Assert.NotNull(StreamId());
+        Assert.Null(StreamId("storage"));
         var stop = Task.Run(() => plugin.HandleGenericCommand(new ModuleCommandParams
         {
             ModuleId = imageId,

@@ -298,9 +298,9 @@ public abstract class ImageModuleBase : PluginModuleBase, IImageModule, IImageSt
 
                 switch (mergeBehaviour)
                 {
-                    // IgnoreStorage drops live requests here. Storage requests continue unchanged.
+                    // IgnoreStorage drops storage requests here. Live requests continue unchanged.
                     case PluginMergeBehaviour.IgnoreStorage:
-                        if (streamTask.StreamTag == "live")
+                        if (streamTask.StreamTag == "storage")
                         {
                             return new PluginCommandReturnValue { Status = PluginCommandReturnValue.Types.PluginCommandStatus.Success };
                         }
