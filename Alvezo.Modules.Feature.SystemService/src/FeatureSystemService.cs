@@ -222,10 +222,10 @@ public class FeatureSystemService : IMainEntry
             // receives.
             if (result.LeaveProcess)
             {
-                return CommandLineParseResult.StopEvaluatingModules;
+                return CommandLineParseResult.LeaveProcess;
             }
 
-            return CommandLineParseResult.LeaveProcess;
+            return CommandLineParseResult.StopEvaluatingModules;
         }
 
         return CommandLineParseResult.Success;

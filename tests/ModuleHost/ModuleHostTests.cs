@@ -88,10 +88,11 @@ public class ModuleHostTests
         Assert.DoesNotContain("lifecycle: main", help.Output);
         Assert.Equal(0, help.ExitCode);
 
-        // StopEvaluatingModules (system service command): the later modules are not asked.
+        // LeaveProcess (system service command): the later modules still parse, then the run ends.
         var stop = RunApp("stop", "servicebinpath=bt-none").Output;
         Assert.Contains("Stopping service binary = bt-none succeeded", stop);
-        Assert.DoesNotContain("lifecycle: parse", stop);
+        Assert.True(stop.IndexOf("lifecycle: parse") > stop.IndexOf("Stopping service binary"));
+        Assert.DoesNotContain("lifecycle: main", stop);
     }
 
     [Fact]
