@@ -50,6 +50,9 @@ public class SerializationTests
         Assert.False(MultiFormatIo.Instance.TryReadNode(buffer.WrittenSpan[..^3], out _));
         Assert.False(MultiFormatIo.Instance.TryReadNode([9, 1, 2], out _));
         Assert.False(MultiFormatIo.Instance.TryReadNode([], out _));
+        // an int, or a list's element count, cut off after its type byte
+        Assert.False(new CodedStreamReader().TryRead([2], out _, out _));
+        Assert.False(new CodedStreamReader().TryRead([8, 0x81], out _, out _));
     }
 
     [Fact]

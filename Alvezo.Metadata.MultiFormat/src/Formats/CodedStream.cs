@@ -21,6 +21,7 @@ public class CodedStream
         return c;
     }
 
+    // returns with bytesConsumed 0 when src ends before the value does
     public static uint ReadVlqUInt32BigEndian(ReadOnlySpan<byte> src, out int bytesConsumed)
     {
         uint v = 0;
@@ -28,6 +29,11 @@ public class CodedStream
         byte read;
         do
         {
+            if (bytesConsumed == src.Length)
+            {
+                bytesConsumed = 0;
+                return 0;
+            }
             read = src[bytesConsumed];
             v |= (uint)(read & 0b_0111_1111) << (bytesConsumed * 7);
             bytesConsumed++;

@@ -45,7 +45,15 @@ public class CodedStreamReader
                 return true;
 
             case CodedStream.TypeId.Int:
-                node = new DataNode.Int((int)CodedStream.ReadVlqUInt32BigEndian(data[1..], out int read));
+                var intValue = CodedStream.ReadVlqUInt32BigEndian(data[1..], out int read);
+                if (read == 0)
+                {
+                    node = null;
+                    remainder = data;
+                    return false;
+                }
+
+                node = new DataNode.Int((int)intValue);
                 remainder = data[(1 + read)..];
                 return true;
 
@@ -78,7 +86,7 @@ public class CodedStreamReader
             case CodedStream.TypeId.Buffer:
                 {
                     var length = CodedStream.ReadVlqUInt32BigEndian(data[1..], out int consumed);
-                    if (data.Length < 1 + consumed + length)
+                    if (consumed == 0 || data.Length < 1 + consumed + length)
                     {
                         node = null;
                         remainder = data;
@@ -146,6 +154,13 @@ public class CodedStreamReader
                 var builder = DataNode.CreateList();
 
                 var numElements = CodedStream.ReadVlqUInt32BigEndian(data[1..], out int bytesConsumed);
+                if (bytesConsumed == 0)
+                {
+                    node = null;
+                    remainder = data;
+                    return false;
+                }
+
                 remainder = data[(1 + bytesConsumed)..];
                 for (int i = 0; i < numElements; i++)
                 {
@@ -165,6 +180,13 @@ public class CodedStreamReader
                 var groupBuilder = DataNode.CreateGroup();
 
                 var numProps = CodedStream.ReadVlqUInt32BigEndian(data[1..], out bytesConsumed);
+                if (bytesConsumed == 0)
+                {
+                    node = null;
+                    remainder = data;
+                    return false;
+                }
+
                 remainder = data[(1 + bytesConsumed)..];
                 for (int i = 0; i < numProps; i++)
                 {
