@@ -52,9 +52,7 @@ public class TObjectList
                 if (frame.TryGet(NodeNames.colorSpace.NodeName, out DataNode.String? colorSpace))
                     objnode[NodeNames.colorSpace.NodeName] = colorSpace;
 
-                // This always uses ObjectTrackerConfig.DefaultEmpty, not the _config given to this
-                // list.
-                TObjectProperties props = new TObjectProperties(config: ObjectTrackerConfig.DefaultEmpty, mediaChannel: MediaChannel, objectNode: objnode, logger:_logger,FrameTime);
+                TObjectProperties props = new TObjectProperties(config: _config, mediaChannel: MediaChannel, objectNode: objnode, logger:_logger,FrameTime);
                 props.Image64 = ObjectDataNode.ReadImageString(objnode);
                 _objects.Add(props);
 

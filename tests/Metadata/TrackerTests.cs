@@ -46,4 +46,12 @@ public class TrackerTests
         Assert.Equal(id, ObjectDataNode.ReadID(sentObject));
         Assert.Equal("human", ObjectDataNode.ReadClassNode(sentObject, out _).ToLowerInvariant());
     }
+
+    [Fact]
+    public void ObjectsOfAFrameAreReadWithTheTrackersConfig()
+    {
+        var config = new ObjectTrackerConfig { ProbabilityUpdateFactor = 0.5f };
+        var list = new TObjectList(Frame(Guid.NewGuid(), DateTimeOffset.UtcNow, 0.1f), NullLogger.Instance, config);
+        Assert.Equal(0.5f, Assert.Single(list.Objects).ProbabilityFactor);
+    }
 }
