@@ -557,20 +557,32 @@ namespace Alvezo.Codecs;
         }
 
         /// <summary>
-        /// Chains the hash: MD5 runs over the whole buffer, which includes the previous hash and
-        /// the marker string; the marker is then dropped again by Pop.
+        /// Chains the hash: the given algorithm runs over the whole buffer, which includes the
+        /// previous hash and the marker string; the marker is then dropped again by Pop.
         /// </summary>
         public byte[] AppendHash(HashAlgo hasher)
         {
             using (new MP4Box(_fragment, "free"))
             {
                 using var hash = new MP4Box(_fragment, "hash");
-                // The algorithm id is written as given, but the digest is always MD5.
                 hash.W32((uint)hasher);
                 hash.Write(_lastHash);
                 _fragment.Push();
                 hash.Write("jdoe@example");
-                _lastHash = MD5.HashData(_fragment.Buffer);
+                ReadOnlySpan<byte> data = _fragment.Buffer;
+                _lastHash = hasher switch
+                {
+                    HashAlgo.Crc32 => System.IO.Hashing.Crc32.Hash(data),
+                    HashAlgo.Crc64 => System.IO.Hashing.Crc64.Hash(data),
+                    HashAlgo.MD5 => MD5.HashData(data),
+                    HashAlgo.SHA256 => SHA256.HashData(data),
+                    HashAlgo.SHA512 => SHA512.HashData(data),
+                    HashAlgo.XxHash32 => System.IO.Hashing.XxHash32.Hash(data),
+                    HashAlgo.XxHash64 => System.IO.Hashing.XxHash64.Hash(data),
+                    HashAlgo.XxHash128 => System.IO.Hashing.XxHash128.Hash(data),
+                    HashAlgo.XxHash3 => System.IO.Hashing.XxHash3.Hash(data),
+                    _ => throw new ArgumentOutOfRangeException(nameof(hasher)),
+                };
                 _fragment.Pop();
                 hash.Write(_lastHash);
             }

@@ -613,7 +613,20 @@ namespace Alvezo.Video
 				h.Write(_lastHash.AsSpan());
 				_fragment.Push();
 				h.Write("mp4writer@local");
-				_lastHash = System.Security.Cryptography.MD5.HashData(_fragment.Buffer.AsSpan());
+				ReadOnlySpan<byte> data = _fragment.Buffer.AsSpan();
+				_lastHash = hasher switch
+				{
+					HashAlgo.Crc32 => System.IO.Hashing.Crc32.Hash(data),
+					HashAlgo.Crc64 => System.IO.Hashing.Crc64.Hash(data),
+					HashAlgo.MD5 => System.Security.Cryptography.MD5.HashData(data),
+					HashAlgo.SHA256 => System.Security.Cryptography.SHA256.HashData(data),
+					HashAlgo.SHA512 => System.Security.Cryptography.SHA512.HashData(data),
+					HashAlgo.XxHash32 => System.IO.Hashing.XxHash32.Hash(data),
+					HashAlgo.XxHash64 => System.IO.Hashing.XxHash64.Hash(data),
+					HashAlgo.XxHash128 => System.IO.Hashing.XxHash128.Hash(data),
+					HashAlgo.XxHash3 => System.IO.Hashing.XxHash3.Hash(data),
+					_ => throw new ArgumentOutOfRangeException(nameof(hasher)),
+				};
 				_fragment.Pop();
 				h.Write(_lastHash.AsSpan());
 			}

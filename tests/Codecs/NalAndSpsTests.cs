@@ -77,4 +77,13 @@ public class NalAndSpsTests
         Assert.Equal(H26xSEI.SelroLixXUserDataId, id);
         Assert.Equal("meta", text);
     }
+
+    [Fact]
+    public void Mp4HashChainDigestIsOfTheRecordedAlgorithm()
+    {
+        using var mp4 = new MP4Stream(H26xCodec.H265);
+        mp4.Restart(1024);
+        Assert.Equal(32, mp4.AppendHash(HashAlgo.SHA256).Length);
+        Assert.Equal(4, mp4.AppendHash(HashAlgo.Crc32).Length);
+    }
 }
