@@ -158,7 +158,7 @@ public class ApiSelrolixActionMappingModule : MicroUiModuleBase
                 // inside the module folder and do not replace its last segment.
                 sb.Append(context.ModuleUrlBasePath);
                 sb.AppendLine("/\"/>");
-                sb.Append(original, baseTagCloseIndex + 1, original.Length - baseTagCloseIndex - 2);
+                sb.Append(original, baseTagCloseIndex + 1, original.Length - baseTagCloseIndex - 1);
             }
             else
             {

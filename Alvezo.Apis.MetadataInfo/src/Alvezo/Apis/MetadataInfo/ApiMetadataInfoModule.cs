@@ -110,14 +110,13 @@ namespace Alvezo.Apis.MetadataInfo
         // <base>
         var headBaseTagIndex = filecontent.IndexOf("<base", StringComparison.OrdinalIgnoreCase);
         // An existing base tag is cut out up to its first '>' and replaced with one pointing at
-        // the module path. One character less is copied after it, so the file's last character is
-        // dropped.
+        // the module path.
         if (headBaseTagIndex != -1)
         {
           var headEndTagIndex = filecontent.IndexOf(">", headBaseTagIndex, StringComparison.OrdinalIgnoreCase);
           sb.Append(filecontent, 0, headBaseTagIndex);
           appendHeaderElements();
-          sb.Append(filecontent, headEndTagIndex + 1, filecontent.Length - headEndTagIndex - 2);
+          sb.Append(filecontent, headEndTagIndex + 1, filecontent.Length - headEndTagIndex - 1);
         }
         else
         {
