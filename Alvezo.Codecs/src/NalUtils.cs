@@ -74,9 +74,9 @@ public class NalUtils
         if (!Sse41.IsSupported)
             return 0;
 
-        // Rounds the length down to a multiple of 8, e.g. 21 gives 16. The trailing remainder is
-        // not scanned.
-        var maxIndex = data.Length & ~7;
+        // Each block loads 16 bytes, so the last block must start 16 bytes before the end, e.g.
+        // 21 bytes give blocks at 0 only. The trailing remainder is not scanned.
+        var maxIndex = data.Length - 15;
 
         var nulls = Vector128.Create((short)0x00);
         var markers = Vector128.AsByte(Vector128.CreateScalar(marker));
@@ -120,7 +120,8 @@ public class NalUtils
 
     public static unsafe int FindNextNalAvx2(byte[] data, int marker)
     {
-        var maxIndex = data.Length & ~7;
+        // Each block loads 32 bytes, so the last block must start 32 bytes before the end.
+        var maxIndex = data.Length - 31;
 
         var nulls = Vector256.Create((short)0x00);
         var markers = Vector256.AsByte(Vector256.CreateScalar(marker));
