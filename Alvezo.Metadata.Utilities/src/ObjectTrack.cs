@@ -411,10 +411,11 @@ public class ObjectTrack : IObjectTrack, IDisposable {
 
             }
             else if (IsTimeout(_config.StandardObjectLifetime_ms)) {
-                // Timeout leads to the final push now and sets FinalizedPending; the next call
-                // then finds FinalizedPending and returns true once more before reaching
-                // FinalizedPushed.
+                // Timeout leads to the final push now, so the track goes on to FinalizedPushed and
+                // the final push is reported exactly once.
                 this.MarkAsFinalizedPending();
+                _pushState = TrackPushState.FinalizedPushed;
+                _objectStatus.CurrentPushState = _pushState;
                 UpdateLastPushed();
                 return true;
             }
