@@ -38,5 +38,5 @@ public record ProductVersionInfo(ProductName Product, ProductVersion ProductVers
     /// </summary>
     public string ProductVersionText => $"{ProductVersion.Major}.{ProductVersion.Minor}";
 
-    public VersionInfo ToVersionInfo() => new(this.Product.Name, this.ProductVersionText, Modules.ProductVersion.FromFile.ToString(), this.Description.Info);
+    public VersionInfo ToVersionInfo() => new(this.Product.Name, this.ProductVersionText, VersionTools.FileVersionFromFile(), this.Description.Info);
 }
