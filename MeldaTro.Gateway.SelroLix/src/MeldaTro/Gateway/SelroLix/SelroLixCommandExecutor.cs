@@ -82,7 +82,6 @@ public class SelroLixCommandExecutor : IGCoreCommandExecutor
             }
             finally
             {
-                contextHandle.Free();
                 wireDataMemOwner.Dispose();
 
                 // IsAllocated is cleared before freeing so the same memory is not freed twice.
@@ -94,6 +93,9 @@ public class SelroLixCommandExecutor : IGCoreCommandExecutor
                         Marshal.FreeHGlobal(resultWireHandle->ResultWireHandle);
                     }
                 }
+
+                // The context stays pinned until its fields were read above.
+                contextHandle.Free();
 
                 // Success is recorded only when a result was parsed and its status is Success.
                 SelroLixApiInternalEventSource.Log.CommandEnd(command.ArgsCase.ToString(), result is not null && result.Status == SelroLixCommandResult.Types.Status.Success, startTimestamp);
