@@ -124,14 +124,14 @@ public class OnvifHelper : IDisposable
     public async Task GetClients()
     {
         // The semaphore allows only one caller to fill the cache. A second caller waits, then sees
-        // a non-empty cache and returns.
+        // the cache filled and returns.
         await _initializingSemaphore.WaitAsync();
         try
         {
             // The cache is filled once. If every client failed to be created, it stays empty, but
             // _initialized is still set below. Later lookups then return null rather than
             // retrying.
-            if (!_clients.IsEmpty)
+            if (_initialized)
                 return;
             // Clients are added one after another. A capability or network failure in any step
             // propagates out, releases the semaphore, and leaves _initialized false, so the next
@@ -1764,8 +1764,8 @@ public class OnvifHelper : IDisposable
                 disposable.Dispose();
             }
         }
-        // Clearing the cache makes a later lookup rebuild it only if the cache is also empty.
-        // _initialized stays set, though, so lookups then return null.
+        // Clearing the cache does not make a later lookup rebuild it: _initialized stays set, so
+        // lookups then return null.
         _clients.Clear();
 
         // The device client is closed last and separately, because it is the one created in the
