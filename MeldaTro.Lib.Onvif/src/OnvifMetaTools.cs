@@ -132,10 +132,9 @@ internal class OnvifMetaTools(ILogger logger)
 
             var profiles = await profileTask;
 
-            // This source is cancelled only by the stream check, never by the caller's token. The
-            // probes below therefore stop when the stream check fails, not when the caller
-            // cancels.
-            var cts = new CancellationTokenSource();
+            // This source is cancelled by the stream check or by the caller's token, so the probes
+            // below stop when the stream check fails or the caller cancels.
+            var cts = CancellationTokenSource.CreateLinkedTokenSource(cancellation);
 
             // The stream check runs beside the other probes. A result other than Connected, or a
             // fault, cancels the shared token the other probes take, and it overwrites the status
@@ -169,10 +168,12 @@ internal class OnvifMetaTools(ILogger logger)
             var t_maxs = GetMaximumNumberOfStreams(cameraHeads, profiles, media_helper, cts.Token);
             var t_snap = GetSnapshotURL(cameraHeads, media_helper, profiles, settings.DeviceSettings.ConnectionSettings, cts.Token);
 
-            // Waits for the stream check, PTZ, resolution, stream-limit and preview tasks together. The
-            // awaited tasks rethrow their faults inside an AggregateException, so the catches
-            // below see them only through the general Exception branch.
-            Task.WaitAll([t_validate, t_ptz, t_res, t_maxs, t_snap], cancellation);
+            // Waits for the stream check, PTZ, resolution, stream-limit and preview tasks together,
+            // so none of them still writes to the heads or messages after the return. A probe that
+            // faults or is cancelled leaves the status as found; a caller's cancel still ends as
+            // cancelled.
+            await Task.WhenAll(t_validate, t_ptz, t_res, t_maxs, t_snap).ContinueWith(_ => { }, CancellationToken.None);
+            cancellation.ThrowIfCancellationRequested();
         }
         catch (MessageSecurityException)
         {
