@@ -10,7 +10,7 @@ public class CrossPlatformDataProtector : IDataProtector
     private const string ENTROPY_FILE_USER = "user_entropy.key";
     private const string ENTROPY_FILE_MACHINE = "machine_entropy.key";
     private const string KEY_DIRECTORY_USER = ".secret-keys";
-    private const string KEY_DIRECTORY_MACHINE = "/var/tmp/secret-keys";
+    private const string KEY_DIRECTORY_MACHINE = "/var/lib/secret-keys";
 
     private readonly SecretScope _scope;
     private readonly ILogger? _logger;

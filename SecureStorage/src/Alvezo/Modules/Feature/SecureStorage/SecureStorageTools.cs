@@ -17,7 +17,7 @@ public static class SecureStorageTools
         {
             if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
             {
-                return "/var/tmp/securestorage";
+                return "/var/lib/securestorage";
             }
             else
             {
