@@ -268,8 +268,8 @@ internal sealed class PluginLoaderClient : IPluginLoaderClient
 
             if (!success)
             {
-                // A failed validation drops the whole client. Commands waiting on the barrier then get
-                // false and throw.
+                // A failed validation drops the whole client. Commands waiting on the barrier then
+                // get false and throw.
                 Disconnect();
             }
 
@@ -279,16 +279,16 @@ internal sealed class PluginLoaderClient : IPluginLoaderClient
         {
             lock (_syncObjectThis)
             {
-                // The barrier is cleared only if no later sequenced command has replaced it. Otherwise
-                // the newer barrier would be lost.
+                // The barrier is cleared only while it is still this command's, so a newer one
+                // is never lost.
                 if (_sequencedCommandsBarrier == barrier)
                 {
                     _sequencedCommandsBarrier = null;
                 }
             }
 
-            // Set after clearing, so woken waiters recheck the loop and find it empty, or find a newer
-            // barrier.
+            // Set after clearing, so woken waiters recheck the loop and find it empty, or find a
+            // newer barrier.
             barrier.SetResult(success);
         }
     }
