@@ -200,9 +200,10 @@ public class GatewayStartupTests
         var afterResets = Task.Run(ListInstances);
         Assert.True(afterResets.Wait(TimeSpan.FromSeconds(5)));
         Assert.Equal(GatewayCommandResult.Types.Status.Success, afterResets.Result.Status);
+        // once the loader answered both, a command that follows them finds no barrier left
         for (var i = 0; i < 50 && answeredResets < 2; i++)
             await Task.Delay(100);
-        await Task.Delay(200);
+        ListInstances();
         // a reset the loader never answers times out: the command held behind it fails, the next one goes out
         unansweredResets = true;
         Handle(new GatewayCommand { ResetMeldaTro = new() { ClientId = loaderId } });
