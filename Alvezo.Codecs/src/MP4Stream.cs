@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO.Hashing;
 using System.Runtime.Intrinsics.X86;
 using System.Security.Cryptography;
 using System.Text;
@@ -572,15 +573,15 @@ namespace Alvezo.Codecs;
                 ReadOnlySpan<byte> data = _fragment.Buffer;
                 _lastHash = hasher switch
                 {
-                    HashAlgo.Crc32 => System.IO.Hashing.Crc32.Hash(data),
-                    HashAlgo.Crc64 => System.IO.Hashing.Crc64.Hash(data),
+                    HashAlgo.Crc32 => Crc32.Hash(data),
+                    HashAlgo.Crc64 => Crc64.Hash(data),
                     HashAlgo.MD5 => MD5.HashData(data),
                     HashAlgo.SHA256 => SHA256.HashData(data),
                     HashAlgo.SHA512 => SHA512.HashData(data),
-                    HashAlgo.XxHash32 => System.IO.Hashing.XxHash32.Hash(data),
-                    HashAlgo.XxHash64 => System.IO.Hashing.XxHash64.Hash(data),
-                    HashAlgo.XxHash128 => System.IO.Hashing.XxHash128.Hash(data),
-                    HashAlgo.XxHash3 => System.IO.Hashing.XxHash3.Hash(data),
+                    HashAlgo.XxHash32 => XxHash32.Hash(data),
+                    HashAlgo.XxHash64 => XxHash64.Hash(data),
+                    HashAlgo.XxHash128 => XxHash128.Hash(data),
+                    HashAlgo.XxHash3 => XxHash3.Hash(data),
                     _ => throw new ArgumentOutOfRangeException(nameof(hasher)),
                 };
                 _fragment.Pop();

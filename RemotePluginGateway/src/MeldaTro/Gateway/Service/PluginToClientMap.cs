@@ -63,8 +63,8 @@ public class PluginToClientMap : IPluginToClientMap
 
   public bool TryRemovePlugin(Guid pluginId, out Guid clientId)
   {
-    // Only the reverse entry is dropped; the plugin id stays in its client's bag (GetPluginIdsForClient)
-    // until the client itself is removed.
+    // Only the reverse entry is dropped; the plugin id stays in its client's bag
+    // (GetPluginIdsForClient) until the client itself is removed.
     if (_pluginToClient.Remove(pluginId, out clientId))
     {
       PluginRemoved?.Invoke(pluginId, clientId);
