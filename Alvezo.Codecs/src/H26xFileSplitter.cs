@@ -76,15 +76,18 @@ namespace Alvezo.Codecs
             return picCtr;
         }
         /// <summary>
-        /// Each frame is tagged with the I-frame flag from parsing it as H.264, whatever codec the
-        /// file holds.
+        /// Each frame is tagged with the I-frame flag from parsing it in the codec that the file's
+        /// first frame shows, as the split detects it.
         /// </summary>
         public static List<(ReadOnlyMemory<byte>, bool)> ReadToMemory(string filename)
         {
             List < (ReadOnlyMemory<byte>, bool) > frames = [];
+            var codec = H26xCodec.Unknown;
             SplitFile(filename, (int ofs, int picNo, ReadOnlyMemory<byte> frame) =>
             {
-                H26x.TryGetFrameNalOffsets(frame.Span, H26xCodec.H264, out NutIndicies nuts, out bool iframe);
+                if (picNo == 0)
+                    codec = H26x.TryGetCodec(frame.Span);
+                H26x.TryGetFrameNalOffsets(frame.Span, codec, out NutIndicies nuts, out bool iframe);
                 frames.Add((frame, iframe));
                 return true;
             });
@@ -94,9 +97,12 @@ namespace Alvezo.Codecs
         public static async Task<List<(ReadOnlyMemory<byte>, bool)>> ReadToMemoryAsync(string filename)
         {
             List<(ReadOnlyMemory<byte>, bool)> frames = [];
+            var codec = H26xCodec.Unknown;
             await SplitFileAsync(filename, async (int ofs, int picNo, ReadOnlyMemory<byte> frame) =>
             {
-                H26x.TryGetFrameNalOffsets(frame.Span, H26xCodec.H264, out NutIndicies nuts, out bool iframe);
+                if (picNo == 0)
+                    codec = H26x.TryGetCodec(frame.Span);
+                H26x.TryGetFrameNalOffsets(frame.Span, codec, out NutIndicies nuts, out bool iframe);
                 frames.Add((frame, iframe));
                 await Task.CompletedTask;
                 return true;

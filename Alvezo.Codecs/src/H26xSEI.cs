@@ -79,8 +79,8 @@ public class H26xSEI (H26xCodec codec)
         if (length == 0 || length > MaxUserDataLength)
             return [];
 
-        // The payload size counts the 16-byte ID. It is added even when UserDataID is null, so the
-        // size then exceeds the bytes written.
+        // The payload size counts the 16-byte ID. Without a given ID, the default ID is written.
+        UserDataID ??= SelroLixXUserDataId.ToByteArray();
         length += 16;
 
         List<byte> _destBuffer = [];
@@ -97,10 +97,11 @@ public class H26xSEI (H26xCodec codec)
         else
             _destBuffer.AddRange(H265.SEI);
         _destBuffer.Add(UnregistredUserData);
-        // The size is coded as repeated 0xFF bytes plus a remainder, e.g. 600 gives FF FF 5A.
-        if (length > 255)
+        // The size is coded as repeated 0xFF bytes plus a remainder below 255, e.g. 600 gives
+        // FF FF 5A and 255 gives FF 00.
+        if (length >= 255)
         {
-            while (length > 255)
+            while (length >= 255)
             {
                 _destBuffer.Add(0xFF);
                 length -= 255;
@@ -125,7 +126,7 @@ public class H26xSEI (H26xCodec codec)
             return 0;
         int size = 3;
         var i = length;
-        while (i > 255)
+        while (i >= 255)
         {
             i -= 255;
             size++;

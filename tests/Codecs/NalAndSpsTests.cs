@@ -47,6 +47,13 @@ public class NalAndSpsTests
         Assert.Equal(5, NalUtils.NalOffsets(H265Frames, H26xCodec.H265).Count);
         byte[] h264 = [0, 0, 0, 1, 0x09, 0xF0, 0, 0, 0, 1, 0x65, 0x88, 0, 0, 0, 1, 0x41, 0x9A];
         Assert.Equal(2, NalUtils.NalOffsets(h264, H26xCodec.H264).Count);
+
+        // a file's frames are read in the codec that the file holds: the IDR picture is the key frame
+        var file = Path.GetTempFileName();
+        File.WriteAllBytes(file, [.. H265Frames[..^8], 0, 0, 0, 1, 0x46, 0x01, 0x50, .. H265Frames[^8..]]);
+        var frames = H26xFileSplitter.ReadToMemory(file);
+        File.Delete(file);
+        Assert.Equal([true, false], frames.Select(f => f.Item2));
     }
 
     [Fact]

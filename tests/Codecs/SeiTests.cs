@@ -18,12 +18,18 @@ public class SeiTests
     public void EncodedUserDataDecodesToTheSameIdAndText()
     {
         var id = Guid.NewGuid();
-        var sei = H26xSEI.Encode(H26xCodec.H264, Encoding.UTF8.GetBytes("hello sei"), insStartPrefix: true, UserDataID: id.ToByteArray());
+        // the second payload sizes to 255 with its ID, which needs a size byte after the 0xFF
+        foreach (var payload in new[] { "hello sei", new string('x', 255 - 16) })
+        {
+            var sei = H26xSEI.Encode(H26xCodec.H264, Encoding.UTF8.GetBytes(payload), insStartPrefix: true, UserDataID: id.ToByteArray());
 
-        var (decodedId, text) = H26xSEI.Decode(H26xCodec.H264, sei.ToArray());
+            var (decodedId, text) = H26xSEI.Decode(H26xCodec.H264, sei.ToArray());
 
-        Assert.Equal(id, decodedId);
-        Assert.Equal("hello sei", text);
+            Assert.Equal(id, decodedId);
+            Assert.Equal(payload, text);
+        }
+        // built without an ID, the SEI carries the default one
+        Assert.Equal((H26xSEI.SelroLixXUserDataId, "hello sei"), H26xSEI.Decode(H26xCodec.H264, new H26xSEI(H26xCodec.H264).Build(Encoding.UTF8.GetBytes("hello sei"))));
     }
 
     [Fact]
