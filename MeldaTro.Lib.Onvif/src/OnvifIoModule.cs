@@ -260,7 +260,11 @@ namespace MeldaTro.Lib.Onvif
         protected override DigitalOutputState GetOutputState(long outputId)
         {
             GetInputAndOutputs().AsTask().Wait();
-            // There is no bounds check here, so an unknown output ID throws.
+            // An unknown output ID, or an empty relay list after a failed query, has no state.
+            if (outputId < 0 || outputId >= _relayOutputs.Length)
+            {
+                return DigitalOutputState.UnknownOutputState;
+            }
             if (_relayOutputs.ElementAt((int)outputId).Properties.IdleState == RelayIdleState.open)
             {
                 return DigitalOutputState.Open;

@@ -90,16 +90,16 @@ public class OnvifRtspModule<TSettings> : ImageModuleBase, IOnvifModule where TS
         // change, which rebuilds all streamers and reassigns their storage and live tags.
         var diff = !profiles.Select(x => x.token).SequenceEqual(_profiles.Select(x => x.token));
 
-        // This runs before the lock on every pass, so the cached live and storage codecs are
-        // updated even when the streamers are kept as they are.
-        var diff2 = RefreshVideoCodec();
-
         lock (_streamers)
         {
             // The check runs under the lock because a newer OnRuntimeDataReady call may have
             // cancelled this pass while the ONVIF calls were awaited; a cancelled pass must not
             // replace the streamers built by the newer one.
             if (token.IsCancellationRequested || RuntimeData is null) return;
+
+            // Only a pass that was not cancelled updates the cached live and storage codecs, so a
+            // codec change still counts for the pass that rebuilds the streamers.
+            var diff2 = RefreshVideoCodec();
 
             foreach (var profile in profiles!)
             {
@@ -208,13 +208,13 @@ public class OnvifRtspModule<TSettings> : ImageModuleBase, IOnvifModule where TS
             ? !mediaProfiles.Select(x => x.token).SequenceEqual(_profiles2.Select(x => x.token))
             : (mediaProfiles is null) != (_profiles2 is null);
 
-        var diff2 = RefreshVideoCodec();
-
         lock (_streamers)
         {
             // A null profile list ends the pass without touching the existing streamers, yet
             // InitializeStreamers still reports Synced afterwards.
             if (token.IsCancellationRequested || RuntimeData is null || mediaProfiles is null) return;
+
+            var diff2 = RefreshVideoCodec();
 
             foreach (var profile in mediaProfiles)
             {

@@ -271,6 +271,69 @@ public class HanwhaPluginTests
     }
 
     [Fact]
+    public async Task StreamTasksUnderMergeBehavioursAreAnsweredInTheirOwnTagAndMerged()
+    {
+        await using var camera = new Camera("admin", "secret");
+        await camera.StartAsync();
+        var sent = new System.Collections.Concurrent.ConcurrentQueue<PluginCommandWrapper>();
+        var pushed = new System.Collections.Concurrent.ConcurrentQueue<PluginCommandWrapper>();
+        async Task<(IRemotePlugin, Guid)> Plugin(MeldaTro.Api.Enums.PluginMergeBehaviour merge)
+        {
+            var imageId = Guid.NewGuid();
+            var (plugin, _) = CreatePlugin(camera, imageId, c => { sent.Enqueue(c); return Task.FromResult(new PluginCommandReturnValue()); },
+                c => { pushed.Enqueue(c); return Task.CompletedTask; });
+            await plugin.UpdatePluginSettings(new UpdatePluginSettingsParams { UpdatedSettings = Settings(camera, imageId).Replace("\"HeadId\":0", "\"HeadId\":0,"
+                + $"\"StreamingBehaviour\":{(int)MeldaTro.Api.Enums.PluginStreamingBehaviour.Individually},\"MergeBehaviour\":{(int)merge}") });
+            return (plugin, imageId);
+        }
+        void Request(IRemotePlugin plugin, Guid imageId, string tag, uint distance, uint quality) => plugin.HandleGenericCommand(new ModuleCommandParams
+        {
+            ModuleId = imageId,
+            ImageModuleCommandParam = new ImageModuleCommandParam
+            {
+                HandleStreamTaskParams = new HandleStreamTaskParams
+                {
+                    ImageResolution = new ImageResolution { Width = 64, Height = 48 },
+                    StreamTask = new StreamTask { StreamTag = tag, FrameDistanceInMilliseconds = distance, QualityLevel = quality }
+                }
+            }
+        });
+        async Task<bool> Answered(string tag)
+        {
+            for (var i = 0; i < 50; i++, await Task.Delay(100))
+                if (sent.Any(c => c.ModuleCommandParams?.ImageModuleCommandParam?.StreamTaskResponseParams is { } r && r.StreamTag == tag && r.StreamId.GetValue() != Guid.Empty)) return true;
+            return false;
+        }
+
+        // IgnoreAndDowngrade serves a live task from the storage stream and answers it as live.
+        var (downgrading, downgradingId) = await Plugin(MeldaTro.Api.Enums.PluginMergeBehaviour.IgnoreAndDowngrade);
+        Request(downgrading, downgradingId, "live", 100, 3);
+        Assert.True(await Answered("live"));
+        ((IDisposable)downgrading).Dispose();
+
+        // MergeBothStreams serves the live task from the storage stream and keeps it, so the storage
+        // stream goes on when storage alone is switched off.
+        var (merging, mergingId) = await Plugin(MeldaTro.Api.Enums.PluginMergeBehaviour.MergeBothStreams);
+        Request(merging, mergingId, "live", 100, 3);
+        Assert.True(await Answered("live"));
+        int Frames() => pushed.Count(c => c.ModuleCommandParams?.ImageModuleCommandParam?.NewImageCommandParam != null);
+        for (var i = 0; i < 50 && Frames() < 3; i++) await Task.Delay(100);
+        merging.HandleGenericCommand(new ModuleCommandParams
+        {
+            ModuleId = mergingId,
+            ImageModuleCommandParam = new ImageModuleCommandParam
+            {
+                HandleStreamTaskParams = new HandleStreamTaskParams { ImageResolution = new ImageResolution { Width = -1, Height = -1 }, StreamTask = new StreamTask { StreamTag = "storage" } }
+            }
+        });
+        await Task.Delay(300);
+        var count = Frames();
+        await Task.Delay(1000);
+        Assert.True(Frames() > count, $"{Frames()} frames");
+        ((IDisposable)merging).Dispose();
+    }
+
+    [Fact]
     public async Task LoaderValidatesConnectionSettingsWithTheHanwhaFeedbackChannel()
     {
         await using var camera = new Camera("admin", "secret");
@@ -326,6 +389,12 @@ public class HanwhaPluginTests
             IoModuleCommandParam = new IOModuleCommandParam { OnSetDigitalOutputParams = new OnSetDigitalOutputParams { OutputId = 0, OutputState = DigitalOutputState.Close } }
         });
         Assert.Contains("closed", await WaitForRequest(camera, "SetRelayOutputSettings"));
+        // an output the camera does not have has no state
+        Assert.Equal(DigitalOutputState.UnknownOutputState, plugin.HandleGenericCommand(new ModuleCommandParams
+        {
+            ModuleId = ioId,
+            IoModuleCommandParam = new IOModuleCommandParam { OnGetOutputStateParams = new OnGetOutputStateParams { OutputId = 7 } }
+        }).ReturnValueOutputState);
         ((IDisposable)plugin).Dispose();
     }
 }

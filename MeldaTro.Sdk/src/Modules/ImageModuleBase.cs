@@ -313,8 +313,9 @@ public abstract class ImageModuleBase : PluginModuleBase, IImageModule, IImageSt
                         else if (streamTask.StreamTag == "live")
                         {
                             // Under IgnoreAndDowngrade, live requests are served and cached under
-                            // the storage tag. Direct storage requests are dropped.
-                            streamTask.StreamTag = "storage";
+                            // the storage tag, on a copy, so the host's request keeps its tag.
+                            // Direct storage requests are dropped.
+                            streamTask = new StreamTask(streamTask) { StreamTag = "storage" };
                         }
                         break;
                     case PluginMergeBehaviour.MergeBothStreams:
@@ -338,6 +339,9 @@ public abstract class ImageModuleBase : PluginModuleBase, IImageModule, IImageSt
                             else
                             {
                                 liveStreamTaskResult = (streamTask, requestedResolution);
+                                // The live request keeps its own entry, so a later storage task
+                                // merges with it.
+                                _latestStreamTaskByTag["live"] = liveStreamTaskResult;
                             }
 
                             var (liveStreamTask, liveImageResolution) = liveStreamTaskResult;
@@ -385,7 +389,7 @@ public abstract class ImageModuleBase : PluginModuleBase, IImageModule, IImageSt
 
         var streamTaskValue = (streamTask, requestedResolution);
         // The cache is keyed by the effective tag, so after a merge the result is stored as
-        // "storage".
+        // "storage" (a merged live request is also kept under "live").
         _latestStreamTaskByTag.AddOrUpdate(streamTask.StreamTag, streamTaskValue, (k, v) => streamTaskValue);
 
         // The reply to the host carries the tag it originally asked about, even when the task was
