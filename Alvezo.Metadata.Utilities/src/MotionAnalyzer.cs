@@ -115,14 +115,14 @@ public static class MotionAnalyzer
 
     public static float GetAbsoluteMotion(TimedFixedSizeQueue<TRect_f> history, int itemCount)
     {
-        if (history.Items.Count < 2)
+        // As in GetAdjustedMotion, itemCount must stay below Count - 1 to keep the first index in
+        // range; otherwise there is no motion to report.
+        if (history.Items.Count - 1 <= itemCount)
         {
             return 0.0f;
         }
         float absoluteMotion = 0.0f;
     
-        // There is no itemCount check here, so callers must keep itemCount below Count - 1 to
-        // avoid a negative index.
         for (int frameIdx = (history.Items.Count - itemCount) - 1; frameIdx < history.Items.Count; frameIdx++)
         {
             float pixelMovementPerSecond = CalculateMotion(history.Items.ElementAt(frameIdx - 1).Value, history.Items.ElementAt(frameIdx).Value);

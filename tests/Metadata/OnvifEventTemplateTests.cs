@@ -93,7 +93,7 @@ public class OnvifEventTemplateTests
             <tns1:VideoSource xmlns:tns1="http://www.onvif.org/ver10/topics" xmlns:tt="http://www.onvif.org/ver10/schema"><MotionAlarm>
               <tt:MessageDescription IsProperty="true">
                 <tt:Source><tt:SimpleItemDescription Name="Source" Type="tt:ReferenceToken"/></tt:Source>
-                <tt:Data><tt:SimpleItemDescription Name="State" Type="xs:boolean"/></tt:Data>
+                <tt:Data><tt:SimpleItemDescription Name="State" Type="xs:boolean"/><tt:SimpleItemDescription Name="Count" Type="xsd:integer"/></tt:Data>
               </tt:MessageDescription>
             </MotionAlarm></tns1:VideoSource>
             """);
@@ -104,5 +104,7 @@ public class OnvifEventTemplateTests
         Assert.Equal("MotionAlarm", extension);
         var state = template.Descendants(tt + "SimpleItem").Single(e => (string?)e.Attribute("Name") == "State");
         Assert.Equal("#EventState[motionAlarm.detected]", (string?)state.Attribute("Value"));
+        // an item without a conversion binds as the type that the extension schema declares for it
+        Assert.Equal("#Int[motionAlarm.count]", (string?)template.Descendants(tt + "SimpleItem").Single(e => (string?)e.Attribute("Name") == "Count").Attribute("Value"));
     }
 }

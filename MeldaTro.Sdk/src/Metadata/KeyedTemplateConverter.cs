@@ -165,13 +165,13 @@ public static class KeyedTemplateConverter
 
     private static string GetTemplateType(string xsdType)
     {
-        // Only these XSD names are recognised; every other type, including xsd:boolean and
-        // xsd:integer, falls back to String.
+        // The XSD names that the extension schema reads as Int, Float or Bool bind the same way;
+        // every other type falls back to String.
         return xsdType switch
         {
-            "xsd:int" => "Int",
+            "xsd:int" or "xsd:integer" => "Int",
             "xsd:float" => "Float",
-            "xsd:bool" => "Bool",
+            "xsd:bool" or "xsd:boolean" => "Bool",
             "xsd:string" => "String",
             _ => "String"
         };

@@ -41,7 +41,8 @@ public class OutputTarget : ITarget
             return node;
         return value switch
         {
-            int or long => new DataNode.Int(Convert.ToInt32(value)),
+            // Int nodes hold 32 bits; a long beyond that range is written as its text.
+            int or long and >= int.MinValue and <= int.MaxValue => new DataNode.Int(Convert.ToInt32(value)),
             float or double => new DataNode.Float(Convert.ToSingle(value)),
             bool b => new DataNode.Bool(b),
             DateTime dt => new DataNode.DateTime(dt.ToUniversalTime()),
