@@ -59,6 +59,7 @@ public class GatewayActionTests
         }).Message);
 
         Assert.StartsWith("could not parse action: Unknown action 'TiltUp'", Act("TiltUp (Camera: {7, 1, Cam}, Speed: 30)").Message);
+        Assert.StartsWith("could not parse action: Invalid input, action string properties", Act("PanLeft (Camera: {7, 1, Cam}, Speed: fast)").Message);
         Assert.Equal("unknown plugin", Act("PanLeft (Camera: {7, 1, Cam}, Speed: 30)", System.Guid.NewGuid()).Message);
         Assert.Equal("unknown action", Act("PanLeft (Camera: {7, 2, Cam}, Speed: 30)").Message);
 

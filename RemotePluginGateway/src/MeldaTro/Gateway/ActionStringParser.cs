@@ -69,9 +69,9 @@ public class ActionStringParser
         result.Name = actionMatch.Groups["name"].Value;
         var propertiesStr = actionMatch.Groups["properties"].Value.Trim();
         var propertyMatches = PropertyRegex.Matches(propertiesStr);
-        // Non-empty properties text that yields no property match is rejected instead of returning
-        // an action with no properties.
-        if (propertiesStr.Length > 0 && propertyMatches.Count == 0)
+        // Properties text that the property matches do not cover whole is rejected instead of
+        // returning an action without the unmatched properties.
+        if (propertyMatches.Sum(m => m.Length) != propertiesStr.Length)
         {
             throw new ArgumentException("Invalid input, action string properties are not of the format 'Key: Value'.");
         }
@@ -112,7 +112,7 @@ public class ActionStringParser
 
         var propertiesStr = actionMatch.Groups["properties"].Value.Trim();
         var propertyMatches = PropertyRegex.Matches(propertiesStr);
-        if (propertiesStr.Length > 0 && propertyMatches.Count == 0)
+        if (propertyMatches.Sum(m => m.Length) != propertiesStr.Length)
         {
             throw new ArgumentException("Invalid input, action string properties are not of the format 'Key: Value'.");
         }
