@@ -286,16 +286,12 @@ public class HanwhaPluginTests
                 + $"\"StreamingBehaviour\":{(int)MeldaTro.Api.Enums.PluginStreamingBehaviour.Individually},\"MergeBehaviour\":{(int)merge}") });
             return (plugin, imageId);
         }
-        void Request(IRemotePlugin plugin, Guid imageId, string tag, uint distance, uint quality) => plugin.HandleGenericCommand(new ModuleCommandParams
+        void Request(IRemotePlugin plugin, Guid imageId, string tag, int width, int height) => plugin.HandleGenericCommand(new ModuleCommandParams
         {
             ModuleId = imageId,
             ImageModuleCommandParam = new ImageModuleCommandParam
             {
-                HandleStreamTaskParams = new HandleStreamTaskParams
-                {
-                    ImageResolution = new ImageResolution { Width = 64, Height = 48 },
-                    StreamTask = new StreamTask { StreamTag = tag, FrameDistanceInMilliseconds = distance, QualityLevel = quality }
-                }
+                HandleStreamTaskParams = new HandleStreamTaskParams { ImageResolution = new ImageResolution { Width = width, Height = height }, StreamTask = new StreamTask { StreamTag = tag } }
             }
         });
         async Task<bool> Answered(string tag)
@@ -307,25 +303,18 @@ public class HanwhaPluginTests
 
         // IgnoreAndDowngrade serves a live task from the storage stream and answers it as live.
         var (downgrading, downgradingId) = await Plugin(MeldaTro.Api.Enums.PluginMergeBehaviour.IgnoreAndDowngrade);
-        Request(downgrading, downgradingId, "live", 100, 3);
+        Request(downgrading, downgradingId, "live", 64, 48);
         Assert.True(await Answered("live"));
         ((IDisposable)downgrading).Dispose();
 
         // MergeBothStreams serves the live task from the storage stream and keeps it, so the storage
         // stream goes on when storage alone is switched off.
         var (merging, mergingId) = await Plugin(MeldaTro.Api.Enums.PluginMergeBehaviour.MergeBothStreams);
-        Request(merging, mergingId, "live", 100, 3);
+        Request(merging, mergingId, "live", 64, 48);
         Assert.True(await Answered("live"));
         int Frames() => pushed.Count(c => c.ModuleCommandParams?.ImageModuleCommandParam?.NewImageCommandParam != null);
         for (var i = 0; i < 50 && Frames() < 3; i++) await Task.Delay(100);
-        merging.HandleGenericCommand(new ModuleCommandParams
-        {
-            ModuleId = mergingId,
-            ImageModuleCommandParam = new ImageModuleCommandParam
-            {
-                HandleStreamTaskParams = new HandleStreamTaskParams { ImageResolution = new ImageResolution { Width = -1, Height = -1 }, StreamTask = new StreamTask { StreamTag = "storage" } }
-            }
-        });
+        Request(merging, mergingId, "storage", -1, -1);
         await Task.Delay(300);
         var count = Frames();
         await Task.Delay(1000);
