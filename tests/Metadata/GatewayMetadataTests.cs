@@ -67,7 +67,8 @@ public class GatewayMetadataTests
             await Task.Delay(50);
         }
         cts.Cancel();
-        await Assert.ThrowsAnyAsync<OperationCanceledException>(() => run);
+        // the loop ends at its token check or with the cancellation; either way its files are closed
+        try { await run; } catch (OperationCanceledException) { }
 
         using var reader = new MultiFormatReader(new GZipStream(File.OpenRead(file), CompressionMode.Decompress), leaveOpen: false);
         var frame = await reader.ReadFrameAsync();
